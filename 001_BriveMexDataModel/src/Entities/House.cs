@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
+using Common.DataModel.Models;
+using Common.DataModel.Interfaces;
+using Common.DataModel.Delegates;
+using Common.DataModel.Helpers;
+using Microsoft.EntityFrameworkCore;
+using ZALRIRO.Common.Utils;
+using Common.Utils;
+using BriveMex.DataModel.Models;
+using System.ComponentModel.DataAnnotations;
+using static BriveMex.DataModel.Resources.Localizations.UnitLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.PackingLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.ProjectsLocalization;
+using static BriveMex.DataModel.Resources.Localizations.ProductSearchLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.FileDataLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.SerialNumberLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.FirmLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.MediaLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.StockLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.IntDataLocalisations;
+using static BriveMex.DataModel.Resources.Localizations.ApartmentSearchLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.AddressLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.MessageLocalizations;
+using static BriveMex.DataModel.Resources.Localizations.PhaseTypeLocalizations;
+
+namespace BriveMex.DataModel.Entities
+{
+    public class House : ExtendedEntityBase<House>
+    {
+        /// <summary>
+        /// Only an instance created directly gets a new Address, so a new House always has one to
+        /// fill in. A proxy instance is left to carry the Address it is loaded with.
+        /// </summary>
+        public House()
+        {
+            if (!EntityFrameworkExtensions.IsProxyObject(this))
+            {
+                Address = new Address();
+            }
+        }
+
+        /// <summary>
+        /// Limited to 255 characters, like other names in this model.
+        /// </summary>
+        [StringLength(255)]
+        public virtual string Name { get; set; }
+        public virtual Address Address { get; set; }
+        /// <summary>
+        /// Required key: every house belongs to exactly one project.
+        /// </summary>
+        public virtual int ProjectId { get; set; }
+        public virtual Project Project { get; set; }
+        public virtual ICollection<Apartment> Apartments { get; set; }
+    }
+}

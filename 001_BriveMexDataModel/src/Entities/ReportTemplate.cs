@@ -1,0 +1,34 @@
+using BriveMex.DataModel.Models;
+using System.ComponentModel.DataAnnotations;
+
+namespace BriveMex.DataModel.Entities
+{
+    /// <summary>
+    /// A report template whose content is a FileData row.
+    /// </summary>
+    public class ReportTemplate : ExtendedEntityBase<ReportTemplate>
+    {
+        [StringLength(255)]
+
+        public virtual string Name { get; set; }
+
+        [StringLength(255)]
+
+        public virtual string RibbonGroup { get; set; }
+
+
+        [StringLength(255)]
+
+        public virtual string RequiredSelectionType { get; set; }
+
+        public virtual FileFormat FileFormat { get; set; }
+
+        //FK
+
+        public virtual int FileId { get; set; }
+
+        public virtual FileData File { get; set; }
+
+
+    }
+}

@@ -1,0 +1,15 @@
+namespace BriveMex.CommonLib.Pricing
+{
+    [System.Flags]
+    public enum PricingModeFlags
+    {
+        /// <summary>
+        /// Zero means no flags. A HasFlag test for CalculateEverything is always true, so check for
+        /// equality with zero instead.
+        /// </summary>
+        CalculateEverything = 0,
+        NoScripts = 1 << 0,
+        NoUnits = 1 << 1,
+        IgnoreQuantity = 1 << 2
+    }
+}

@@ -1,0 +1,56 @@
+namespace Fusion.Scripting {
+    public partial class CustomMenu {
+        /// <summary>
+        /// Created only by the parameterless constructor.
+        /// </summary>
+        public CustomMenuEvent OnClick;
+
+        uint fId;
+        string fButtonText;
+
+        unsafe CffPPSystem* fSystem;
+
+        #region Construction
+
+        internal unsafe CustomMenu(CffPPSystem* system, CffCustomMenuAction* action) {
+            // 0xffffffff is uint.MaxValue, and both constructors start with it. Id has an internal
+            // setter.
+            fId = 0xffffffff;
+
+            fSystem = system;
+            // The action is cast to its own type before being handed to Init.
+            Init(system, (CffCustomMenuAction*)action);
+        }
+
+        /// <summary>
+        /// Menus built by scripts have no system attached. fButtonText stays null until Text is
+        /// set.
+        /// </summary>
+        public unsafe CustomMenu() {
+            fId = 0xffffffff;
+            fSystem = null;
+
+            OnClick = new CustomMenuEvent();
+        }
+
+        #endregion
+
+        public uint Id {
+            get {
+                return fId;
+            }
+            internal set {
+                fId = value;
+            }
+        }
+
+        public string Text {
+            get {
+                return fButtonText;
+            }
+            set {
+                fButtonText = value;
+            }
+        }
+    }
+}

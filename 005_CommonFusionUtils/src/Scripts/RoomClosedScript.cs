@@ -1,0 +1,55 @@
+namespace Common.FusionUtils.Scripts;
+
+using Common.Utils;
+using Fusion.Scripting;
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+
+/// <summary>
+/// Script used to allow Fusion actions based on an xml file.
+/// </summary>
+public class RoomClosedScript : FusionScriptBase
+{
+    /// <summary>
+    /// Script to run when closing a room.
+    /// </summary>
+    /// <param name="room">The current room.</param>
+    /// <returns>Whether the room should be closed or not. At the moment this is always true. This is for future use</returns>
+    [Main]
+    public static bool ScriptMain(Room room)
+    {
+        // No point in running if the file doesn't exist.
+        if (File.Exists(GetRoomClosedScriptFile()))
+        {
+            // Read the xml file generated from BriveMex
+            RoomUpdateInfoXml roomUpdateInfo = FusionHelper.ReadRoomUpdateXML(GetRoomClosedScriptFile());
+            // The file is read outside the try, so a read failure is not shown in a message box
+            // and passes to the host.
+            try
+            {
+                FusionScriptBase.Initialize();
+
+                // Actions run only for a saved room, and only the first room entry is used
+                // whatever its file name. No PPSystem is passed to the actions.
+                if (roomUpdateInfo.Rooms.Any() && room.IsRoomSaved())
+                {
+                    var roomActions = roomUpdateInfo.Rooms.First();
+                    foreach (var action in roomActions.Actions)
+                    {
+                        // Now run actions. 
+                        FusionActions.Execute(null, room, action, roomActions.RomFileName);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
+        }
+        // Always true, even after an error, so closing is never blocked.
+        return true; // true to close the room.
+    }
+
+}

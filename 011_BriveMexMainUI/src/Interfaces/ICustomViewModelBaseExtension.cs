@@ -1,0 +1,14 @@
+using BriveMex.MainUI.Helpers;
+using Common.UITelerik.Interfaces;
+using Common.Utils.Misc;
+
+namespace BriveMex.MainUI.Interfaces
+{
+  /// <summary>
+  /// View model extension that also exposes the shared CommonUiServices.
+  /// </summary>
+  public interface ICustomViewModelBaseExtension : IViewModelBaseExtension, ICloneable<IViewModelBaseExtension>
+  {
+    CommonUiServices CommonServices { get; }
+  }
+}
