@@ -92,7 +92,10 @@ namespace BriveMex.DataModel
     protected override void OnModelCreating(
       ModelBuilder builder)
     {
-      builder.HasDefaultSchema("dbo");
+      // SQL Server keeps its schema and column types; the MySQL path builds its own.
+      var isSqlServer = Database.IsSqlServer();
+      if (isSqlServer)
+        builder.HasDefaultSchema("dbo");
 
       // Join entities have no single Id, so the pair of foreign keys is the key. A duplicate pair
       // is rejected.
@@ -135,7 +138,7 @@ namespace BriveMex.DataModel
       foreach (var property in
         datetimeProperties)
       {
-        if (property.GetColumnType() == null) property.SetColumnType("datetime2");
+        if (isSqlServer && property.GetColumnType() == null) property.SetColumnType("datetime2");
       }
 
       // When an insert leaves IsActive out, the database stores true.

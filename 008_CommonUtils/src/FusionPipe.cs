@@ -97,20 +97,24 @@ namespace Common.Utils
 			PipeAccessRights pipeAccessRights = PipeAccessRights.ReadData | PipeAccessRights.WriteData | PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes |
 			                                    PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes | PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions;
 
-			PipeSecurity pipeSecurity = new PipeSecurity();
-			using (System.Security.Principal.WindowsIdentity currentIdentity = System.Security.Principal.WindowsIdentity.GetCurrent()) {
-				pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, pipeAccessRights, System.Security.AccessControl.AccessControlType.Allow));
+			// Access rules exist only on Windows; elsewhere the pipe is a socket file of the current user.
+			PipeSecurity pipeSecurity = null;
+			if (OperatingSystem.IsWindows()) {
+				pipeSecurity = new PipeSecurity();
+				using (System.Security.Principal.WindowsIdentity currentIdentity = System.Security.Principal.WindowsIdentity.GetCurrent()) {
+					pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, pipeAccessRights, System.Security.AccessControl.AccessControlType.Allow));
+				}
+				pipeSecurity.AddAccessRule(new PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinAdministratorsSid, null), pipeAccessRights, System.Security.AccessControl.AccessControlType.Allow));
 			}
-			pipeSecurity.AddAccessRule(new PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinAdministratorsSid, null), pipeAccessRights, System.Security.AccessControl.AccessControlType.Allow));
-
 
 			// Asynchronous is required for BeginWaitForConnection. Zero buffer sizes use the
-			// system defaults.
-			_pipeServer = new NamedPipeServerStream(
+			// system defaults. Byte mode: the reader reads to end of stream, so each connection
+			// carries one message either way, and message mode exists only on Windows.
+			_pipeServer = NamedPipeServerStreamAcl.Create(
 				_pipeName, // The unique pipe name.
 				PipeDirection.InOut,
 				NamedPipeServerStream.MaxAllowedServerInstances,
-				PipeTransmissionMode.Message,
+				PipeTransmissionMode.Byte,
 				PipeOptions.Asynchronous,
 				0,
 				0,

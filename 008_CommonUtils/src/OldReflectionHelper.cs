@@ -131,9 +131,8 @@ namespace Common.Utils
 		/// </summary>
 		public static TypeBuilder CreateTypeBuilder(string typeName)
 		{
-			var myDomain = AppDomain.CurrentDomain;
 			var myAsmName = new AssemblyName(typeName);
-			var myAsmBuilder = myDomain.DefineDynamicAssembly(myAsmName, AssemblyBuilderAccess.RunAndSave);
+			var myAsmBuilder = AssemblyBuilder.DefineDynamicAssembly(myAsmName, AssemblyBuilderAccess.Run);
 			var myModBldr = myAsmBuilder.DefineDynamicModule(myAsmName.Name);
 			return myModBldr.DefineType(typeName, TypeAttributes.Public);
 		}

@@ -29,8 +29,7 @@ namespace Common.Utils
 		private PythonRunner()
 		{
 			var options = new Dictionary<string, object>();
-			// Makes / true division in scripts, so 7 / 2 gives 3.5 rather than 3.
-			options["DivisionOptions"] = PythonDivisionOptions.New;
+			// Python 3 divides / truly, so 7 / 2 gives 3.5 rather than 3.
 			_engine = IronPython.Hosting.Python.CreateEngine(options);
 		}
 

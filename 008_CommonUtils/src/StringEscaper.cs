@@ -124,7 +124,7 @@ namespace Common.Utils
             var defaultPrinter = false;
             var printerFlag = false;
             var printerFound = "";
-            var printers = printerName.Split(';');
+            var printers = printerName?.Split(';');
 
             System.Management.ManagementObjectSearcher searcher =
                 new System.Management.ManagementObjectSearcher("SELECT * from Win32_Printer");
@@ -200,6 +200,19 @@ namespace Common.Utils
                     myProcess.StartInfo.Arguments = "-print-to-default \"" + path + "\" " + commandLineArguments;
 
 
+            }
+            else
+            {
+                // Without the external exe the shell prints the file: "printto" on the found
+                // printer, "print" on the default one.
+                myProcess.StartInfo = new System.Diagnostics.ProcessStartInfo
+                {
+                    CreateNoWindow = true,
+                    Verb = defaultPrinter ? "print" : "printto",
+                    Arguments = defaultPrinter ? string.Empty : printerName,
+                    UseShellExecute = true,
+                    FileName = path,
+                };
             }
 
 

@@ -1,6 +1,5 @@
 using Common.DataModel.Helpers;
 using Common.DataModel.Models;
-using BriveMex.DataModel.Entities.Material;
 using BriveMex.DataModel.Models;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using Microsoft.EntityFrameworkCore;
 using BriveMex.DataModel.Helpers;
 using BriveMex.DataModel.Interfaces;
 using BriveMex.DataModel.Models;
-using BriveMex.DataModel.Validation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

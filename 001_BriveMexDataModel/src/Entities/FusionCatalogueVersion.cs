@@ -1,4 +1,3 @@
-using Common.DataModel.Delegates;
 using Common.DataModel.Helpers;
 using ZALRIRO.Common.Utils;
 using Common.Utils;

@@ -2,27 +2,12 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using Common.DataModel.Models;
 using Common.DataModel.Interfaces;
-using Common.DataModel.Delegates;
 using Common.DataModel.Helpers;
 using Microsoft.EntityFrameworkCore;
 using ZALRIRO.Common.Utils;
 using Common.Utils;
 using BriveMex.DataModel.Models;
 using System.ComponentModel.DataAnnotations;
-using static BriveMex.DataModel.Resources.Localizations.UnitLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PackingLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.ProjectsLocalization;
-using static BriveMex.DataModel.Resources.Localizations.ProductSearchLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FileDataLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.SerialNumberLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FirmLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.MediaLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.StockLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.IntDataLocalisations;
-using static BriveMex.DataModel.Resources.Localizations.ApartmentSearchLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.AddressLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.MessageLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PhaseTypeLocalizations;
 
 namespace BriveMex.DataModel.Entities
 {

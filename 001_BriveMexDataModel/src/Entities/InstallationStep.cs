@@ -5,20 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
 using BriveMex.DataModel.Models;
-using static BriveMex.DataModel.Resources.Localizations.UnitLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PackingLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.ProjectsLocalization;
-using static BriveMex.DataModel.Resources.Localizations.ProductSearchLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FileDataLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.SerialNumberLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FirmLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.MediaLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.StockLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.IntDataLocalisations;
-using static BriveMex.DataModel.Resources.Localizations.ApartmentSearchLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.AddressLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.MessageLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PhaseTypeLocalizations;
 
 namespace BriveMex.DataModel.Entities
 {

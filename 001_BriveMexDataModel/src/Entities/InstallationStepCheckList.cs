@@ -1,16 +1,6 @@
 using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
 using Microsoft.EntityFrameworkCore;
-using static BriveMex.DataModel.Resources.Localizations.UnitLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PackingLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.ProductSearchLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FileDataLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.SerialNumberLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FirmLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.MediaLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.StockLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.IntDataLocalisations;
-using static BriveMex.DataModel.Resources.Localizations.MessageLocalizations;
 
 namespace BriveMex.DataModel.Entities
 {

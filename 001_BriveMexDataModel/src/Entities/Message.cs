@@ -4,15 +4,6 @@ using Microsoft.EntityFrameworkCore;
 
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using static BriveMex.DataModel.Resources.Localizations.UnitLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PackingLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.FileDataLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.SerialNumberLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.MediaLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.StockLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.IntDataLocalisations;
-using static BriveMex.DataModel.Resources.Localizations.AddressLocalizations;
-using static BriveMex.DataModel.Resources.Localizations.PhaseTypeLocalizations;
 
 namespace BriveMex.DataModel.Entities
 {

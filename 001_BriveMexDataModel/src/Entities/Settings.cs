@@ -1,6 +1,8 @@
 using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
+using System;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using Toolbelt.ComponentModel.DataAnnotations.Schema.V5;
 
@@ -39,6 +41,23 @@ namespace BriveMex.DataModel.Entities
 				result = settings.Value;
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Reads the setting as T. A missing setting is created with the default value and type,
+		/// saved at once, and the default is returned.
+		/// </summary>
+		public static T GetExistingOrNew<T>(IDataContext context, string key, T defaultValue, Models.SettingType settingType = Models.SettingType.Text)
+		{
+			var settings = context.GetQuery<Settings>().FirstOrDefault(o => o.Key == key);
+			if (settings == null)
+			{
+				settings = new Settings { Key = key, Value = Convert.ToString(defaultValue, CultureInfo.InvariantCulture), SettingType = settingType };
+				context.Add(settings);
+				context.SaveChanges();
+				return defaultValue;
+			}
+			return (T)Convert.ChangeType(settings.Value, typeof(T), CultureInfo.InvariantCulture);
 		}
 	}
 }

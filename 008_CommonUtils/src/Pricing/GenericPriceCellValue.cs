@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Common.Utils.Util;
 
 namespace Common.Utils.Pricing
 {

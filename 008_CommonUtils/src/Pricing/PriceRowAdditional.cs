@@ -1,4 +1,3 @@
-using Common.Utils.Util;
 using ZALRIRO.Common.Utils;
 
 namespace Common.Utils.Pricing

@@ -97,11 +97,11 @@ namespace Common.Utils.Workbook
                     excelSheet.Column(col.Col).Width = col.Width;
                 }
 
-                //Autofit Columns
-                var autofitCols = sheet.Cells.Where(o => o.AutoFitColumn).GroupBy(o => o.Col).Select(o => o.FirstOrDefault()).Distinct();
+                //Autofit Columns: those of cells marked AutoFitColumn and those the sheet lists
+                var autofitCols = sheet.Cells.Where(o => o.AutoFitColumn).Select(o => o.Col).Union(sheet.AutoFitColumns);
                 foreach (var autofitCol in autofitCols)
                 {
-                    excelSheet.Column(autofitCol.Col).AutoFit();
+                    excelSheet.Column(autofitCol).AutoFit();
                 }
             }
         }

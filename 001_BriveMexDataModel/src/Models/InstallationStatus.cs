@@ -1,0 +1,7 @@
+namespace BriveMex.DataModel.Models
+{
+    public enum InstallationStatus
+    {
+        None = 0,
+    }
+}
