@@ -97,28 +97,31 @@ namespace Common.Utils
 			PipeAccessRights pipeAccessRights = PipeAccessRights.ReadData | PipeAccessRights.WriteData | PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes |
 			                                    PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes | PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions;
 
-			// Access rules exist only on Windows; elsewhere the pipe is a socket file of the current user.
-			PipeSecurity pipeSecurity = null;
+			// Asynchronous is required for BeginWaitForConnection. Zero buffer sizes use the
+			// system defaults. Byte mode: the reader reads to end of stream, so each connection
+			// carries one message either way, and message mode exists only on Windows.
 			if (OperatingSystem.IsWindows()) {
-				pipeSecurity = new PipeSecurity();
+				PipeSecurity pipeSecurity = new PipeSecurity();
 				using (System.Security.Principal.WindowsIdentity currentIdentity = System.Security.Principal.WindowsIdentity.GetCurrent()) {
 					pipeSecurity.AddAccessRule(new PipeAccessRule(currentIdentity.User, pipeAccessRights, System.Security.AccessControl.AccessControlType.Allow));
 				}
 				pipeSecurity.AddAccessRule(new PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinAdministratorsSid, null), pipeAccessRights, System.Security.AccessControl.AccessControlType.Allow));
-			}
 
-			// Asynchronous is required for BeginWaitForConnection. Zero buffer sizes use the
-			// system defaults. Byte mode: the reader reads to end of stream, so each connection
-			// carries one message either way, and message mode exists only on Windows.
-			_pipeServer = NamedPipeServerStreamAcl.Create(
-				_pipeName, // The unique pipe name.
-				PipeDirection.InOut,
-				NamedPipeServerStream.MaxAllowedServerInstances,
-				PipeTransmissionMode.Byte,
-				PipeOptions.Asynchronous,
-				0,
-				0,
-				pipeSecurity);
+				_pipeServer = NamedPipeServerStreamAcl.Create(
+					_pipeName, // The unique pipe name.
+					PipeDirection.InOut,
+					NamedPipeServerStream.MaxAllowedServerInstances,
+					PipeTransmissionMode.Byte,
+					PipeOptions.Asynchronous,
+					0,
+					0,
+					pipeSecurity);
+			} else {
+				// Access rules exist only on Windows; elsewhere the pipe is a socket file of the
+				// current user.
+				_pipeServer = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+					PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0);
+			}
 
 			WriteMessage("Instance created, opening pipe...");
 			_pipeServer.BeginWaitForConnection(CreateCallbackObjectFromStream, pipeCallback);
@@ -178,8 +181,11 @@ namespace Common.Utils
 					using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(_pipeClient)) {
 						streamWriter.Write(sendableObject);
 						streamWriter.Flush();
-						// Blocks until the listener has read every written byte.
-						_pipeClient.WaitForPipeDrain();
+						// Blocks until the listener has read every written byte. Off Windows there is
+						// no drain: the bytes stay in the socket for the listener after the close.
+						if (OperatingSystem.IsWindows()) {
+							_pipeClient.WaitForPipeDrain();
+						}
 						WriteMessage("Data sent");
 					}
 				}

@@ -50,6 +50,18 @@ namespace ZALRIRO.Common.Utils.Extensions
         }
 
         /// <summary>
+        /// Keeps only the digits and '-' characters, e.g. "-1 234,50 €" gives "-123450".
+        /// </summary>
+        public static string RemoveAllButNumbersAndDash(this string value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            return new string(value.Where(c => char.IsDigit(c) || c == '-').ToArray());
+        }
+
+        /// <summary>
         /// Replaces each character that is not allowed in a Windows file name with '_'.
         /// </summary>
         public static string GetSafeFilename(this string fileName)

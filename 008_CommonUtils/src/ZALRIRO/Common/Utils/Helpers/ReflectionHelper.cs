@@ -71,6 +71,73 @@ namespace ZALRIRO.Common.Utils.Helpers
         }
 
         /// <summary>
+        /// Sets a named value on obj: the entry of a dictionary, else the public property.
+        /// </summary>
+        public static void SetValue(object obj, string name, object value)
+        {
+            if (obj is System.Collections.IDictionary dictionary)
+            {
+                dictionary[name] = value;
+                return;
+            }
+            if (!GetCachedSetValueFunctions(obj.GetType()).TryGetValue(name, out var setter))
+            {
+                throw new ArgumentException($"{obj.GetType().FullName} has no writable property {name}.", nameof(name));
+            }
+            setter(obj, value);
+        }
+
+        /// <summary>
+        /// The assembly's GuidAttribute value, or null when it has none.
+        /// </summary>
+        public static Guid? GetAssemblyGuid(Assembly assembly)
+        {
+            var attribute = assembly?.GetCustomAttribute<System.Runtime.InteropServices.GuidAttribute>();
+            return attribute != null && Guid.TryParse(attribute.Value, out var guid) ? guid : (Guid?)null;
+        }
+
+        /// <summary>
+        /// The type's name as an identifier: no namespace and no generic arity, e.g. "Dictionary".
+        /// </summary>
+        public static string GetCodeName(Type type)
+        {
+            var name = type.Name;
+            var tick = name.IndexOf('`');
+            return tick >= 0 ? name.Substring(0, tick) : name;
+        }
+
+        /// <summary>
+        /// The type as C# source names it, e.g.
+        /// "System.Collections.Generic.Dictionary&lt;System.String, System.Object&gt;".
+        /// </summary>
+        public static string GetCodeFullName(Type type)
+        {
+            if (type.IsArray)
+            {
+                return GetCodeFullName(type.GetElementType()) + "[" + new string(',', type.GetArrayRank() - 1) + "]";
+            }
+            if (type.IsGenericParameter)
+            {
+                return type.Name;
+            }
+
+            var arguments = type.GetGenericArguments();
+            var name = type.IsNested
+                ? GetCodeFullName(type.DeclaringType.IsGenericTypeDefinition && arguments.Length > 0
+                    ? type.DeclaringType.MakeGenericType(arguments.Take(type.DeclaringType.GetGenericArguments().Length).ToArray())
+                    : type.DeclaringType) + "." + GetCodeName(type)
+                : (string.IsNullOrEmpty(type.Namespace) ? "" : type.Namespace + ".") + GetCodeName(type);
+
+            // A nested type's own arguments are those past its declaring type's.
+            var ownArguments = type.IsNested ? arguments.Skip(type.DeclaringType.GetGenericArguments().Length).ToArray() : arguments;
+            if (ownArguments.Length > 0)
+            {
+                name += "<" + string.Join(", ", ownArguments.Select(GetCodeFullName)) + ">";
+            }
+            return name;
+        }
+
+        /// <summary>
         /// A compiled getter of the property for instances of objectType.
         /// </summary>
         public static Func<object, object> GetPropertyValueFunc(Type objectType, PropertyInfo property)
