@@ -59,10 +59,6 @@ namespace BriveMex.DataModel
     public DataContext()
         : this(new DbContextOptionsBuilder<DataContext>().UseSqlServer(MigrationDatabaseConnectionString).Options, null, null)
     {
-      lock (_contextLock)
-      {
-        _activeContexts.Add(this);
-      }
     }
 
     public DataContext(
@@ -124,8 +120,8 @@ namespace BriveMex.DataModel
         .WithMany(x => x.PricingRows)
         .OnDelete(DeleteBehavior.Cascade);
       // 29,20 keeps 9 digits before the point and 20 after it for these percentages.
-      builder.Entity<Entities.PricingRow>().Property(x => x.PurchaseDiscountPercent).HasPrecision(29, 20);
-      builder.Entity<Entities.PricingRow>().Property(x => x.GrossProfitPercent).HasPrecision(29, 20);
+      EntityFrameworkExtensions.HasPrecision(builder.Entity<Entities.PricingRow>().Property(x => x.PurchaseDiscountPercent), 29, 20);
+      EntityFrameworkExtensions.HasPrecision(builder.Entity<Entities.PricingRow>().Property(x => x.GrossProfitPercent), 29, 20);
 
       // default sql server datetime doesn't support time zones! 
       // must be changed to datetime2

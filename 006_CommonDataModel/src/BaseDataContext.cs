@@ -320,8 +320,9 @@ namespace Common.DataModel
 
         public IQueryable GetQuery(Type type)
         {
-            // Calls the generic Set<TEntity>() for a type known only at run time.
-            var method = typeof(DbContext).GetMethod(nameof(DbContext.Set), System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+            // Calls the generic Set<TEntity>() for a type known only at run time; the overload
+            // without parameters, since Set<TEntity>(string name) exists too.
+            var method = typeof(DbContext).GetMethod(nameof(DbContext.Set), System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance, Type.EmptyTypes);
             var generic = method.MakeGenericMethod(type);
             return generic.Invoke(this, null) as IQueryable;
         }

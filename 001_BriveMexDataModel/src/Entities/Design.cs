@@ -165,11 +165,14 @@ public class Design : ExtendedEntityBase<Design>, ILockSupport
         // When copying within the same order, the copy gets no apartment links.
         bool rom = design.OrderId == newOrderId;
         var tags = design.Tags.ToList();
-        var fileData = new FileData();
         // RomFileId has a unique index, so the copy needs its own file row and cannot share the
         // source's.
-        fileData.CopyDatabaseFieldsFrom(design.RomFile, true);
-        design.RomFile = fileData;
+        if (design.RomFile != null)
+        {
+            var fileData = new FileData();
+            fileData.CopyDatabaseFieldsFrom(design.RomFile, true);
+            design.RomFile = fileData;
+        }
 
         // we need to connect the children manually based on the order of clonedUnits and existing reference - otherwise the graph checker doesn't know which clone it should work on
         foreach (var parent in clonedUnits)

@@ -29,7 +29,9 @@ public abstract class ExtendedEntityBase<TEntity> : EntityBase<TEntity> where TE
     public ExtendedEntityBase()
     {
         // The container is built on first access, using the entity's active context at that time.
-        _lazyCustomFieldContainer = new(() => new CustomFieldContainer(this, DataContext.GetActiveContext<TEntity>(this), false));
+        // Before a context tracks the entity the build fails; that failure is not kept, so the
+        // next access once the entity is tracked builds it.
+        _lazyCustomFieldContainer = new(() => new CustomFieldContainer(this, DataContext.GetActiveContext<TEntity>(this), false), System.Threading.LazyThreadSafetyMode.PublicationOnly);
     }
 
     /// <summary>

@@ -121,7 +121,7 @@ namespace BriveMex.DataModel.Entities
         public static Order CloneToDatabase(IDataContextFactory dataContextFactory, int orderId, OrderStage? newStage = null, List<string> existingStages = null)
         {
             Order newOrder;
-            using (var context = dataContextFactory.GetContext())
+            using (var context = dataContextFactory.GetContext(true))
             {
                 newOrder = context.GetQuery<Order>().FirstOrDefault(x => x.Id == orderId);
                 if (newOrder == null)

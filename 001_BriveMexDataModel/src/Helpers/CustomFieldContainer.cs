@@ -260,7 +260,7 @@ namespace BriveMex.DataModel.Helpers
             else
             {
                 _valueDictionary[key] = value;
-                if (!_manualSaving)
+                if (!_manualSaving && value != null)
                 {
                     // Only tracked here; it reaches the database on the context's next save.
                     _context.Add(value);
@@ -288,7 +288,7 @@ namespace BriveMex.DataModel.Helpers
             var stringValue = value as string ?? value?.ToString();
 
             var type = TypeDictionary[key];
-            SetDatabaseValueObject(key, new CustomFieldValue(type.Id, EntityId, stringValue));
+            SetDatabaseValueObject(key, stringValue == null ? null : new CustomFieldValue(type.Id, EntityId, stringValue));
         }
 
         public string GetValueAsString(string key, bool safe = true)

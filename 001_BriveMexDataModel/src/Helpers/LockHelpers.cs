@@ -26,8 +26,8 @@ namespace BriveMex.DataModel.Helpers
 			GetLockForEntity(_dataContextFactory, _userId, _entityId);
 		}
 		/// <summary>
-		/// Sets LockedById to userId on the row, or throws EntityLockedException when another user
-		/// holds it and EntityDeletedException when the row does not exist.
+		/// Sets LockedById to userId on the row, or throws EntityLockedException when another user,
+		/// validly logged in, holds it and EntityDeletedException when the row does not exist.
 		/// </summary>
 		public static void GetLockForEntity(IDataContextFactory dataContextFactory, int userId, int entityId)
 		{
@@ -88,6 +88,7 @@ namespace BriveMex.DataModel.Helpers
 
 							if(otherUser == null)
 							{
+								ignoreUserIds.Add(entity.LockedById.Value);
 								repeat = true;
 							}
 							else if (!otherUser.IsLoggedInValidly)
@@ -95,8 +96,10 @@ namespace BriveMex.DataModel.Helpers
 								ignoreUserIds.Add(otherUser.Id);
 								repeat = true;
 							}
-							// User is null when the holder's user row cannot be found.
-							throw new EntityLockedException(otherUser);
+							else
+							{
+								throw new EntityLockedException(otherUser);
+							}
 						}
 						else//write failed with a conflict, but the lock is no longer held by another user
 						{
@@ -125,7 +128,7 @@ namespace BriveMex.DataModel.Helpers
 		}
 	}
 	/// <summary>
-	/// Carries the user holding the lock, which may be null.
+	/// Carries the user holding the lock.
 	/// </summary>
 	public class EntityLockedException : Exception
 	{

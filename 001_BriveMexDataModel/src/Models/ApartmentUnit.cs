@@ -17,14 +17,14 @@ namespace BriveMex.DataModel.Models
     }
 
     // Formt eine Sammlung von Wohneinheiten in eine aggregierte Liste zusammen.
-    // Wohneinheiten mit denselben Attributen (Einheitentyp, Bestellnummer, Breite, Höhe, Stil, Beschreibung und Wohnung)
+    // Wohneinheiten mit denselben Attributen (Einheitentyp, Bestellnummer, Breite, Höhe, Länge, Stil, Beschreibung und Wohnung)
     // werden zusammengefasst; die erste Einheit jeder Gruppe erhält die Summe der Mengen als TotalAmount.
     public static List<ApartmentUnit> FormGroup(IEnumerable<ApartmentUnit> units)
     {
       // ApartmentId is part of the key, so identical units in different apartments stay in
       // separate groups.
       var grouped = units
-        .GroupBy(x => (x.Unit.UnitTypeId, x.Unit.OrderCode, x.Unit.Width, x.Unit.Height, x.Unit.Width, x.Unit.StyleId, x.Unit.Description, x.ApartmentDesign.ApartmentId))
+        .GroupBy(x => (x.Unit.UnitTypeId, x.Unit.OrderCode, x.Unit.Width, x.Unit.Height, x.Unit.Length, x.Unit.StyleId, x.Unit.Description, x.ApartmentDesign.ApartmentId))
         .Select(x => (x.Sum(y => y.Unit.Amount), x.First()))
         .ToList();
       var _echtUnits = new List<ApartmentUnit>();
