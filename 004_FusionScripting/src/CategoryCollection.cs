@@ -54,10 +54,10 @@ namespace Fusion.Scripting {
             }
 
             /// <summary>
-            /// Puts the position back to 0.
+            /// Puts the position back before the first item.
             /// </summary>
             public virtual void Reset() {
-                this.fPos = 0;
+                this.fPos = -1;
             }
 
             #endregion

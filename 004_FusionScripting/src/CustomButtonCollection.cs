@@ -68,10 +68,10 @@ namespace Fusion.Scripting {
             }
 
             /// <summary>
-            /// Sets the position to 0.
+            /// Sets the position back before the first item.
             /// </summary>
             public virtual void Reset() {
-                this.fPos = 0;
+                this.fPos = -1;
             }
 
             #endregion

@@ -175,7 +175,7 @@ public partial class CatalogueManager : Fusion.Scripting.Manager {
   /// stores the close result in fLastError. A catalogue whose script object is already null records
   /// 0. Entries that are not catalogues are only removed, and fLastError keeps its old value.
   /// </summary>
-  public virtual unsafe void Unsubscribe(System.IDisposable @object, CssObject* scriptObj) {
+  public override unsafe void Unsubscribe(System.IDisposable @object, CssObject* scriptObj) {
     if ((fDependencies != null)) {
       var ptr = new System.IntPtr(scriptObj);
       if ((fDependencies.ContainsKey(ptr))) {
@@ -292,7 +292,7 @@ public partial class PanelCollection : System.Collections.Generic.IEnumerable<Fu
       return ((ulong)(long)fPos < fItems);
     }
     public virtual void Reset() {
-      fPos = 0;
+      fPos = -1;
     }
     protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
       if (disposing) {
@@ -932,9 +932,4 @@ namespace Json {
     Module1.dxh(target);
   }
   }
-}
-namespace Fusion.Scripting {
-public class Registry {
-  public Registry() { }
-}
 }

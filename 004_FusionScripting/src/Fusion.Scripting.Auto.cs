@@ -1,5 +1,3 @@
-using Fusion.Scripting.Attributes;
-using Fusion.Scripting.Utility;
 using System;
 using System.Collections;
 using System.Collections.Generic;

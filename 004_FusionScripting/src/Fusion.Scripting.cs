@@ -693,20 +693,21 @@ namespace Fusion.Scripting
 		}
 
 		/// <summary>
-		/// Returns the one-based position of the first match, or 0 when nothing matches or the list
-		/// is empty. Elements are compared through their own Equals, so every element must be
+		/// Returns the one-based position of the nth match, or 0 when there are fewer matches or the
+		/// list is empty. Elements are compared through their own Equals, so every element must be
 		/// non-null.
 		/// </summary>
 		public int FindItemMatch(_type item, int nth)
 		{
 			int num = 0;
 			int num2 = 0;
+			int matches = 0;
 			bool flag = 0 < this.fList.Count;
 			if (flag)
 			{
 				do
 				{
-					if (this.fList[num2].Equals(item))
+					if (this.fList[num2].Equals(item) && ++matches == nth)
 					{
 						num = num2 + 1;
 						break;

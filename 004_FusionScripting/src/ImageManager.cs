@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace Fusion.Scripting
 {
-	public class ImageManager : Base, ISubscribable, IDisposable
+	public partial class ImageManager : Base, ISubscribable, IDisposable
 	{
 		private void ReleaseOnDispose()
 		{

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void CustomButtonEventHandler(object sender, PPSystemEventArgs e);
+}

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void DuplicateRoomEventHandler(object sender, DuplicateRoomEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace Fusion.Scripting {
+    /// <summary>
+    /// What a catalogue shader is drawn on.
+    /// </summary>
+    public enum EShaderType {
+        ESTPiecePart
+    }
+}

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void InitDialogEventHandler(object sender, InitDialogEventArgs e);
+}

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void MenuEventHandler(object sender, MenuEventArgs e);
+}

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void OpenCreateEventHandler(object sender, OpenCreateEventArgs e);
+}

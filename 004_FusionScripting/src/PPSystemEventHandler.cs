@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void PPSystemEventHandler(object sender, PPSystemEventArgs e);
+}

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void QuitQueryEventHandler(object sender, QuitQueryEventArgs e);
+}

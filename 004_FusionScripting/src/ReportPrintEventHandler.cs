@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void ReportPrintEventHandler(object sender, ReportPrintEventArgs e);
+}

@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void RoomEventHandler(object sender, RoomEventArgs e);
+}

@@ -1,0 +1,6 @@
+namespace Fusion.Scripting {
+    public enum RoomOpenCreateReason {
+        Open,
+        Create
+    }
+}

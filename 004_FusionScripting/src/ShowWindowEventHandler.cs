@@ -1,0 +1,3 @@
+namespace Fusion.Scripting {
+    public delegate void ShowWindowEventHandler(object sender, ShowWindowEventArgs e);
+}
