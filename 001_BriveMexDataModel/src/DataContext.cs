@@ -224,9 +224,16 @@ namespace BriveMex.DataModel
         .OnDelete(DeleteBehavior.Restrict);
 
       // Keyless types only map query results. They are never tracked and cannot be saved.
-      builder.Entity<Models.NumberSequence>().HasNoKey();
-      builder.Entity<Models.SequenceInfo>().HasNoKey();
-      builder.Entity<Models.OldMigrationHistory>().HasNoKey();
+      builder.Entity<Models.NumberSequence>().HasNoKey().ToView(null);
+      builder.Entity<Models.SequenceInfo>().HasNoKey().ToView(null);
+      builder.Entity<Models.OldMigrationHistory>().HasNoKey().ToView(null);
+
+      // The number series that Project and Order draw from (NEXT VALUE FOR ... as int).
+      if (isSqlServer)
+      {
+        builder.HasSequence<int>("ProjectNrSequence");
+        builder.HasSequence<int>("OrderNrSequence");
+      }
 
       // A decimal with no column type becomes decimal(19,4): 15 digits before the point and 4
       // after, so 1.23456 is stored as 1.2346.

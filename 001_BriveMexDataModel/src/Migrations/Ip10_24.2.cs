@@ -4,6 +4,8 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace BriveMex.DataModel.Migrations
 {
+    [DbContext(typeof(DataContext))]
+    [Migration("20211115000000_Ip-10_24")]
     public partial class Ip10_24 : Migration
     {
     }

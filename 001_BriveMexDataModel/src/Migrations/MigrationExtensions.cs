@@ -1,6 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using System;
+using System.Linq;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore.Migrations;
 
@@ -28,6 +29,17 @@ namespace BriveMex.DataModel.Migrations
         public static void DropIndexIfExists(this MigrationBuilder migrationBuilder, string table, string index)
         {
             migrationBuilder.Sql($@"DROP INDEX IF EXISTS [{EscapeIdentifier(table)}].[{EscapeIdentifier(index)}]");
+        }
+
+        /// <summary>
+        /// Runs the statement only where every named table exists in dbo, so a migration can keep a
+        /// step on tables that a database may lack; elsewhere it does nothing.
+        /// </summary>
+        public static void SqlIfTablesExist(this MigrationBuilder migrationBuilder, string sql, params string[] tables)
+        {
+            var condition = string.Join(" AND ", tables.Select(t => $"OBJECT_ID(N'dbo.{EscapeLiteral(t)}') IS NOT NULL"));
+            migrationBuilder.Sql($"IF {condition}" +
+                $"\r\n  EXEC(N'{EscapeLiteral(sql)}')");
         }
 
         /// <summary>

@@ -7,86 +7,65 @@ namespace BriveMex.DataModel.Migrations
     [Migration("20210702052202_ip-10_11")]
     public partial class ip10_11 : Migration
     {
-        protected override void Up(MigrationBuilder migrationBuilder)
+        /// <summary>
+        /// Client and Visit are no tables of this model and no migration here makes them, so each
+        /// step below runs only on a database that has them; elsewhere it does nothing.
+        /// </summary>
+        private void UpClientVisit(MigrationBuilder migrationBuilder)
         {
             // Both keys are dropped before the indexes and re-added last, so each constraint is
             // rebuilt with its delete rule.
-            migrationBuilder.DropForeignKey(
-                name: "FK_Client_Visit",
-                table: "Client");
+            migrationBuilder.DropForeignKeyIfExists("Client", "FK_Client_Visit");
 
-            migrationBuilder.DropForeignKey(
-                name: "FK_Client_Visit_User",
-                table: "Client");
+            migrationBuilder.DropForeignKeyIfExists("Client", "FK_Client_Visit_User");
 
-            migrationBuilder.DropIndex(
-                name: "IX_Client_Visit",
-                table: "Client");
+            migrationBuilder.SqlIfTablesExist(
+                "DROP INDEX [IX_Client_Visit] ON [Client]",
+                "Client");
 
-            migrationBuilder.DropIndex(
-                name: "IX_Client_Visit_User",
-                table: "Client");
+            migrationBuilder.SqlIfTablesExist(
+                "DROP INDEX [IX_Client_Visit_User] ON [Client]",
+                "Client");
 
             // Deleting a Visit still referenced by a Client now fails, where before it set
             // Client.Visit to null.
-            migrationBuilder.AddForeignKey(
-                name: "FK_Client_Visit",
-                table: "Client",
-                column: "Visit",
-                principalTable: "Visit",
-                principalColumn: "VisitID",
-                onDelete: ReferentialAction.Restrict);
+            migrationBuilder.SqlIfTablesExist(
+                "ALTER TABLE [Client] ADD CONSTRAINT [FK_Client_Visit] FOREIGN KEY ([Visit]) REFERENCES [Visit] ([VisitID]) ON DELETE NO ACTION",
+                "Client", "Visit");
 
             // This key comes back with the same SetNull rule. The Visit_User column must stay
             // nullable for SetNull to work.
-            migrationBuilder.AddForeignKey(
-                name: "FK_Client_Visit_User",
-                table: "Client",
-                column: "Visit_User",
-                principalTable: "User",
-                principalColumn: "UserID",
-                onDelete: ReferentialAction.SetNull);
+            migrationBuilder.SqlIfTablesExist(
+                "ALTER TABLE [Client] ADD CONSTRAINT [FK_Client_Visit_User] FOREIGN KEY ([Visit_User]) REFERENCES [User] ([UserID]) ON DELETE SET NULL",
+                "Client", "Visit");
         }
 
         /// <summary>
-        /// Undoes Up: the indexes return before the keys, and the Visit link goes back to SetNull.
+        /// Undoes UpClientVisit: the indexes return before the keys, and the Visit link goes back to
+        /// SetNull.
         /// </summary>
-        protected override void Down(MigrationBuilder migrationBuilder)
+        private void DownClientVisit(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.DropForeignKey(
-                name: "FK_Client_Visit",
-                table: "Client");
+            migrationBuilder.DropForeignKeyIfExists("Client", "FK_Client_Visit");
 
-            migrationBuilder.DropForeignKey(
-                name: "FK_Client_Visit_User",
-                table: "Client");
+            migrationBuilder.DropForeignKeyIfExists("Client", "FK_Client_Visit_User");
 
             // SQL Server does not index foreign key columns on its own, so these are created here.
-            migrationBuilder.CreateIndex(
-                name: "IX_Client_Visit",
-                table: "Client",
-                column: "Visit");
+            migrationBuilder.SqlIfTablesExist(
+                "CREATE INDEX [IX_Client_Visit] ON [Client] ([Visit])",
+                "Client", "Visit");
 
-            migrationBuilder.CreateIndex(
-                name: "IX_Client_Visit_User",
-                table: "Client",
-                column: "Visit_User");
+            migrationBuilder.SqlIfTablesExist(
+                "CREATE INDEX [IX_Client_Visit_User] ON [Client] ([Visit_User])",
+                "Client", "Visit");
 
-            migrationBuilder.AddForeignKey(
-                name: "FK_Client_Visit",
-                table: "Client",
-                column: "Visit",
-                principalTable: "Visit",
-                principalColumn: "VisitID",
-                onDelete: ReferentialAction.SetNull);
+            migrationBuilder.SqlIfTablesExist(
+                "ALTER TABLE [Client] ADD CONSTRAINT [FK_Client_Visit] FOREIGN KEY ([Visit]) REFERENCES [Visit] ([VisitID]) ON DELETE SET NULL",
+                "Client", "Visit");
 
-            migrationBuilder.AddForeignKey(
-                name: "FK_Client_Visit_User",
-                table: "Client",
-                column: "Visit_User",
-                principalTable: "User",
-                principalColumn: "UserID",
-                onDelete: ReferentialAction.SetNull);
+            migrationBuilder.SqlIfTablesExist(
+                "ALTER TABLE [Client] ADD CONSTRAINT [FK_Client_Visit_User] FOREIGN KEY ([Visit_User]) REFERENCES [User] ([UserID]) ON DELETE SET NULL",
+                "Client", "Visit");
         }
     }
 }
