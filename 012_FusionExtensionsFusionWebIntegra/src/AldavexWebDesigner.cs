@@ -68,7 +68,7 @@ namespace FusionExtensions.FusionWebIntegration
           if (aldavexInfo != null)
           {
             int commaIndex = roomObject.Description.IndexOf(", ");
-            if (roomObject.Description.Substring(0, 4) == "PLAN" && commaIndex > 4)
+            if (roomObject.Description.StartsWith("PLAN") && commaIndex > 4)
             {
               oldProductCode = roomObject.Description.Substring(0, commaIndex);
             }
@@ -85,7 +85,7 @@ namespace FusionExtensions.FusionWebIntegration
         if (aldavexInfo != null)
         {
           int commaIndex = selectedObjects[0].Description.IndexOf(", ");
-          if (selectedObjects[0].Description.Substring(0, 4) == "PLAN" && commaIndex > 4)
+          if (selectedObjects[0].Description.StartsWith("PLAN") && commaIndex > 4)
           {
             oldProductCode = selectedObjects[0].Description.Substring(0, commaIndex);
           }
@@ -173,14 +173,14 @@ namespace FusionExtensions.FusionWebIntegration
       double oldOrientationZ = 0;
       if (aldavexInfo != null)
       {
-        if (aldavexInfo.Type == AldavexType.Seitsikko)
+        if (aldavexInfo.Type == TableType.Seitsikko)
         {
           int dbCode = 0;
           switch (aldavexInfo.SelectedSink.Type)
           {
             case SinkType.ASeven:
               dbCode = 2002;
-              squeezeOvershoot = aldavexInfo.EdgeProfile == EdgeType.Massiivi ? 27 : 0;
+              squeezeOvershoot = aldavexInfo.EdgeProfile == EdgeProfiles.Heightened ? 27 : 0;
               break;
 
             case SinkType.CSevenL:
@@ -205,12 +205,12 @@ namespace FusionExtensions.FusionWebIntegration
 
             case SinkType.FSevenL:
               dbCode = 2015;
-              squeezeOvershoot = aldavexInfo.EdgeProfile == EdgeType.Massiivi ? 25 : 0;
+              squeezeOvershoot = aldavexInfo.EdgeProfile == EdgeProfiles.Heightened ? 25 : 0;
               break;
 
             case SinkType.FSevenR:
               dbCode = 2005;
-              squeezeOvershoot = aldavexInfo.EdgeProfile == EdgeType.Massiivi ? 25 : 0;
+              squeezeOvershoot = aldavexInfo.EdgeProfile == EdgeProfiles.Heightened ? 25 : 0;
               break;
 
             case SinkType.LSeven:
@@ -237,7 +237,7 @@ namespace FusionExtensions.FusionWebIntegration
               dbCode = 2001;
               break;
           }
-          if (aldavexInfo.EdgeProfile == EdgeType.Massiivi && aldavexInfo.SelectedSink.Type != SinkType.Steeltop)
+          if (aldavexInfo.EdgeProfile == EdgeProfiles.Heightened && aldavexInfo.SelectedSink.Type != SinkType.Steeltop)
           {
             dbCode += 1000;
           }
@@ -265,11 +265,11 @@ namespace FusionExtensions.FusionWebIntegration
             {
               NullifyParameterReplacements(curRoomObj, 10050, true);
             }
-            if (aldavexInfo.MixerHole == HolePosition.None)
+            if (aldavexInfo.MixerHole == HolePosition.NoHole)
             {
               NullifyParameterReplacements(curRoomObj, 10060, false);
             }
-            if (aldavexInfo.ExtraHole == HolePosition.None)
+            if (aldavexInfo.ExtraHole == HolePosition.NoHole)
             {
               NullifyParameterReplacements(curRoomObj, 10070, false);
               NullifyParameterReplacements(curRoomObj, 10080, false);
@@ -434,7 +434,7 @@ namespace FusionExtensions.FusionWebIntegration
                   curRoomObj.AddParameterReplacement(10081, new Distance(55));
                   curRoomObj.AddParameterReplacement(10083, new Distance(85));
                   if (aldavexInfo.MixerHole == HolePosition.Middle ||
-                      aldavexInfo.MixerHole == HolePosition.None)
+                      aldavexInfo.MixerHole == HolePosition.NoHole)
                   {
                     curRoomObj.AddParameterReplacement(10070, new Distance(aldavexInfo.SelectedSink.Left + 10 + squeezeOvershoot));
                     curRoomObj.AddParameterReplacement(10072, new Distance(aldavexInfo.SelectedSink.Left + 10 + 30 + squeezeOvershoot));
@@ -524,7 +524,7 @@ namespace FusionExtensions.FusionWebIntegration
                   curRoomObj.AddParameterReplacement(10081, new Distance(55));
                   curRoomObj.AddParameterReplacement(10083, new Distance(85));
                   if (aldavexInfo.MixerHole == HolePosition.Middle ||
-                      aldavexInfo.MixerHole == HolePosition.None)
+                      aldavexInfo.MixerHole == HolePosition.NoHole)
                   {
                     curRoomObj.AddParameterReplacement(10070, new Distance(aldavexInfo.SelectedSink.Left + 10 + squeezeOvershoot));
                     curRoomObj.AddParameterReplacement(10072, new Distance(aldavexInfo.SelectedSink.Left + 10 + 30 + squeezeOvershoot));
@@ -682,7 +682,7 @@ namespace FusionExtensions.FusionWebIntegration
           curPosZ = new Distance(_installHeight);
         }
         curRoomObj.SetObjectPos(curPosX, curPosY, curPosZ);
-        var extras = extrasStr.Split(',');
+        var extras = extrasStr.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         foreach (var extraProductCode in extras)
         {
           int linkedObjRef = (CurRoom).CreateObject(curCatRef.LocalCatId, extraProductCode, new Distance(0), new Distance(0), new Distance(0),
@@ -696,7 +696,7 @@ namespace FusionExtensions.FusionWebIntegration
         curRoomObj.SetRetailPrice((int)(price * 100));
         curRoomObj.SetVATCategory(1);
         var vatProfiles = CurRoom.GetSystem().GetVATProfileNames();
-        if (vatProfiles.Count > 0 && !string.IsNullOrEmpty(CurRoom.VATProfileName))
+        if (vatProfiles.Count > 0 && string.IsNullOrEmpty(CurRoom.VATProfileName))
         {
           CurRoom.SetVATProfile(vatProfiles.FirstOrDefault());
         }
@@ -807,11 +807,11 @@ namespace FusionExtensions.FusionWebIntegration
       {
         if (oldProductCode == "")
         {
-          webBrowser1.Url = new Uri("https://www.aldavex.fi/designer/#/worktop?fusion=1", UriKind.Absolute);
+          webBrowser1.Url = new Uri(WebIntegrationSettings.AldavexDesignerUrl, UriKind.Absolute);
         }
         else
         {
-          webBrowser1.Url = new Uri("https://www.aldavex.fi/designer/#/worktop?fusion=1&code=" + oldProductCode, UriKind.Absolute);
+          webBrowser1.Url = new Uri(WebIntegrationSettings.AldavexDesignerUrl + "&code=" + oldProductCode, UriKind.Absolute);
         }
       }
       catch (Exception)

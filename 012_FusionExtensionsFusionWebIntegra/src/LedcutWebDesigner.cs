@@ -299,7 +299,7 @@ namespace FusionExtensions.FusionWebIntegration
                 }
                 // This needs both markers with non-empty text between them. Otherwise the
                 // conductor text is not read at all.
-                if (Length.IndexOf(searchStrings[0], pos - searchStrings[0].Length) >= 0 && pos > 0 && pos2 > 0 && pos2 - pos > 0 && decimal.TryParse(Length.Substring(pos, pos2 - pos).TrimStart(' '), out var metersD))
+                if (pos > 0 && Length.IndexOf(searchStrings[0], pos - searchStrings[0].Length) >= 0 && pos2 > 0 && pos2 - pos > 0 && decimal.TryParse(Length.Substring(pos, pos2 - pos).TrimStart(' '), out var metersD))
                 {
                     // The cast truncates, so 1.2345 gives 1234.
                     halt = (int) (metersD * 1000);
@@ -740,7 +740,7 @@ namespace FusionExtensions.FusionWebIntegration
             try
             {
                 webBrowser1.Url = new Uri(
-                    "https://designer.example/ledcut/cgi-bin/ledfusion2.acu?user=" + Uri.EscapeDataString(username ?? "") + "&pw=&act=001&plname=" + Uri.EscapeDataString(oldProductCode ?? "") + "&mac=" + MAC,
+                    WebIntegrationSettings.LedcutDesignerUrl + "?user=" + Uri.EscapeDataString(username ?? "") + "&pw=&act=001&plname=" + Uri.EscapeDataString(oldProductCode ?? "") + "&mac=" + MAC,
                     UriKind.Absolute);
             }
             catch (Exception)
@@ -777,8 +777,10 @@ namespace FusionExtensions.FusionWebIntegration
         {
             object pvaIn = 300;
             object pvaOut = IntPtr.Zero;
-            var ie = webBrowser1.ActiveXInstance as SHDocVw.InternetExplorer;
-            ie.ExecWB(SHDocVw.OLECMDID.OLECMDID_OPTICAL_ZOOM, SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref pvaIn, ref pvaOut);
+            // The browser's ActiveX object is called late-bound: ExecWB(OLECMDID_OPTICAL_ZOOM = 63,
+            // OLECMDEXECOPT_DODEFAULT = 0).
+            dynamic ie = webBrowser1.ActiveXInstance;
+            ie.ExecWB(63, 0, ref pvaIn, ref pvaOut);
                     
         }
 
@@ -797,14 +799,14 @@ namespace FusionExtensions.FusionWebIntegration
             {
                 try
                 {
-                    Registry.SetValue(
+                    Microsoft.Win32.Registry.SetValue(
                         root +
                         @"\Software\Wow6432Node\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION",
                         appName,
                         ieVer,
                         RegistryValueKind.DWord);
 
-                    Registry.SetValue(
+                    Microsoft.Win32.Registry.SetValue(
                         root + @"\Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION",
                         appName,
                         ieVer,

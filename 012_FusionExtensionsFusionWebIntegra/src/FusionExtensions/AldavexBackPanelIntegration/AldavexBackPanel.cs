@@ -302,11 +302,11 @@ namespace FusionExtensions.AldavexBackPanelIntegration
             {
                 if(oldProductCode == "")
                 {
-                    webBrowser1.Url = new Uri("https://www.backpanel-designer.example/designer/#/backpanel?fusion=1", UriKind.Absolute);
+                    webBrowser1.Url = new Uri(FusionWebIntegration.WebIntegrationSettings.AldavexBackPanelUrl, UriKind.Absolute);
                 }
                 else
                 {
-                    webBrowser1.Url = new Uri("https://www.backpanel-designer.example/designer/#/backpanel?fusion=1&code="+ oldProductCode, UriKind.Absolute);
+                    webBrowser1.Url = new Uri(FusionWebIntegration.WebIntegrationSettings.AldavexBackPanelUrl + "&code="+ oldProductCode, UriKind.Absolute);
                 }
             }
             catch (Exception)

@@ -1,0 +1,8 @@
+namespace FusionExtensions.FusionWebIntegration
+{
+    public enum BackPanelType
+    {
+        US,
+        Panel
+    }
+}

@@ -1,0 +1,8 @@
+namespace FusionExtensions.FusionWebIntegration
+{
+    public enum EdgeProfiles
+    {
+        Straight,
+        Heightened
+    }
+}

@@ -1,0 +1,11 @@
+namespace FusionExtensions.FusionWebIntegration
+{
+    public enum HolePosition
+    {
+        NoHole,
+        Middle,
+        Right,
+        Left,
+        Both
+    }
+}

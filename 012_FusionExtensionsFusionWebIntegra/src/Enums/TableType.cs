@@ -1,0 +1,7 @@
+namespace FusionExtensions.FusionWebIntegration
+{
+    public enum TableType
+    {
+        Seitsikko
+    }
+}
