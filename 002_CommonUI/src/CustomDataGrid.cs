@@ -185,11 +185,7 @@ namespace Common.UI
             // Runs only when the grid has no selection yet and the bound list already has items.
             if (SelectedItems.Count == 0 && AllSelectedItems != null && AllSelectedItems.Count > 0)
             {
-                SelectionChangedEventArgs args =
-                    new SelectionChangedEventArgs(e.RoutedEvent,
-                        new List<object>(),
-                        AllSelectedItems.Cast<object>().ToList());
-                UpdateAllSelectedItems(this, args);
+                UpdateSelectedItems();
             }
         }
         private static void AllSelectedItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -246,6 +242,19 @@ namespace Common.UI
                     SelectedItem = AllSelectedItems[0];
                 else SelectedItem = null;
             }
+        }
+
+        /// <summary>
+        /// Before the grid drops rows (a filter, a removal), the listed items that are no longer
+        /// rows are kept aside, so the deselection the grid then raises for them does not take them
+        /// out of AllSelectedItems.
+        /// </summary>
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            _selectedItemsBackup = AllSelectedItems == null
+                ? new List<object>()
+                : AllSelectedItems.Cast<object>().Where(x => !Items.Contains(x)).ToList();
+            base.OnItemsChanged(e);
         }
 
         INotifyCollectionChanged _observableCollection;

@@ -28,7 +28,7 @@ namespace Common.UI
 
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            var header = container.TryFindParent<DataGridColumnHeader>();
+            var header = UIHelper.TryFindParent<DataGridColumnHeader>(container);
             if (header == null) return null;
 
             var column = header.Column;
@@ -51,7 +51,7 @@ namespace Common.UI
 
         private static void SetupCheckboxFiltering(DataGridColumn column, DataGridColumnHeader dataGridColumnHeader)
         {
-            var dataGrid = dataGridColumnHeader.TryFindParent<DataGrid>();
+            var dataGrid = UIHelper.TryFindParent<DataGrid>(dataGridColumnHeader);
             var possibleFilterValuesPath = FilteringDataGrid.GetPossibleFilterValuesPath(column);
             // "AUTO" collects the values from the grid's own rows. Any other value is a binding
             // path into the grid's DataContext.
@@ -95,7 +95,7 @@ namespace Common.UI
             var values = dataGrid.ItemsSource.Cast<object>().SelectMany(
                 o =>
                     {
-                        var value = o.GetSubPropertyValue(FilteringDataGrid.GetFilterField(column));
+                        var value = OldReflectionHelper.GetSubPropertyValue(o, FilteringDataGrid.GetFilterField(column));
                         if (value == null)
                             return new List<object>();
                         return (value is IEnumerable && !(value is string)) ? ((IEnumerable)value).Cast<object>() : new[] { value };

@@ -25,7 +25,7 @@ namespace Common.UI
             {
                 var columnIndex = Grid.GetColumn(this);
                 var rowIndex = Grid.GetRow(this);
-                if (columnIndex > 0 && grid.Children.Cast<UIElement>().First(
+                if (columnIndex > 0 && grid.Children.Cast<UIElement>().FirstOrDefault(
                         o => Grid.GetRow(o) == rowIndex && Grid.GetColumn(o) == columnIndex - 1) is { } elementLeft)
                 {
                     var columnDefinition = grid.ColumnDefinitions[columnIndex - 1];

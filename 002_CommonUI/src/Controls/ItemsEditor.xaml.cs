@@ -124,7 +124,7 @@ namespace Common.UI.Controls
 
 
             // The item type is taken from the first element. An empty list passes a null type.
-            CommandAdd_Executed(listAllItems.Count() > 0 ? listAllItems.Cast<object>().First().GetType() : null,
+            CommandAdd_Executed(listAllItems.Count > 0 ? listAllItems.Cast<object>().First().GetType() : null,
                                 listAllItems, 
                                 Items, 
                                 SelectedItems, 

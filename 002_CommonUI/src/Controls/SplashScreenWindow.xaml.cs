@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Common.UI.Helpers;
-using Common.UI.Petzold.Media2D;
 
 namespace Common.UI.Controls
 {
@@ -11,7 +10,7 @@ namespace Common.UI.Controls
     /// </summary>
     public partial class SplashScreenWindow : Window
     {
-        public DependencyProperty ImageSourceProperty = UIHelper.RegisterDependencyProperty(null, nameof(ImageSourceProperty));
+        public static readonly DependencyProperty ImageSourceProperty = UIHelper.RegisterDependencyProperty(null, nameof(ImageSourceProperty));
         public ImageSource ImageSource
         {
             get { return (ImageSource)GetValue(ImageSourceProperty); }

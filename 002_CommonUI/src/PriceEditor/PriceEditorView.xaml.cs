@@ -191,6 +191,7 @@ namespace Common.UI.PriceEditor
 
                 if (!row.IsPropertyEditable(propertyPath))
                 {
+                    e.Cancel = true;
                     _textBuffer = "";
                     return;
                 }

@@ -1,7 +1,7 @@
 using Common.UI.Converters;
 using Common.UI.Helpers;
 using Common.UI.ViewModels;
-using FilteringDataGrid;
+using static Common.UI.FilteringDataGrid;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -24,7 +24,7 @@ namespace Common.UI.ServiceLocator.Impl
 
             if (File.Exists(datFileName))
             {
-                var datContent = File.ReadAllText(datFileName, Encoding.Default);
+                var datContent = File.ReadAllText(datFileName, Encoding.GetEncoding("iso-8859-1"));
                 _postNumberDictionary = ParseContents(datContent);
                 // ParseContents never returns null, so this is true whenever the cached file
                 // parsed.
