@@ -15,16 +15,28 @@ namespace Common.FusionUtils
         [XmlEnum("2")]
         SetCustomerAddress,
         
+        /// <summary>
+        /// Updates the room's styles from the design file beside the room file.
+        /// </summary>
         [XmlEnum("3")]
-        UpdateSelections,
+        SetDesignImages,
         
+        /// <summary>
+        /// Sends the room's units over the units pipe.
+        /// </summary>
         [XmlEnum("4")]
-        GetUnits,
+        UpdateData,
         
+        /// <summary>
+        /// Writes each parameter as a general text (the custom fields).
+        /// </summary>
         [XmlEnum("5")]
-        SetGeneralTexts,
+        SetCustomFields,
         
+        /// <summary>
+        /// Exports the room's plan image, and optionally the installation images, over the image pipe.
+        /// </summary>
         [XmlEnum("6")]
-        ExportImage,
+        RoomClosed,
     }
 }

@@ -2,7 +2,7 @@ using Common.FusionUtils.FusionExtensions;
 using Common.FusionUtils.Scripts;
 using Common.FusionUtils.Serialized;
 using Common.FusionUtils.UI;
-using Common.UI.Controls.Dialogs;
+using Common.UITelerik.Dialogs;
 using Common.Utils;
 using Common.Utils.Misc;
 using ZALRIRO.Common.Utils;
@@ -88,20 +88,20 @@ namespace Common.FusionUtils
                 case FusionAction.SetCustomerName:
                     SetCustomerName(room, action.Parameters);
                     break;
-                case FusionAction.UpdateSelections:
+                case FusionAction.SetDesignImages:
                     UpdateSelections(room, action.Parameters, romFileName);
                     break;
-                case FusionAction.GetUnits:
+                case FusionAction.UpdateData:
                     GetUnits(room, action.Parameters);
                     break;
-                case FusionAction.SetGeneralTexts:
+                case FusionAction.SetCustomFields:
                     SetGeneralTexts(room, action.Parameters);
                     break;
-                case FusionAction.ExportImage:
+                case FusionAction.RoomClosed:
                     ExportImage(room, action.Parameters);
                     break;
                 default:
-                    throw new NotImplemented($"Action number {action} not implemented");
+                    throw new NotImplemented($"Action number {action.Action} not implemented");
             }
 
             return returnState;
@@ -251,7 +251,7 @@ namespace Common.FusionUtils
                                 foreach (var colorLinkId in colorLinkIds)
                                 {
                                     var colorId = dltBlock.GetDLTMaterialID(colorLinkId);
-                                    if (catalogueColors.Any(x => x.uniqueID == colorId))
+                                    if (catalogueColors.Any(x => x.colStrRef == colorId))
                                     {
                                         colorIds.Add(colorId);
                                     }

@@ -58,7 +58,9 @@ namespace Common.UITelerik.Dialogs
             {
                 // A row removed from this change keeps IsSelected if the source's AllSelectedItems
                 // still holds it. A null collection counts as "not held".
-                dynamic selectedItems = e.Source.GetType().GetProperty("AllSelectedItems").GetValue(e.Source, null);
+                // The deferred call from a shift-click carries no Source; the grid is the source.
+                object source = e.Source ?? RadGrid;
+                dynamic selectedItems = source.GetType().GetProperty("AllSelectedItems").GetValue(source, null);
                 if (selectedItems?.Contains(removedRow) != true)
                     removedRow.IsSelected = false;
             }
@@ -104,8 +106,7 @@ namespace Common.UITelerik.Dialogs
         {
             // On shift-click, every row between the anchor row and the clicked row takes the
             // anchor row's selection state. For example, if row 7 is selected and row 3 is
-            // clicked, rows 3 to 7 become selected. The grid's own change is then cancelled by
-            // Handled.
+            // clicked, rows 3 to 7 become selected. The grid's own change is then cancelled.
             if (_shiftPressed && RadGrid.CurrentCell != null && _previousCell != null)
             {
                 var parrentRowItem = _previousCell.ParentRow;
@@ -122,18 +123,26 @@ namespace Common.UITelerik.Dialogs
 
                 for (int row = System.Math.Min(startRow, endRow); row <= System.Math.Max(startRow, endRow); row++)
                 {
+                    // A virtualized row has no container; its item is selected in the grid's list.
+                    object item = RadGrid.Items[row];
                     GridViewRowItem rowItem = (GridViewRowItem) RadGrid.ItemContainerGenerator.ContainerFromIndex(row);
-                    if (rowItem.IsSelected != shouldSelect)
+                    bool isSelected = rowItem?.IsSelected ?? RadGrid.SelectedItems.Contains(item);
+                    if (isSelected != shouldSelect)
                     {
-                        rowItem.IsSelected = shouldSelect;
+                        if (rowItem != null)
+                            rowItem.IsSelected = shouldSelect;
+                        else if (shouldSelect)
+                            RadGrid.SelectedItems.Add(item);
+                        else
+                            RadGrid.SelectedItems.Remove(item);
 
                         if (shouldSelect)
                         {
-                            addedItems.Add(rowItem.DataContext);
+                            addedItems.Add(item);
                         }
                         else
                         {
-                            removedItems.Add(rowItem.DataContext);
+                            removedItems.Add(item);
                         }
                     }
                 }
@@ -145,7 +154,7 @@ namespace Common.UITelerik.Dialogs
                     Grid_SelectionChanged(sender, new SelectionChangeEventArgs(addedItems, removedItems));
                 }));
 
-                e.Handled = true;
+                e.Cancel = true;
             }
         }
     }

@@ -164,7 +164,7 @@ namespace Common.UITelerik.Dialogs
 
         private void SubProgresses_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (sender is ObservableCollectionEx<ProgressData> progressList)
+            if (sender is System.Collections.ObjectModel.ObservableCollection<ProgressData> progressList)
             {
                 // The whole child list is rebuilt on every change. Each child hides its own
                 // sub-bars and so shows the innermost status.

@@ -26,7 +26,7 @@ public class FusionOpenedScript : FusionScriptBase
         if (File.Exists(GetFusionOpenedScriptFile()))
         {
             // Signal that Fusion has opened to prevent timeout.
-            FusionDataPipe.SendObject(new FusionDataObject(FusionStatus.Opened));
+            FusionDataPipe.SendObject(new FusionDataObject(FusionStatus.AllSelectionsSent));
             // Read the xml file generated from BriveMex
             RoomUpdateInfoXml roomUpdateInfo = FusionHelper.ReadRoomUpdateXML(GetFusionOpenedScriptFile());
             ProgressInfoCom progressObject = new ProgressInfoCom();

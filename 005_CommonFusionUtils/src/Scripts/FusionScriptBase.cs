@@ -25,7 +25,11 @@ namespace Common.FusionUtils.Scripts
         private const int CatalogueStartIndex = 2;
         private const string CatLibGroupsSection = "Groups";
         private const string CatLibGroupKey = "Group";
-        public static ILogWriter Log { get; set; }
+        /// <summary>
+        /// The log writer the process registered, if any. Declared before the pipes, so they are
+        /// created with it.
+        /// </summary>
+        public static ILogWriter Log { get; set; } = Services.TryGet<ILogWriter>();
 
         public static void Initialize()
         {
@@ -149,10 +153,14 @@ namespace Common.FusionUtils.Scripts
                         {
                             // This also flushes a value left open by a missing closing quote.
                             AddNewCatId(catalogueIds); // once no new " is found and catIdSb is not empty, add its content.
-                            // Remove drops only the first occurrence, so a later duplicate of the
-                            // lifted id is removed here before the id is placed at index 0.
-                            catalogueIds.Remove(catalogueIdToMoveToOrderTop);
-                            catalogueIds.Insert(0, catalogueIdToMoveToOrderTop);
+                            // Only a lifted value moves: a group of fewer than three values keeps its order.
+                            if (ignoreCatalogueCounter > CatalogueStartIndex)
+                            {
+                                // Remove drops only the first occurrence, so a later duplicate of the
+                                // lifted id is removed here before the id is placed at index 0.
+                                catalogueIds.Remove(catalogueIdToMoveToOrderTop);
+                                catalogueIds.Insert(0, catalogueIdToMoveToOrderTop);
+                            }
                         }
                     }
                 }

@@ -1,5 +1,6 @@
 namespace Common.FusionUtils.Serialized;
 
+using BriveMex.DataModel.Models;
 using Common.Utils;
 using Fusion.Scripting;
 using System;
@@ -175,9 +176,9 @@ public class FusionUnitCom
         roomObject.GetObjectPos(ref x, ref y, ref z);
         this.Coordinates = new DimensionsCom(x.Value, y.Value, z.Value, false, false);
         // Orientation.
-        Distance xOrientation = new Distance(), yOrientation = new Distance(), zOrientation = new Distance();
-        roomObject.GetObjectPos(ref xOrientation, ref yOrientation, ref zOrientation);
-        this.Orientation = new DimensionsCom(xOrientation.Value, yOrientation.Value, zOrientation.Value, false, false);
+        double xOrientation = 0, yOrientation = 0, zOrientation = 0;
+        roomObject.GetObjectOrientation(ref xOrientation, ref yOrientation, ref zOrientation);
+        this.Orientation = new DimensionsCom(xOrientation, yOrientation, zOrientation, false, false);
         // Prices.
         this.Prices = new FusionPriceCom();
         this.Prices.VAT = (decimal)roomObject.VAT;
@@ -422,8 +423,15 @@ public class FusionUnitsCom : SerializableXmlObject<FusionUnitsCom>
             }
         }
         // Remove DLT Blocks which haven't been used.
-        var usedDltBlocks = Units.Select(x => x.DltBlock).ToList();
-        usedDltBlocks.AddRange(Units.SelectMany(x => x.SubUnits).Select(x => x.DltBlock));
+        // Sub units are walked at every depth, so a block used only by a nested sub unit stays.
+        var usedDltBlocks = new List<FusionDltBlockCom>();
+        var unitsToVisit = new Stack<FusionUnitCom>(Units);
+        while (unitsToVisit.Count > 0)
+        {
+            var unit = unitsToVisit.Pop();
+            usedDltBlocks.Add(unit.DltBlock);
+            unit.SubUnits.ForEach(unitsToVisit.Push);
+        }
         usedDltBlocks = usedDltBlocks.Distinct().ToList();
         foreach (var catRef in CatRefs)
         {
