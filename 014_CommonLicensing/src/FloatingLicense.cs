@@ -60,7 +60,7 @@ namespace Common.Licensing
 
         public LicenseAuthDataParameters GetLicenseAuthDataParameters()
         {
-            return new LicenseAuthDataParameters(false, this._floatingLicenseMaxDatabaseUsers, -1, false);
+            return new LicenseAuthDataParameters(true, this._floatingLicenseMaxDatabaseUsers, -1, false);
         }
 
         public void ShowLicenseDetailsDialog()
@@ -85,6 +85,8 @@ namespace Common.Licensing
                 return;
             }
 
+            _floatingLicenseTimer.Stop();
+
             FloatingLicenseServiceClient client = CreateClient();
             try
             {
@@ -99,6 +101,7 @@ namespace Common.Licensing
             }
             finally
             {
+                _floatingLicenseGuid = null;
                 client.Close();
             }
         }
