@@ -10,7 +10,9 @@ namespace BriveMex.Tests
     [TestClass]
     public class PricingTests
     {
+        // Price cells take WPF's SystemFonts, so this needs the Windows desktop runtime.
         [TestMethod]
+        [TestCategory("WindowsDesktop")]
         public void TestPricing()
         {
             var context = new DummyContext ();
@@ -37,7 +39,7 @@ namespace BriveMex.Tests
                 new PriceSource(group, order.Id, 1, unit2)
             };
 
-            var main = new PriceRow(nullProvider, group, priceSources, pricingRow);
+            var main = new PriceRow(nullProvider, group, priceSources, pricingRow, null);
 
             // Group price is the sum of the two unit prices, 50 + 50.
             Assert.AreEqual(100.0f, main.InitialPrice.Value);
@@ -69,6 +71,32 @@ namespace BriveMex.Tests
                 Assert.AreEqual(2.7777, unit.ProfitMoney.Value.Value, 0.0001);
                 Assert.AreEqual(27.7777, unit.Total.Value.Value, 0.0001);
             }
+        }
+
+        // Total and SaleDiscountPercent each list the other among their inputs: an edit of either
+        // recalculates the row once and returns.
+        [TestMethod]
+        [TestCategory("WindowsDesktop")]
+        public void EditingTheDiscountAndTheMarginRecalculatesTheRowAndStops()
+        {
+            var context = new DummyContext();
+            var order = new Order();
+            context.Add(order);
+            var group = new PricingGroup();
+            var provider = new PriceRowProvider(new PricingParameters(new List<UnitsWithQuantity>(), new[] { order.Id }, 1), context, order.Id, false);
+            var pricingRow = new PricingRow { PurchaseDiscountPercent = 50, GrossProfitPercent = 10 };
+            var row = new PriceRow(provider, group, new[] { new PriceSource(group, order.Id, 1, new Unit { Id = 1, UnitPrice = 100 }) }, pricingRow, null);
+
+            row.SaleDiscountPercent.Value = 10;
+            // 55.5555 less 10 % sells at cost, 50.
+            Assert.AreEqual(50, row.Total.Value.Value, 0.0001);
+            Assert.AreEqual(0, row.SaleProfitMoney.Value.Value, 0.0001);
+
+            row.ProfitPercent.Value = 20;
+            // Cost 50 at a 20 % margin is 62.5; the sale discount stays 10 %.
+            Assert.AreEqual(62.5, row.SuggestedPrice.Value.Value, 0.0001);
+            Assert.AreEqual(10, row.SaleDiscountPercent.Value.Value, 0.0001);
+            Assert.AreEqual(56.25, row.Total.Value.Value, 0.0001);
         }
     }
 }

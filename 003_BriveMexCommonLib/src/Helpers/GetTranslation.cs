@@ -44,7 +44,7 @@ namespace BriveMex.CommonLib.Helpers
         public static SingleTranslation IniFileFilter { get; } = GetDefault("INI-tiedostot (*.ini) | *.ini");
         public static SingleTranslation ExeFileFilter { get; } = GetDefault("EXE-tiedostot (.exe) | *.exe");
 
-        public static string FusionCustomField { get; } = GetDefault("Fusion-lisäkenttä");
+        public static SingleTranslation FusionCustomField { get; } = GetDefault("Fusion-lisäkenttä");
         public static SingleTranslation FusionCustomFields { get; } = GetDefault("Fusion-lisäkentät");
         public static SingleTranslation NewFusionCustomField { get; } = GetDefault("Uusi Fusion-lisäkenttä");
 
@@ -344,7 +344,7 @@ namespace BriveMex.CommonLib.Helpers
 
         public static SingleTranslation ReadingBriveMexData { get; } = GetDefault("Luetaan BriveMex:n dataa...");
 
-        public static string FusionSalesServiceNoSupportForMultipleCustomers { get; } = GetDefault("Fusion Sales service ei tue useaa asiakasta per toimituserä. Jaa toimituserä per asiakas.");
+        public static SingleTranslation FusionSalesServiceNoSupportForMultipleCustomers { get; } = GetDefault("Fusion Sales service ei tue useaa asiakasta per toimituserä. Jaa toimituserä per asiakas.");
 
         public static SingleTranslation TransferingDeliveryBatch { get; } = GetDefault("Siirretään toimituserää...");
 
@@ -396,7 +396,7 @@ namespace BriveMex.CommonLib.Helpers
         /// Takes three arguments. {0} and {1} are the lower and upper ends of the supported version
         /// range, and {2} is the version actually found.
         /// </summary>
-        public static string FusionSalesServiceInvalidVersionFormat { get; } = GetDefault("BriveMex tukee FusionSalesServicen versiota {0} - {1}, mutta versio on {2}");
+        public static SingleTranslation FusionSalesServiceInvalidVersionFormat { get; } = GetDefault("BriveMex tukee FusionSalesServicen versiota {0} - {1}, mutta versio on {2}");
         public static SingleTranslation ReferenceId { get; } = GetDefault("Viitenumero");
 
         public static SingleTranslation WriteNewConnectionString { get; } = GetDefault("Kirjoita uusi tietokannan yhteysosoite:");

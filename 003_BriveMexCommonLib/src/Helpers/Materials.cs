@@ -33,7 +33,7 @@ namespace BriveMex.CommonLib.Helpers
                     sb.Append(':');
                     foreach (var v in dgrouping)
                     {
-                        v.ToString();
+                        sb.Append(v.ToString());
                     }
 
                     sb.Append(']');

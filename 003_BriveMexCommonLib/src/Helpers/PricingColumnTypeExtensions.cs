@@ -49,7 +49,7 @@ namespace BriveMex.CommonLib.Helpers
                 case PricingColumnType.SellPrice: 
                     return GetTranslation.SellPrice;
                 default:
-                    throw new ArgumentOutOfRangeException("Order state");
+                    throw new ArgumentOutOfRangeException("Pricing column type");
             }
         }
 

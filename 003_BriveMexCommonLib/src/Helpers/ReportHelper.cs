@@ -137,7 +137,7 @@ namespace BriveMex.CommonLib.Helpers
         /// </summary>
         public static IEnumerable<Style> GetStyles(this Design design, params int[] fusionCatalogueIds)
         {
-            var styles = design.Styles;
+            IEnumerable<Style> styles = design.Styles;
 
             if (fusionCatalogueIds != null)
             {

@@ -3,7 +3,6 @@ using Common.Utils.Pricing;
 using ZALRIRO.Common.DataModel;
 using ZALRIRO.Common.Utils;
 using BriveMex.DataModel.Entities;
-using BriveMex.DataModel.Entities.Standard;
 using BriveMex.DataModel.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -119,111 +118,111 @@ namespace BriveMex.CommonLib.Pricing
             Parent = parent;
             PriceSource = priceSource;
 
-            // Cells are created first and linked afterwards, because every getResultValue lambda
+            // Cells are created first and linked afterwards, because every calculateValue lambda
             // refers to other cells that must exist before any recalculation runs.
             InitialPrice = new PriceRowCell(this, "InitialPrice", null,
-                getValue: () =>
+                getter: () =>
                 {
                     return _initialPrice;
                 },
-                setValueAndTriggerDependent: (value) =>
+                setter: (value) =>
                 {
                     PropertySetter(out _initialPrice, value, x => (PriceRowCell)x.InitialPrice);
                 },
-                isReadOnly: () => true,
-                isRequired: null, isDepending: true);
+                isReadOnlyFunc: () => true,
+                alwaysCalculated: true);
 
             PurchaseDiscountPercent = new PriceRowCell(this, nameof(PurchaseDiscountPercent),
-                    getResultValue: () => CalculateDiscountPercentFromResultPrice(InitialPrice.Value, CostPrice.Value),
-                    getValue: () => PropertyGetter(x => (double)x.PurchaseDiscountPercent, _purchaseDiscountPercent),
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateDiscountPercentFromResultPrice(InitialPrice.Value, CostPrice.Value),
+                    getter: () => PropertyGetter(x => (double)x.PurchaseDiscountPercent, _purchaseDiscountPercent),
+                    setter: (value) =>
                     {
                         // value must be non-null here, since .Value is read on it; the same holds
                         // for the other PricingRow-backed cells.
                         PropertySetter(value.Value, x => x.PurchaseDiscountPercent, (x, y) => x.PurchaseDiscountPercent = (decimal)y, ref _purchaseDiscountPercent);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             CostPrice = new PriceRowCell(this, nameof(CostPrice),
-                    getResultValue: () => CalculateCostPriceFromDiscountPercent(InitialPrice.Value, PurchaseDiscountPercent.Value),
-                    getValue: () => _costPrice,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateCostPriceFromDiscountPercent(InitialPrice.Value, PurchaseDiscountPercent.Value),
+                    getter: () => _costPrice,
+                    setter: (value) =>
                     {
                         PropertySetter(out _costPrice, value, x => (PriceRowCell)x.CostPrice);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             Multiplier1 = new PriceRowCell(this, nameof(Multiplier1),
-                    getResultValue: () => CalculateMultiplier(),
-                    getValue: () => _multiplier,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateMultiplier(),
+                    getter: () => _multiplier,
+                    setter: (value) =>
                     {
                         PropertySetter(out _multiplier, value, x => (PriceRowCell)x.Multiplier1);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             ProfitPercent = new PriceRowCell(this, nameof(ProfitPercent),
-                    getResultValue: () => CalculateGrossProfitPercent(),
-                    getValue: () => PropertyGetter(x => (double)x.GrossProfitPercent, _profitPercent),
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateGrossProfitPercent(),
+                    getter: () => PropertyGetter(x => (double)x.GrossProfitPercent, _profitPercent),
+                    setter: (value) =>
                     {
                         PropertySetter(value.Value, x => (PriceRowCell)x.ProfitPercent, (x, y) => x.GrossProfitPercent = (decimal)y, ref _profitPercent);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             ProfitMoney = new PriceRowCell(this, nameof(ProfitMoney),
-                    getResultValue: () => CalculateGrossProfitFromResultPrice(CostPrice.Value, SuggestedPrice.Value),
-                    getValue: () => _profitMoney,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateGrossProfitFromResultPrice(CostPrice.Value, SuggestedPrice.Value),
+                    getter: () => _profitMoney,
+                    setter: (value) =>
                     {
                         PropertySetter(out _profitMoney, value, x => (PriceRowCell)x.ProfitMoney);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             SuggestedPrice = new PriceRowCell(this, nameof(SuggestedPrice),
-                    getResultValue: () => CalculateSuggestedPrice(),
-                    getValue: () => _suggestedPrice,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateSuggestedPrice(),
+                    getter: () => _suggestedPrice,
+                    setter: (value) =>
                     {
                         PropertySetter(out _suggestedPrice, value, x => x.SuggestedPrice);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             SaleDiscountPercent = new PriceRowCell(this, nameof(SaleDiscountPercent),
-                    getResultValue: () => CalculateDiscountPercentFromResultPrice(SuggestedPrice.Value, Total.Value),
-                    getValue: () => PropertyGetter(x => (double)x.SaleDiscountPercent, _saleDiscountPercent),
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateDiscountPercentFromResultPrice(SuggestedPrice.Value, Total.Value),
+                    getter: () => PropertyGetter(x => (double)x.SaleDiscountPercent, _saleDiscountPercent),
+                    setter: (value) =>
                     {
                         PropertySetter(value.Value, x => x.SaleDiscountPercent, (x, y) => x.SaleDiscountPercent = (decimal)y, ref _saleDiscountPercent);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             SaleProfitPercent = new PriceRowCell(this, nameof(SaleProfitPercent),
-                    getResultValue: () => CalculateSaleGrossProfitPercent(),
-                    getValue: () => _saleProfitPercent,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateSaleGrossProfitPercent(),
+                    getter: () => _saleProfitPercent,
+                    setter: (value) =>
                     {
                         PropertySetter(out _saleProfitPercent, value, x => x.SaleProfitPercent);
                     },
-                    isReadOnly: () => true);
+                    isReadOnlyFunc: () => true);
 
             SaleProfitMoney = new PriceRowCell(this, nameof(SaleProfitMoney),
-                    getResultValue: () => CalculateGrossProfitFromResultPrice(CostPrice.Value, Total.Value),
-                    getValue: () => _saleProfitMoney,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateGrossProfitFromResultPrice(CostPrice.Value, Total.Value),
+                    getter: () => _saleProfitMoney,
+                    setter: (value) =>
                     {
                         PropertySetter(out _saleProfitMoney, value, x => x.SaleProfitMoney);
                     },
-                    isReadOnly: () => true);
+                    isReadOnlyFunc: () => true);
 
             Total = new PriceRowCell(this, nameof(Total),
-                    getResultValue: () => CalculateSellingPrice(),
-                    getValue: () => _sellingPrice,
-                    setValueAndTriggerDependent: (value) =>
+                    calculateValue: () => CalculateSellingPrice(),
+                    getter: () => _sellingPrice,
+                    setter: (value) =>
                     {
                         PropertySetter(out _sellingPrice, value, x => (PriceRowCell)x.Total);
                     },
-                    isReadOnly: () => priceRowProvider.IsReadOnly);
+                    isReadOnlyFunc: () => priceRowProvider.IsReadOnly);
 
             // Each cell lists the cells its result is built from. These links must match the
             // branches in the Calculate methods below.
@@ -238,12 +237,12 @@ namespace BriveMex.CommonLib.Pricing
             );
             ((PriceRowCell)Multiplier1).SetRequiredCells(
                 new RequiredCell((PriceRowCell)CostPrice, false),
-                new RequiredCell(new[] { SuggestedPrice, (PriceRowCell)ProfitMoney, (PriceRowCell)ProfitPercent }, isAnother: true)
+                new RequiredCell(new[] { SuggestedPrice, (PriceRowCell)ProfitMoney, (PriceRowCell)ProfitPercent }, strongRef: false)
             );
 
             ((PriceRowCell)ProfitPercent).SetRequiredCells(
                 new RequiredCell((PriceRowCell)CostPrice, false),
-                new RequiredCell(new[] { SuggestedPrice, (PriceRowCell)ProfitMoney, (PriceRowCell)Multiplier1 }, isAnother: true)
+                new RequiredCell(new[] { SuggestedPrice, (PriceRowCell)ProfitMoney, (PriceRowCell)Multiplier1 }, strongRef: false)
             );
             ((PriceRowCell)ProfitMoney).SetRequiredCells(
                 new RequiredCell((PriceRowCell)CostPrice, true, true),
@@ -253,11 +252,11 @@ namespace BriveMex.CommonLib.Pricing
             // Multiplier1 is set, as CalculateSuggestedPrice picks.
             SuggestedPrice.SetRequiredCells(
                 new RequiredCell((PriceRowCell)CostPrice, true, true),
-                new RequiredCell(new[] { (PriceRowCell)ProfitPercent, (PriceRowCell)ProfitMoney, (PriceRowCell)Multiplier1 }, isAnother: true)
+                new RequiredCell(new[] { (PriceRowCell)ProfitPercent, (PriceRowCell)ProfitMoney, (PriceRowCell)Multiplier1 }, strongRef: false)
             );
             SaleDiscountPercent.SetRequiredCells(
                 new RequiredCell(SuggestedPrice, false),
-                new RequiredCell(new[] { (PriceRowCell)Total }, isAnother: true)
+                new RequiredCell(new[] { (PriceRowCell)Total }, strongRef: false)
             );
             SaleProfitPercent.SetRequiredCells(
                 new RequiredCell((PriceRowCell)CostPrice, true, true),
@@ -269,7 +268,7 @@ namespace BriveMex.CommonLib.Pricing
             );
             ((PriceRowCell)Total).SetRequiredCells(
                 new RequiredCell(SuggestedPrice, true, true),
-                new RequiredCell(new[] { SaleDiscountPercent, SaleProfitPercent, SaleProfitMoney }, isAnother: true)
+                new RequiredCell(new[] { SaleDiscountPercent, SaleProfitPercent, SaleProfitMoney }, strongRef: false)
             );
             // Hides the base AllCells; code holding this row as PriceRowStandard reads the base
             // member, not this array.
@@ -476,7 +475,7 @@ namespace BriveMex.CommonLib.Pricing
             name.Append(text);
             baseRow.Header.Value = name.ToString();
 
-            var color = Color.FromArgb(255, 182, 211, 114);
+            var color = System.Drawing.Color.FromArgb(255, 182, 211, 114);
 
             // Each level lightens the previous color by half, so deeper groups are paler. Level 0
             // keeps the base color.

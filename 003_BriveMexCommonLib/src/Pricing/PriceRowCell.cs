@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
@@ -31,7 +32,22 @@ public class PriceRowCell : GenericPriceCellValue<double?>
     /// </summary>
     public bool CanBeCalculated => RequiredCells.All((RequiredCell x) => x.AnyRequiredCells.Any((PriceRowCell y) => y.IsCalculated));
 
-    public bool CanBeCalculatedRecursive => RequiredCells.All((RequiredCell x) => x.AnyRequiredCells.Any((PriceRowCell y) => y.IsCalculated || y.CanBeCalculatedRecursive));
+    public bool CanBeCalculatedRecursive => CanBeCalculatedWithout(new HashSet<PriceRowCell>());
+
+    /// <summary>
+    /// The cells on the path walked so far don't count, so a cycle of cells that wait for each
+    /// other (Total and SaleDiscountPercent) ends the walk instead of recursing without end.
+    /// </summary>
+    private bool CanBeCalculatedWithout(HashSet<PriceRowCell> path)
+    {
+        if (!path.Add(this))
+        {
+            return false;
+        }
+        bool result = RequiredCells.All((RequiredCell x) => x.AnyRequiredCells.Any((PriceRowCell y) => y.IsCalculated || y.CanBeCalculatedWithout(path)));
+        path.Remove(this);
+        return result;
+    }
 
     public bool IsCalculated
     {

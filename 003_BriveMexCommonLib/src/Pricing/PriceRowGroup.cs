@@ -1,5 +1,4 @@
 using Common.Utils.Pricing;
-using BriveMex.CommonLib.BusinessTransactions;
 using BriveMex.DataModel.Entities;
 
 namespace BriveMex.CommonLib.Pricing

@@ -8,7 +8,6 @@ using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
 using Common.UI.PriceEditor;
 using Common.UI.ViewModels;
-using Common.Utils.Helpers;
 using Common.Utils.Misc;
 using Common.Utils.Pricing;
 using ZALRIRO.Common.Utils;
@@ -144,7 +143,7 @@ namespace BriveMex.CommonLib.Pricing
             {
                 // The finalizer thread must not block on the UI thread, so removal is queued with
                 // BeginInvoke. It is skipped when Dispose already queued it.
-                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     WeakEventManager<PriceRowProvider, EventArgs>.RemoveHandler(null, nameof(PriceRowProvider.RefreshPricingRows), this.PriceRowProvider_RefreshPricingRows);
                 }));
@@ -400,6 +399,11 @@ namespace BriveMex.CommonLib.Pricing
                     }
                 }), 10, 100);
 
+                // Disposed above because an order is gone: there are no rows to order.
+                if (this._disposed)
+                {
+                    return;
+                }
 
                 this._priceRows = this._priceRows.OrderBy(x => x.PricingGroup.Order).ToList();
                 SetRefreshOrder();
@@ -550,9 +554,10 @@ namespace BriveMex.CommonLib.Pricing
                 pricingRow.GrossProfitPercent = 23;
             }
 
-            _context.Add(pricingRow);
+            // The read-only provider works on its caller's context and adds nothing to it.
             if (!_disableSaving)
             {
+                _context.Add(pricingRow);
                 _context.SaveChanges(true, true, false);
             }
 
@@ -627,7 +632,7 @@ namespace BriveMex.CommonLib.Pricing
             List<IPriceRow> rows = new List<IPriceRow>();
             rows.AddRange(this._priceRows);
             string totalString = LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.TextTotal", "Text", "Yhteensä");
-            var totalRow = new PriceRowSum(this, totalString)
+            var totalRow = new PriceRowSum(this, totalString, 0)
             {
                 IsReadOnly = IsReadOnly,
                 TotalForGroup = null,
@@ -641,7 +646,7 @@ namespace BriveMex.CommonLib.Pricing
             rows.Add(totalRow);
 
             string totalWithVATString = $"{totalString} ({LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.TextVAT", "Text", "ALV")} {VatPercent}%)";
-            var totalRowWithVat = new PriceRowSum(this, totalWithVATString)
+            var totalRowWithVat = new PriceRowSum(this, totalWithVATString, 0)
             {
                 IsReadOnly = IsReadOnly,
                 TotalForGroup = null,
@@ -811,7 +816,7 @@ namespace BriveMex.CommonLib.Pricing
         {
             // Removal is queued, so a refresh already queued on the dispatcher can still reach
             // this provider.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
             {
                 WeakEventManager<PriceRowProvider, EventArgs>.RemoveHandler(null, nameof(PriceRowProvider.RefreshPricingRows), this.PriceRowProvider_RefreshPricingRows);
             }));
@@ -822,12 +827,21 @@ namespace BriveMex.CommonLib.Pricing
         private string GetHeaderForColumn(PricingColumnType type)
         {
             // A short-lived context is used per header. Without a stored text, the enum's string
-            // is used.
+            // is used. The read-only provider has no factory and reads its caller's context.
+            if (_dataContextFactory == null)
+            {
+                return GetHeaderForColumn(_context, type);
+            }
             using (var context = _dataContextFactory.GetContext())
             {
-                PricingColumn column = context.GetQuery<PricingColumn>().FirstOrDefault(x => x.Type == type);
-                return column?.Text ?? type.AsString();
+                return GetHeaderForColumn(context, type);
             }
+        }
+
+        private static string GetHeaderForColumn(IDataContext context, PricingColumnType type)
+        {
+            PricingColumn column = context.GetQuery<PricingColumn>().FirstOrDefault(x => x.Type == type);
+            return column?.Text ?? type.AsString();
         }
     }
 

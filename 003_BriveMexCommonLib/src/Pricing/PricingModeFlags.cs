@@ -8,8 +8,13 @@ namespace BriveMex.CommonLib.Pricing
         /// equality with zero instead.
         /// </summary>
         CalculateEverything = 0,
+        None = CalculateEverything,
         NoScripts = 1 << 0,
         NoUnits = 1 << 1,
-        IgnoreQuantity = 1 << 2
+        IgnoreQuantity = 1 << 2,
+        SingleApartment = 1 << 3,
+        IncludeProjectPriceChange = 1 << 4,
+        HideFactoryPrice = 1 << 5,
+        HideProfit = 1 << 6
     }
 }
