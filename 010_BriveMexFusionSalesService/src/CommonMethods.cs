@@ -22,6 +22,7 @@ namespace BriveMex.FusionSalesService
                 if (dialogService != null)
                 {
                     dialogService.ShowErrorDialog(GetTranslation.FusionSalesServiceNoSupplier);
+                    return new Dictionary<Supplier, IEnumerable<FusionCatalogueVersion>>();
                 }
                 else
                 {

@@ -17,7 +17,7 @@ namespace BriveMex.FusionSalesService
 {
     public static class Converter
     {
-        public static TransactionCom ToTransactionCom(this DeliveryBatch deliveryBatch, Project project, List<ApartmentDesign> apartments, Customer customer, User user, int[] uniqueCatalogueIds, bool isPreOrder, IDataContext context)
+        public static TransactionCom ToTransactionCom(this DeliveryBatch deliveryBatch, Project project, List<ApartmentDesign> apartments, Customer customer, User user, int[] uniqueCatalogueIds, Supplier supplier, bool isPreOrder, IDataContext context)
         {
             var getTransactionNumber = Services.TryGet<GlobalServiceTypes.GetTransactionNumberCallback>();
 
@@ -34,7 +34,7 @@ namespace BriveMex.FusionSalesService
                 VatPercentage = 24,
                 Project = project.ToProjectCom(context),
                 Type = isPreOrder ? TransactionCom.TransactionType.TransferAgreement : TransactionCom.TransactionType.FinalOffer,
-                Guid = deliveryBatch.SentDeliveryBatches.LastOrDefault()?.FssGuid ?? Guid.Empty
+                Guid = deliveryBatch.SentDeliveryBatches.LastOrDefault(x => x.SupplierId == supplier.Id)?.FssGuid ?? Guid.Empty
             };
 
             transactionCom.CustomFieldValues = new Dictionary<string, string>();
@@ -303,7 +303,7 @@ namespace BriveMex.FusionSalesService
                 ProductionOrder = apartmentDesign.ProductionOrder
             };
 
-            var priceRowProvider = new PriceRowProvider(new PricingParameters(apartmentDesign.Design, dataContext), dataContext, apartmentDesign.Design.Order.ProjectId, true, PricingModeFlags.HideFactoryPrice | PricingModeFlags.HideProfit);
+            var priceRowProvider = new PriceRowProvider(new PricingParameters(apartmentDesign, dataContext), dataContext, apartmentDesign.Design.Order.ProjectId, true, PricingModeFlags.HideFactoryPrice | PricingModeFlags.HideProfit);
             // Takes the second-to-last price row for the room price and profit, so the provider
             // must return at least two rows or ElementAt throws.
             var row = priceRowProvider.Rows.ElementAt(priceRowProvider.Rows.Count() - 2);

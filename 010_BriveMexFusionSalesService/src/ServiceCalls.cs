@@ -31,7 +31,7 @@ namespace BriveMex.FusionSalesService
         /// States in this array are never re-queried from the service; the stored state and text
         /// are reused.
         /// </summary>
-        static readonly BriveMex.DataModel.Helpers.TransactionState[] _noRefreshStates = new BriveMex.DataModel.Helpers.TransactionState[] { TransactionState.HandlingError, TransactionState.Unknown };
+        static readonly BriveMex.DataModel.Helpers.TransactionState[] _noRefreshStates = new BriveMex.DataModel.Helpers.TransactionState[] { TransactionState.Error, TransactionState.Unknown };
         /// <summary>
         /// The ranking runs from lowest to highest, and the highest-ranked state among a batch's
         /// suppliers is the one shown for the batch.
@@ -39,9 +39,9 @@ namespace BriveMex.FusionSalesService
         public static readonly List<BriveMex.DataModel.Helpers.TransactionState> _statePriorities = new List<BriveMex.DataModel.Helpers.TransactionState>()
         {
             TransactionState.Unknown,
-            TransactionState.Sent,
+            TransactionState.Processed,
             TransactionState.CalculationError,
-            TransactionState.HandlingError,
+            TransactionState.Error,
             TransactionState.Queued,
             TransactionState.Processing,
         };
@@ -53,9 +53,9 @@ namespace BriveMex.FusionSalesService
         public static readonly Dictionary<BriveMex.DataModel.Helpers.TransactionState, SingleTranslation> _stateTranslations = new Dictionary<BriveMex.DataModel.Helpers.TransactionState, SingleTranslation>
         {
             { BriveMex.DataModel.Helpers.TransactionState.Unknown, CommonLib.Helpers.GetTranslation.Unknown },
-            { BriveMex.DataModel.Helpers.TransactionState.Sent, CommonLib.Helpers.GetTranslation.Sent },
+            { BriveMex.DataModel.Helpers.TransactionState.Processed, CommonLib.Helpers.GetTranslation.Sent },
             { BriveMex.DataModel.Helpers.TransactionState.CalculationError, CommonLib.Helpers.GetTranslation.CalculationError },
-            { BriveMex.DataModel.Helpers.TransactionState.HandlingError, CommonLib.Helpers.GetTranslation.HandlingError },
+            { BriveMex.DataModel.Helpers.TransactionState.Error, CommonLib.Helpers.GetTranslation.HandlingError },
             { BriveMex.DataModel.Helpers.TransactionState.Queued, CommonLib.Helpers.GetTranslation.Queued },
             { BriveMex.DataModel.Helpers.TransactionState.Processing, CommonLib.Helpers.GetTranslation.Processing },
         };
@@ -100,7 +100,7 @@ namespace BriveMex.FusionSalesService
                 string stateText;
                 // A stored state is reused when it is in a no-refresh state or was checked within
                 // its waiting time. A TimeSpan.MaxValue wait always counts as within, so
-                // HandlingError and Unknown are never queried again here.
+                // Error and Unknown are never queried again here.
                 if (_noRefreshStates.Contains(sentDeliveryBatch.State) || DateTime.Now - sentDeliveryBatch.LastChecked <= waitingTimeForState)
                 {
                     state = sentDeliveryBatch.State;
@@ -127,7 +127,7 @@ namespace BriveMex.FusionSalesService
         }
 
         /// <summary>
-        /// Sent shows the server's own text, CalculationError shows the server text followed by the
+        /// Processed shows the server's own text, CalculationError shows the server text followed by the
         /// translated label, and every other state shows only its translation. A null state gives
         /// null.
         /// </summary>
@@ -136,7 +136,7 @@ namespace BriveMex.FusionSalesService
             if (state == null)
                 return null;
 
-            if (state == TransactionState.Sent)
+            if (state == TransactionState.Processed)
                 return stateText;
             if (state == TransactionState.CalculationError)
                 return $"{stateText} ({GetTranslation.CalculationError})";
@@ -147,7 +147,7 @@ namespace BriveMex.FusionSalesService
         private static TimeSpan GetWaitingTimeForState(IDataContext context, TransactionState state)
         {
             // Both settings are in seconds and are created with defaults if missing. With the
-            // defaults, Processing is rechecked after 60 s, and Sent, Queued and CalculationError
+            // defaults, Processing is rechecked after 60 s, and Processed, Queued and CalculationError
             // after 600 s. Any other state gets TimeSpan.MaxValue, so it never lowers the batch's
             // refresh time.
             int shortRefreshTimeSeconds = Settings.GetExistingOrNew<int>(context, SHORT_REFRESH_TIME_SETTING, 60, BriveMex.DataModel.Models.SettingType.Normal);
@@ -156,7 +156,7 @@ namespace BriveMex.FusionSalesService
             switch (state)
             {
                 case TransactionState.CalculationError:
-                case TransactionState.Sent:
+                case TransactionState.Processed:
                 case TransactionState.Queued:
                     waitingTimeForState = TimeSpan.FromSeconds(longRefreshTimeSeconds);
                     break;
@@ -286,7 +286,7 @@ namespace BriveMex.FusionSalesService
 
                         // The customer is taken from the first design, which is valid because the
                         // grouping above guarantees a single customer.
-                        FusionSalesService.TransactionCom transactionCom = Converter.ToTransactionCom(zalriro, project, customerDesigns.ToList(), customerDesigns.First().Design.Order.Customer, user, catalogIds, isPreOrder, dx);
+                        FusionSalesService.TransactionCom transactionCom = Converter.ToTransactionCom(zalriro, project, customerDesigns.ToList(), customerDesigns.First().Design.Order.Customer, user, catalogIds, supplier, isPreOrder, dx);
                         FusionSalesService.DltErrorNotificationCom[] dltNotifications = client.ValidateCatalogs(transactionCom);
                         // Catalogue problems block submission to this supplier only. Other
                         // suppliers in the batch are still submitted, and this supplier

@@ -11,6 +11,11 @@ namespace Common.UI.Helpers
     /// </summary>
     public static class DataGridEx
     {
+        /// <summary>
+        /// The scope (e.g. the logged-in user) under which grids' UI settings are kept.
+        /// </summary>
+        public static string UiSettingsScope { get; set; }
+
         public static readonly DependencyProperty CanUserHideColumnsProperty = DependencyProperty.RegisterAttached(
             "CanUserHideColumns", typeof(bool), typeof(DataGridEx), new PropertyMetadata(false, CanUserHideColumnsChanged));
 

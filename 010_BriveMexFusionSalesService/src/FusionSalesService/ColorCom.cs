@@ -1,0 +1,21 @@
+// The sales service's data contract ColorCom, as the service reference generates it, with the members the client sets or reads.
+#pragma warning disable 1591
+
+namespace BriveMex.FusionSalesService.FusionSalesService {
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="ColorCom", Namespace="http://schemas.datacontract.org/2004/07/FusionSalesService")]
+    public partial class ColorCom {
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int Id { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Name { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Type { get; set; }
+    }
+}
+
+#pragma warning restore 1591
