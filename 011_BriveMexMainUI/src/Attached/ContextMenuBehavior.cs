@@ -9,17 +9,17 @@ using Telerik.Windows.Controls.GridView;
 namespace BriveMex.MainUI.Attached
 {
   /// <summary>
-  /// Menu for a grid whose DataContext implements IUserActions; the items always come from the view
-  /// model's UserActionTab.
+  /// Menu for a grid (or a tree or list) whose DataContext implements IUserActions; the items always
+  /// come from the view model's UserActionTab. T is the view model type of the control's rows.
   /// </summary>
-  public class ContextMenuBehavior : ContextMenuBehaviorCommon
+  public class ContextMenuBehavior<T> : ContextMenuBehaviorCommon
   {
     protected override void RadContextMenu_Opening(object sender, RadRoutedEventArgs e)
     {
       var vm = (IUserActions)AssociatedObject.DataContext;
-      var grid = (RadGridView)(object)AssociatedObject;
+      var grid = AssociatedObject as RadGridView;
       GridViewCell? clickedCell = null;
-      if (AssociatedObject.GetType() == typeof(RadGridView))
+      if (grid != null)
         clickedCell = _menu.GetClickedElement<GridViewCell>();
       if (clickedCell != null)
       {
@@ -42,8 +42,9 @@ namespace BriveMex.MainUI.Attached
       }
       else //Clicked on empty row
       {
-        // A click outside any cell clears the selection, so the actions see nothing selected.
-        Current.Dispatcher.Invoke(() => grid.UnselectAll());
+        // A click outside any cell clears a grid's selection, so the actions see nothing selected.
+        if (grid != null)
+          Current.Dispatcher.Invoke(() => grid.UnselectAll());
         SetItems(vm, e);
       }
     }

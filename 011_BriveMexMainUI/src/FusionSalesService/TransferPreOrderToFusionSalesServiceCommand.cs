@@ -27,7 +27,7 @@ namespace BriveMex.MainUI.FusionSalesService
 
 		public override bool ButtonCondition(DeliveryBatchViewModel obj)
 		{
-			if (_deliveryBatchManagerViewModel.DeliveryBatchesSelected())
+			if (_deliveryBatchManagerViewModel.DeliveryBatchesSelected(null))
 			{
 				// The base test is inverted here: every selected batch must be a pre-order.
 				return _deliveryBatchManagerViewModel.SelectedItems.All(x => !x.IsDelivered && x.Apartments.Any() && x.IsPreOrder);

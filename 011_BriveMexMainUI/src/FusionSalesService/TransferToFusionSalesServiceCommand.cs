@@ -57,7 +57,7 @@ namespace BriveMex.MainUI.FusionSalesService
 		}
 		public override bool ButtonCondition(DeliveryBatchViewModel obj)
 		{
-			if (_deliveryBatchManagerViewModel.DeliveryBatchesSelected())
+			if (_deliveryBatchManagerViewModel.DeliveryBatchesSelected(null))
 			{
 				return _deliveryBatchManagerViewModel.SelectedItems.All(x => !x.IsDelivered && x.Apartments.Any() && !x.IsPreOrder);
 			}

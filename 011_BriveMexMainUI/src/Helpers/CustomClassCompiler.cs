@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
-using Common.DataModel.Contexts;
 using ZALRIRO.Common.Utils.Helpers;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
@@ -45,8 +44,10 @@ namespace BriveMex.MainUI.Helpers
             _compiledMethods = new Dictionary<ValueTuple<Type, Type, string>, Func<object, object, object, object, Dictionary<string, object>, object>>();
 
             var entryAssembly = Assembly.GetEntryAssembly();
-            //Get the referenced assemblies using ReflectionOnlyLoad
-            var allAssemblies = entryAssembly.GetReferencedAssemblies().Select(a => Assembly.ReflectionOnlyLoad(a.FullName).Location).ToList();
+            //Get the referenced assemblies (.NET has no ReflectionOnlyLoad; they are loaded in the process anyway)
+            var allAssemblies = entryAssembly.GetReferencedAssemblies().Select(a => Assembly.Load(a).Location).ToList();
+            // The runtime's facades forward the base types to the core library.
+            allAssemblies.Add(typeof(object).Assembly.Location);
             var currentPath = Path.GetDirectoryName(entryAssembly.Location);
             _customReferences = new List<string>();
             // Each Custom.*.dll is referenced and later gets a using directive named after its
@@ -61,7 +62,7 @@ namespace BriveMex.MainUI.Helpers
             var refe = new List<PortableExecutableReference>();
             // Libraries built against .NET Standard 2.0 cannot be resolved by the compiler without
             // the netstandard facade.
-            allAssemblies.Add(Assembly.ReflectionOnlyLoad("netstandard, Version=2.0.0.0, Culture=neutral, PublicKeyToken=cc7b13ffcd2ddd51").Location);
+            allAssemblies.Add(Assembly.Load("netstandard, Version=2.0.0.0, Culture=neutral, PublicKeyToken=cc7b13ffcd2ddd51").Location);
             allAssemblies.Add(Assembly.GetAssembly(typeof(Microsoft.CSharp.RuntimeBinder.RuntimeBinderException)).Location);
             allAssemblies.Add(Assembly.GetAssembly(typeof(Castle.Core.ProxyServices)).Location);
             refe.AddRange(allAssemblies.Select(x => MetadataReference.CreateFromFile(x)));

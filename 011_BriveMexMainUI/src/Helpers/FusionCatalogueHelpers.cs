@@ -10,7 +10,6 @@ using Fusion.Scripting;
 using Microsoft.Win32;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
-using BriveMex.MainUI.Management.ViewModels;
 using BriveMex.MainUI.Properties;
 using System;
 using System.Collections.Generic;
@@ -78,7 +77,7 @@ namespace BriveMex.MainUI.Helpers
                 {
                     //licenses need to be copied to exe location or
                     // "Could not load file or assembly 'Tech2020.Foundation'" exceptions are thrown at some point
-                    string sourceDir = Settings.Default.FusionPath;
+                    string sourceDir = Properties.Settings.Default.FusionPath;
                     // These come from the configured tool folder. A missing file makes File.Copy
                     // throw, and the catch below rethrows unless a copy already sits beside the
                     // executable.
@@ -346,6 +345,53 @@ namespace BriveMex.MainUI.Helpers
         }
 
         /// <summary>
+        /// Each image of the catalogue becomes one PNG ImageData of the catalogue version, keyed by
+        /// the image name that units give as their graphic. An image that cannot be read is logged
+        /// and left out.
+        /// </summary>
+        private static Dictionary<string, ImageData> GetImages(ILogWriter log, IDataContext context, FusionCatalogueVersion catalogue, Catalogue fusionCat, ProgressData progress)
+        {
+            var retVal = new Dictionary<string, ImageData>();
+            var files = new List<FileData>();
+            ImageManager imageManager = fusionCat.GetImageManager();
+            string tempFile = Path.GetTempFileName();
+            try
+            {
+                foreach (int nth in progress.LoopCollection(Enumerable.Range(1, imageManager.CountImages())))
+                {
+                    string name = imageManager.GetNthImageName(nth);
+                    if (retVal.ContainsKey(name))
+                        continue;
+                    try
+                    {
+                        using (Fusion.Scripting.Image image = imageManager.GetImage(name))
+                        {
+                            image.SaveAs(tempFile);
+                        }
+                        ImageData imageData = new ImageData
+                        {
+                            Description = name,
+                            Type = BriveMex.DataModel.Models.ImageType.Png,
+                            FusionCatalogueVersion = catalogue,
+                            File = FileData.AddFile(null, name, File.ReadAllBytes(tempFile), context, true, files, false)
+                        };
+                        context.Add(imageData);
+                        retVal.Add(name, imageData);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Warning($"{catalogue.Name}: {name}: {ex.Message}");
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(tempFile);
+            }
+            return retVal;
+        }
+
+        /// <summary>
         /// Returns primary id → secondary id → SecondaryType, which GetUnitTypes uses to resolve
         /// each unit's type. Add throws if the tool reports a secondary id twice for one primary.
         /// </summary>
@@ -446,7 +492,7 @@ namespace BriveMex.MainUI.Helpers
             // first.
             Dictionary<int, SelectionType> selTypeDict = catalogue.FusionSelectionTypes.ToDictionary(x => x.DltTypeId, x => x);
 
-            foreach (Unit unit in progress.LoopCollection(fusionCat.GetUnits()))
+            foreach (Fusion.Scripting.Unit unit in progress.LoopCollection(fusionCat.GetUnits()))
             {
                 UnitType unitType = new UnitType
                 {

@@ -2,6 +2,7 @@ namespace BriveMex.MainUI.Helpers;
 
 using Common.DataModel.Interfaces;
 using Common.UI;
+using Common.UI.Helpers;
 using Common.UITelerik.Dialogs;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
@@ -208,7 +209,7 @@ public class LoginService : ILoginService
             }
         }
     }
-    public (string Username, string Password) GetRememberMeLoginInfo()
+    public (string, string) GetRememberMeLoginInfo()
     {
         if (!string.IsNullOrEmpty(Properties.Settings.Default.RememberPassword))
         {

@@ -41,7 +41,7 @@ public class MigrationHelper
         {
             if (pendingMigrations.Any(x => x == EFCoreInitialCreateMigration))
             {
-                var result = await _dataContext.GetNonEntityQuery<OldMigrationHistory>().FromSqlRaw("SELECT TOP 1 MigrationId FROM __MigrationHistory").ToListAsync();
+                var result = await ((DbSet<OldMigrationHistory>)_dataContext.GetNonEntityQuery<OldMigrationHistory>()).FromSqlRaw("SELECT TOP 1 MigrationId FROM __MigrationHistory").ToListAsync();
                 if (result.Count > 0)
                 {
                     var msg = Tomers.WPF.Localization.LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Text.DatabaseHasToMigratedWithOlderVersion", "Text", @"Tietokanta on ensin päivitettävä BriveMex:n versiolla 2019.4!");
@@ -94,7 +94,7 @@ public class MigrationHelper
 
 HUOM! On suositeltavaa ottaa tietokannasta varmuuskopio ennen tietokannan päivittämistä!");
         var title = Tomers.WPF.Localization.LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Text.UpgradeDatabase", "Text", @"Tietokannan päivitys");
-        if(_dialogService.ShowConfirmDialog(title, info) != DialogService.Result.Ok)
+        if(_dialogService.ShowConfirmDialog(title, info) != DialogService.Result.Yes)
         {
             return false;
         }
@@ -108,12 +108,14 @@ HUOM! On suositeltavaa ottaa tietokannasta varmuuskopio ennen tietokannan päivi
             var progress = Services.Get<IProgress>().CreateNewProgress(msg.FormatEx(version));
             progress.UpdateProgress(-1);
             Exception migrateException = null;
-            await Task.Run(async () => await _database.GetService<IMigrator>().MigrateAsync(migration)).ContinueWith(x =>
+            var migrationTask = Task.Run(async () => await _database.GetService<IMigrator>().MigrateAsync(migration)).ContinueWith(x =>
             {
                 migrateException = x.Exception;
                 progress.Finish();
             });
+            // Shown while the migration runs; Finish closes it.
             Services.Get<IProgress>().Show(progress);
+            await migrationTask;
             if(migrateException != null)
             {
                 throw migrateException;

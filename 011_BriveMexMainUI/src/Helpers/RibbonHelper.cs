@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls;
+using RibbonView = Telerik.Windows.Controls.RibbonView;
 
 namespace BriveMex.MainUI.Helpers
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Common.DataModel.Impl;
 using Common.DataModel.Interfaces;
 using Common.FusionUtils;
 using Common.FusionUtils.Scripts;
@@ -91,7 +90,7 @@ namespace BriveMex.MainUI.Helpers
 
                 if (allFilesSaved && atleastOneFileSaved)
                 {
-                    string fusionExecutable = Path.Combine(Settings.Default.FusionPath, "2020 Fusion.exe");
+                    string fusionExecutable = Path.Combine(Properties.Settings.Default.FusionPath, "2020 Fusion.exe");
 
                     RoomUpdateInfoXml roomUpdateXML = null;
                     // Existing rooms get one script with the selection update. New rooms get both
@@ -192,7 +191,7 @@ namespace BriveMex.MainUI.Helpers
             {
                 var actionList = new List<ActionXml>();
 
-                ActionXml setProgressAction = new ActionXml(FusionAction.SetProgress, new List<ParameterXml>());
+                ActionXml setProgressAction = new ActionXml(FusionAction.SetDesignImages, new List<ParameterXml>());
                 actionList.Add(setProgressAction);
 
                 var designIdParam = new List<ParameterXml> { new ParameterXml("DesignId", designVM.Id.ToString()) };

@@ -1,4 +1,5 @@
 using BriveMex.MainUI.Helpers;
+using Common.DataModel.Interfaces;
 using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using Common.DataModel.Interfaces;
 using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;
 using Telerik.Windows.Controls;
@@ -10,7 +11,7 @@ namespace BriveMex.MainUI.Interfaces
   /// RowType gives the row class; the two callbacks take change notifications for the item list and
   /// for the selection.
   /// </summary>
-  public interface IObjectManagerViewModel : IViewModelBaseExtension, ICloneable<IViewModelBaseExtension>
+  public interface IObjectManagerViewModel : IViewModelBaseExtension, ICloneable<IViewModelBaseExtension>, ISelections
   {
     DelegateCommand DeleteItemsCommand { get; }
 

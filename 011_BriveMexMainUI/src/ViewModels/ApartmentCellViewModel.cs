@@ -1,17 +1,15 @@
 using Common.DataModel.Interfaces;
 using Common.UI.Extensions;
-using Common.UITelerik.Commands;
 using Microsoft.Win32;
 using BriveMex.CommonLib.Pricing;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Helpers;
 using BriveMex.MainUI.Helpers;
-using BriveMex.MainUI.Windows;
-using BriveMex.ReportConfig;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
+using Color = System.Windows.Media.Color;
 
 namespace BriveMex.MainUI.ViewModels
 {
@@ -42,13 +40,14 @@ namespace BriveMex.MainUI.ViewModels
                 // A batch with Id 0 stands for "no batch", so the apartment is left unassigned
                 // instead of linked to it.
                 Entity.DeliveryBatch = value.Id == 0 ? null : value;
+                Entity.DeliveryBatchId = value.Id == 0 ? null : value.Id;
                 OnPropertyChanged("SelectedDeliveryBatch");
 
                 // Runs on a background thread so the setter returns at once. The batch list is
                 // refreshed before pricing is recomputed.
                 Task.Run(async () =>
                 {
-                    await ParentViewModel.ParentViewModel.ParentViewModel.DeliveryBatchesViewModel.Refresh(updateModel: true, updateUI: false, callback: null);
+                    await ParentViewModel.ParentViewModel.ParentViewModel.DeliveryBatchesViewModel.Refresh(busyIndicator: false, callback: null);
                     PriceRowProvider.RefreshPricing();
                 });
             }

@@ -136,7 +136,7 @@ namespace BriveMex.MainUI.ViewModels
             if (IsDelimiter)
             {
                 // If the viewmodel is a delimiter, skip loading entity
-                return null;
+                return Task.FromResult<Apartment>(null);
             }
             var apartment = context.GetQuery<Apartment>().Where(o => o.Id == Id).FirstOrDefault();
             if (apartment != null)

@@ -1,12 +1,10 @@
 using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
-using Common.DataModel.Paging;
 using Common.UI.Collections;
 using Common.UITelerik.Classes;
 using Common.UITelerik.Interfaces;
 using ZALRIRO.Common.Utils;
 using BriveMex.DataModel.Entities;
-using BriveMex.DataModel.Enums;
 using BriveMex.MainUI.Helpers;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using Common.DataModel.Models;
 using Microsoft.Win32;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Models;
-using BriveMex.MainUI.Commands;
 using BriveMex.MainUI.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Models;
-using BriveMex.MainUI.Commands;
 using BriveMex.MainUI.ViewModels;
 using System;
 using System.Collections.Generic;

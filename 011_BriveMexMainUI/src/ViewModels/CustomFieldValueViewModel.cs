@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using BriveMex.DataModel.Contracts;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.Interfaces;
 using Telerik.Windows.Controls;

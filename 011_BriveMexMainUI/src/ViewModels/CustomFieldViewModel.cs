@@ -186,9 +186,11 @@ namespace BriveMex.MainUI.ViewModels
 		{
 			foreach (var enumValue in Items)
 			{
+				enumValue.PropertyChanged -= EnumValue_PropertyChanged;
 				enumValue.PropertyChanged += EnumValue_PropertyChanged;
 			}
 
+			Items.CollectionChanged -= CustomFieldEnumValues_CollectionChanged;
 			Items.CollectionChanged += CustomFieldEnumValues_CollectionChanged;
 		}
 
@@ -311,7 +313,7 @@ namespace BriveMex.MainUI.ViewModels
                     customField = context.GetQuery<CustomField>().FirstOrDefault(x => x.Id == Entity.Id);
                     if (customField == null) return;
                     customField.CopyDatabaseFieldsFrom(Entity);
-                    context.SaveChanges(throwExceptionOnMismatch: false);
+                    context.SaveChanges();
                 }
                 else
                 {
@@ -325,7 +327,7 @@ namespace BriveMex.MainUI.ViewModels
                     customField.Order = maxFieldOrder + 1;
                     context.Add(customField);
                 }
-                context.SaveChanges(throwExceptionOnMismatch: false);
+                context.SaveChanges();
                 CreateDefaultViewModel();
 
                 var newEnums = new Dictionary<int, CustomFieldEnumValue>();
@@ -364,7 +366,7 @@ namespace BriveMex.MainUI.ViewModels
                             context.Add(enumValue.Entity);
                         }
                     }
-                    context.SaveChanges(throwExceptionOnMismatch: false);
+                    context.SaveChanges();
 
                     var foundDefaultEnumValue = false;
                     foreach (var id in newEnums.Keys)
@@ -382,7 +384,7 @@ namespace BriveMex.MainUI.ViewModels
                     // Save a third time only when the default had to be remapped.
                     if (foundDefaultEnumValue)
                     {
-                        context.SaveChanges(throwExceptionOnMismatch: false);
+                        context.SaveChanges();
                     }
                 }
                 SetTextsForModifyPopup();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using Common.Licensing;
-using Common.Licensing.Extenders;
 using Common.UI.Collections;
 using Common.UI.Helpers;
 using Common.UI.MVVM;
@@ -11,17 +10,14 @@ using Common.UITelerik.Classes;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
 using Common.Utils.Misc;
-using Common.Utils.ViewModels;
 using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Helpers;
-using BriveMex.MainUI.Commands;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.Interfaces;
 using Telerik.Windows.Controls;
 using Tomers.WPF.Localization;
-using static BriveMex.FusionSalesService.ProjectKeys;
 
 namespace BriveMex.MainUI.ViewModels
 {
@@ -56,6 +52,8 @@ namespace BriveMex.MainUI.ViewModels
             if (UserCompanies == true)
             {
                 this.Text = GetTranslation.UserCompanies;
+                // The other constructor titled the actions before UserCompanies was known.
+                this.UserActionTab = new UserActionTab(GetTranslation.UserCompanies, new UserActionGroup(GetTranslation.UserCompanies, UserActionTab[0].ToArray()));
                 // In user-company mode, selecting an item opens its editor directly.
                 this.CustomerSelectedCallback = EditCustomer_Executed;
             }

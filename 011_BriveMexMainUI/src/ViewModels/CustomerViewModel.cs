@@ -151,6 +151,7 @@ namespace BriveMex.MainUI.ViewModels
             if (entity != null)
             {
                 entity.Name = Name;
+                entity.UnitName = UnitName;
                 AddressViewModel.CopyToEntity(entity.Address);
             }
             return entity;
@@ -165,6 +166,7 @@ namespace BriveMex.MainUI.ViewModels
             if (customer != null)
             {
                 Name = customer.Name;
+                UnitName = customer.UnitName;
 
                 AddressViewModel.CopyFromEntity(customer.Address);
 
@@ -172,6 +174,7 @@ namespace BriveMex.MainUI.ViewModels
                 UserCount = customer.Users.Count();
 
                 // Units list
+                CustomerUnitViewModels.Clear();
                 if (customer.Units != null)
                 {
                     foreach (CustomerUnit entity in customer.Units)

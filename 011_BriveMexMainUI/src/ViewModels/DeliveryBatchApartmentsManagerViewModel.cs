@@ -1,7 +1,5 @@
 using Common.UI.Collections;
 using Common.UITelerik.Classes;
-using Common.UITelerik.Helpers;
-using BriveMex.CommonLib.Contexts;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;

@@ -6,7 +6,7 @@ using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.CommonLib.Pricing;
 using BriveMex.DataModel.Entities;
-using BriveMex.DataModel.Enums;
+using Tomers.WPF.Localization;
 using BriveMex.DataModel.Helpers;
 using BriveMex.MainUI.FusionSalesService;
 using BriveMex.MainUI.Helpers;
@@ -81,7 +81,7 @@ public class DeliveryBatchManagerViewModel : ObjectManagerViewModel<DeliveryBatc
 
     protected override Task OnRefresh(bool minorRefresh)
     {
-        using (var ctx = _dataContextFactory.GetContext(writable: false))
+        using (var ctx = _dataContextFactory.GetContext())
         {
             List<DeliveryBatchViewModel> managerViewModels = [];
             var batches = ctx.GetQuery<DeliveryBatch>().Where(x => x.ProjectId == ProjectId).ToList();
@@ -198,7 +198,7 @@ public class DeliveryBatchManagerViewModel : ObjectManagerViewModel<DeliveryBatc
     /// </summary>
     private void ManageApartmentsCommand_Execute(object? obj)
     {
-        using var ctx = _dataContextFactory.GetContext(true);
+        using var ctx = _dataContextFactory.GetContext();
 
         var projectId = GetParentOfType<MainViewModel>().ProjectId;
         var batchId = SelectedItem.Id;
@@ -359,7 +359,7 @@ public class DeliveryBatchManagerViewModel : ObjectManagerViewModel<DeliveryBatc
                         house.Name,
                         string.IsNullOrWhiteSpace(stairwell) ? LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Text.NoStairs", "Text", "Ei rappua") : stairwell,
                         floor,
-                        apartments, batchId
+                        apartments, batchId, projectApartments.Count
                         ));
                 }
             }

@@ -5,7 +5,6 @@ using Common.UITelerik.Interfaces;
 using ZALRIRO.Common.Utils;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel;
-using BriveMex.DataModel.DeliveryBatch;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Helpers;
 using BriveMex.MainUI.Helpers;

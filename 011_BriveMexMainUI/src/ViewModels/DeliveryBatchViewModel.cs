@@ -590,7 +590,7 @@ namespace BriveMex.MainUI.ViewModels
                     context.GetQuery<ApartmentDesign>()
                         .Include(x => x.Apartment.House)
                         .Include(x => x.Design)
-                        .Where(x => x.DeliveryBatchId == deliveryBatch.Id)
+                        .Where(x => x.DeliveryBatchId == Id)
                         .ToList());
                 await RefreshPricing();
             }

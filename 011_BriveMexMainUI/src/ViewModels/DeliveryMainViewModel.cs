@@ -1,3 +1,4 @@
+using Common.UITelerik.Interfaces;
 using Common.DataModel.Interfaces;
 using Common.UI.Helpers;
 using Common.UITelerik.Classes;

@@ -2,7 +2,6 @@ using Common.DataModel.Models;
 using Common.UI.Helpers;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
-using BriveMex.MainUI.I18n;
 using System;
 using System.Collections.Generic;
 using System.Linq;

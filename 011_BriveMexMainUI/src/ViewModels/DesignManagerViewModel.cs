@@ -16,7 +16,6 @@ using Common.FusionUtils.Scripts;
 using Common.FusionUtils.Serialized;
 using Common.UI;
 using Common.UI.Collections;
-using Common.UI.Interfaces;
 using Common.UITelerik.Classes;
 using Common.UITelerik.Dialogs;
 using Common.UITelerik.Interfaces;
@@ -32,9 +31,6 @@ using BriveMex.MainUI.Helpers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.RibbonView;
 using Tomers.WPF.Localization;
-using Common.UI.Messaging;
-using BriveMex.CommonLib.Messages;
-using BriveMex.FusionSalesService.FusionHelpers;
 using Common.Utils.Extensions;
 using Control = System.Windows.Controls.Control;
 
@@ -234,7 +230,7 @@ namespace BriveMex.MainUI.ViewModels
       }
     }
 
-    public async Task LoadDesigns(bool minorRefresh)
+    public async Task LoadDesigns(bool minorRefresh = false)
     {
       int designCountFromDataBase;
       DateTime latestDesignUpdateFromDatabase = default;

@@ -1,3 +1,4 @@
+using BriveMex.DataModel.Models;
 using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
 using Common.UI.Collections;
@@ -579,7 +580,7 @@ namespace BriveMex.MainUI.ViewModels
 				true, SettingType.User) ? Visibility.Visible : Visibility.Collapsed;
 			if (Id > 0)
 			{
-				var designsQuery = context.GetQuery<Design>().Where(o => o.Id == Id)
+				IQueryable<Design> designsQuery = context.GetQuery<Design>().Where(o => o.Id == Id)
 					.Include(o => o.TagDesigns)
 					.ThenInclude(x => x.Tag)
 					.Include(o => o.ApartmentsForDesign)
@@ -1019,7 +1020,7 @@ namespace BriveMex.MainUI.ViewModels
 			var designIdParameter = new ParameterXml("DesignId", this.Id.ToString());
 			parameters.Add(designIdParameter);
 
-			var action = new ActionXml(FusionAction.RoomSaved, parameters);
+			var action = new ActionXml(FusionAction.UpdateData, parameters);
 			actions.Add(action);
 			
 			return new RoomXml(filePath, actions);

@@ -230,7 +230,7 @@ namespace BriveMex.MainUI.ViewModels
                 // referring to the deleted row.
                 foreach (var item in Context.GetQuery<Design>().Where(x => x.StyleCollectionId == SelectedItem.Entity.Id).ToList())
                 {
-                    item.StyleCollectionId = 0;
+                    item.StyleCollectionId = null;
                     item.StyleCollection = null;
                 }
 

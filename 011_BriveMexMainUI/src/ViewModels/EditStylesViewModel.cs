@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Common.DataModel.Interfaces;
 using Common.Licensing;
-using Common.UI.Base;
 using Common.UI.Collections;
 using Common.UI.Helpers;
 using Common.Utils;
@@ -13,7 +12,6 @@ using Common.UITelerik.Dialogs;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using BriveMex.DataModel.Entities;
-using BriveMex.MainUI.Base;
 using BriveMex.MainUI.Helpers;
 using Telerik.Windows.Controls;
 using Style = BriveMex.DataModel.Entities.Style;
@@ -108,7 +106,7 @@ namespace BriveMex.MainUI.ViewModels
                                 foreach (var style in styles)
                                 {
                                     item.Entity.Styles.Add(style);
-                                    item.Items.Add(new StyleViewModel(item, CommonServices, _context, style));
+                                    item.Items.Add(new StyleViewModel(item, CommonServices, _context, style, true));
                                 }
                             }
                         }

@@ -79,7 +79,7 @@ namespace BriveMex.MainUI.ViewModels
         protected override Task OnRefresh(bool minorRefresh)
         {
             App.CheckRightsForProgramFolder();
-            using (var context = _dataContextFactory.GetContext(openForReading: false))
+            using (var context = _dataContextFactory.GetContext())
             {
                 // Items is replaced with a new collection below, so the explicit notification is
                 // needed for bindings to pick up the new instance.

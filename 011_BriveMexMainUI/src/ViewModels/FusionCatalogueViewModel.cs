@@ -4,7 +4,6 @@ using System.Linq;
 using Common.DataModel.Interfaces;
 using Common.UI.Collections;
 using Common.UITelerik.Interfaces;
-using Common.UITelerik.ViewModelBase;
 using ZALRIRO.Common.Utils;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Interfaces;
@@ -13,7 +12,6 @@ using Telerik.Windows.Controls.GridView;
 using Common.UITelerik.Dialogs;
 using Tomers.WPF.Localization;
 using BriveMex.CommonLib.Helpers;
-using BriveMex.CommonLib.Misc;
 using BriveMex.DataModel.Models;
 using System.Linq.Expressions;
 
@@ -35,7 +33,7 @@ namespace BriveMex.MainUI.ViewModels
             AutoSaveProperties.Add("Supplier");
             IsAutoSaveEnabled = true;
             // Every row loads its own full supplier list, once, at construction.
-            using (var context = commonServices.DataContextFactory.GetContext(openForReading:false))
+            using (var context = commonServices.DataContextFactory.GetContext())
             {
                 Suppliers = new ObservableCollection<Supplier>(context.GetQuery<Supplier>().ToList());
             }

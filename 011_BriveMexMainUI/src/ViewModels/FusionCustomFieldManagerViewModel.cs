@@ -1,7 +1,6 @@
 using Common.UI.Collections;
 using System;
 using System.Collections.Generic;
-using Common.DataModel.Extensions;
 using Common.UITelerik.Classes;
 using Common.UITelerik.Interfaces;
 using BriveMex.MainUI.Helpers;

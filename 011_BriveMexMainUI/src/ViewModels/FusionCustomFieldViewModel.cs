@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Common.DataModel.Extensions;
 using Common.DataModel.Helpers;
 using Common.DataModel.Interfaces;
 using Common.UI.Collections;

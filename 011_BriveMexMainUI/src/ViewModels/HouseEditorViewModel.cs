@@ -1,4 +1,3 @@
-using Common.UITelerik.Trackable.Helpers;
 using BriveMex.MainUI.Helpers;
 using System;
 using System.ComponentModel;
@@ -21,7 +20,7 @@ namespace BriveMex.MainUI.ViewModels
 		public ProjectApartmentsMainViewModel ProjectApartmentsMainVM { get; set; }
 
 		public HouseEditorViewModel(CommonUiServices commonServices, ProjectApartmentsMainViewModel parentVM, int houseId) :
-			base(parent: null, commonServices, id: houseId)
+			base(parent: null, commonServices, entityId: houseId)
 		{
 			ProjectApartmentsMainVM = parentVM;
 			// Assigned through the property so that its change handler is attached.

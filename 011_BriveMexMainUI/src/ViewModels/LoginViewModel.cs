@@ -1,16 +1,11 @@
 using System;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using Common.Core.Attributes;
-using Common.Core.Security;
 using Common.DataModel;
-using Common.DataModel.Entities;
 using Common.Utils;
 using Common.Utils.Security;
 using Common.UITelerik.Classes;
-using Common.UITelerik.Helpers;
 using Common.UITelerik.Interfaces;
-using BriveMex.CommonLib.Contexts;
 using Telerik.Windows.Controls;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
@@ -18,10 +13,7 @@ using BriveMex.MainUI.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using BriveMex.CommonLib.Interfaces;
-using Common.Utils.Configuration;
-using Common.UITelerik.Services;
 using BriveMex.DataModel;
-using BriveMex.MainUI.View;
 using Tomers.WPF.Localization;
 
 namespace BriveMex.MainUI.ViewModels

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using ZALRIRO.Common.Utils;
-using ZALRIRO.Common.Utils.Log;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Models;
 using BriveMex.MainUI.Helpers;

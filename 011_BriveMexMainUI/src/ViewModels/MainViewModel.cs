@@ -2,9 +2,7 @@ using Common.DataModel.Interfaces;
 using Common.UI.Collections;
 using Common.UI.PriceEditor;
 using Common.UITelerik.Classes;
-using Common.UITelerik.Commands;
 using Common.UITelerik.Dialogs;
-using Common.UITelerik.DragDrop;
 using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;
 using Microsoft.EntityFrameworkCore;
@@ -831,7 +829,7 @@ namespace BriveMex.MainUI.ViewModels
                 TreeViewItem item = selectedItem;
                 TreeViewItem parent = item.Parent;
                 parent.Items.Remove(item);
-                selectedItem = parent;
+                SelectedItem = parent;
             }
         }
 
@@ -1071,8 +1069,6 @@ namespace BriveMex.MainUI.ViewModels
                 var button = RibbonHelper.CreateButton(LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Header.InitializePricing", "Header", "Alusta hinnoittelu"), Icons.Clear, InitializePricingCommand);
                 ribbonGroup.Items.Add(button);
 
-                yield return ribbonGroup;
-
                 // View variables
                 button = RibbonHelper.CreateButton(LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Header.Variables", "Header", "Muuttujat"), Icons.Variables, ViewVariablesCommand);
                 ribbonGroup.Items.Add(button);
@@ -1269,7 +1265,7 @@ namespace BriveMex.MainUI.ViewModels
                                 }
                             }
 
-                            provider.Initialize();
+                            provider.Initialize(false);
                         }
                         else if (SelectedDeliveryMainViewModel != null)
                         {
@@ -1435,15 +1431,16 @@ namespace BriveMex.MainUI.ViewModels
         private void LoadProject(int projectId)
         {
             // Runs off the UI thread, so every assignment that reaches bound UI state goes through
-            // the dispatcher. Errors are logged and shown instead of being rethrown, and that
-            // includes a missing project in UpdateProjectFusionCatalogues, where Single throws.
+            // the dispatcher. Errors are logged and shown instead of being rethrown. Project 0 (after
+            // a removal) only clears the tree.
             try
             {
                 Items = new ObservableCollectionEx<TreeViewItem>();
 
                 // Catalogue versions are upgraded before the project is read, so the tree is built
                 // from the updated styles.
-                UpdateProjectFusionCatalogues(projectId);
+                if (projectId != 0)
+                    UpdateProjectFusionCatalogues(projectId);
 
                 using (IDataContext context = _dataContextFactory.GetContext())
                 {

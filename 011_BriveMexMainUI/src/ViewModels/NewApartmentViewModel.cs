@@ -5,7 +5,6 @@ using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
-using BriveMex.DataModel.ReservationIdentifiers;
 using BriveMex.MainUI.Helpers;
 using System;
 using System.Collections.Generic;
@@ -123,6 +122,7 @@ namespace BriveMex.MainUI.ViewModels
 				{
 					DialogResult = true;
 					Close();
+					return;
 				}
 
 				foreach (NewApartmentRowValueViewModel newApartmentRowValueViewModel in _newApartmentRowValues)
@@ -133,7 +133,7 @@ namespace BriveMex.MainUI.ViewModels
 					List<string> stairs = ParseAlphabetics(newApartmentRowValueViewModel.Stairs);
 					List<string> apartments = ParseInput<string>(newApartmentRowValueViewModel.Apartments)?.Select(x => x.ToString()).ToList();
 
-					if (floors == null || stairs == null || apartments == null)
+					if (floors == null || stairs == null || apartments == null || floors.Count == 0 || stairs.Count == 0)
 					{
 						_dialogService.ShowErrorDialog(LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Text.ApartmentParsingError", "Text", "Kerrosten, rappujen tai asuntojen syötössä ongelmia. Tarkasta syötteet!"));
 						return;

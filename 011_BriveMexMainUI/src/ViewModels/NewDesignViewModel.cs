@@ -1,6 +1,5 @@
 using Common.DataModel.Interfaces;
 using Common.UI.Collections;
-using Common.Utils.AsyncAware;
 using Microsoft.EntityFrameworkCore;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
@@ -110,7 +109,7 @@ namespace BriveMex.MainUI.ViewModels
                 OrderId = OrderId,
                 StyleCollectionId = StyleCollection?.Id,
                 Name = Name,
-                IsAutoQuantity = true
+                IsAutoQuantity = _isAutoQuantity
             };
             context.Add(design);
             // The design is saved before the file is added, so if adding the file fails, the

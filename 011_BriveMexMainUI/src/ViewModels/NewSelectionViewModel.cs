@@ -1,3 +1,4 @@
+using Common.UITelerik.Interfaces;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
 using System;

@@ -1,9 +1,7 @@
 using Common.DataModel.Interfaces;
-using Common.UI.Base;
 using Common.UI.Helpers;
 using Common.UITelerik.Dialogs;
 using BriveMex.DataModel.Entities;
-using BriveMex.MainUI.Base;
 using BriveMex.MainUI.Helpers;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Common.DataModel.Extensions;
+using BriveMex.MainUI.Interfaces;
 using Common.UI.Collections;
 using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;

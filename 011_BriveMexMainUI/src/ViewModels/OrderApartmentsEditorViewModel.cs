@@ -1,15 +1,12 @@
 using Common.DataModel.Helpers;
 using Common.DataModel.Interfaces;
-using Common.FusionUtils.DataModel.Auxiliary;
 using Common.UI.PriceEditor;
 using Common.Utils;
 using ZALRIRO.Common.Utils;
 using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Pricing;
 using BriveMex.DataModel.Entities;
-using BriveMex.DataModel.Enums;
 using BriveMex.DataModel.Helpers;
-using BriveMex.DataModel.Pricing;
 using BriveMex.MainUI.Helpers;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Common.DataModel.Helpers;
 using Common.UI.Collections;
-using Common.UI.Interfaces;
 using Common.UITelerik.Dialogs;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
@@ -239,7 +238,7 @@ namespace BriveMex.MainUI.ViewModels
             ObjectSelectorGridColumnList<Design> objectSelectorGridColumnList = new ObjectSelectorGridColumnList<Design>();
             objectSelectorGridColumnList.Add(x => x.Name, GetTranslation.Name);
             objectSelectorGridColumnList.Add(x => x.TagNames, GetTranslation.Tags);
-            objectSelectorGridColumnList.Add(x => x.Count, GetTranslation.Amount, allowEdit: false);
+            objectSelectorGridColumnList.Add(x => x.Count, GetTranslation.Amount, isReadOnly: true);
 
             using(IDataContext context = _dataContextFactory.GetContext(false))
             {

@@ -10,13 +10,11 @@ using Common.DataModel.Interfaces;
 using Common.UI.Collections;
 using Common.UITelerik.Interfaces;
 using Common.UITelerik.Dialogs;
-using Common.UITelerik.ViewModelBase;
 using Telerik.Windows.Controls;
 using Tomers.WPF.Localization;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Models;
 using Microsoft.EntityFrameworkCore;
-using BriveMex.CommonLib.Misc;
 using ZALRIRO.Common.Utils;
 
 namespace BriveMex.MainUI.ViewModels
@@ -269,6 +267,7 @@ namespace BriveMex.MainUI.ViewModels
             var order = context.GetQuery<Order>()
                 .Include(x => x.Customer)
                 .ThenInclude(c => c.Units)                
+                .Include(x => x.CustomerUnit)
                 .Where(o => o.Id == Id)
                 .FirstOrDefault();
 
@@ -290,8 +289,8 @@ namespace BriveMex.MainUI.ViewModels
 
                 if (order.CustomerUnit != null)
                 {
-                    // Only the id is updated here. The CustomerUnit view model is left as it is.
                     CustomerUnitId = order.CustomerUnit.Id;
+                    CustomerUnit = new CustomerUnitViewModel(this, CommonServices, order.CustomerUnit);
                 }
                 else
                 {
@@ -317,7 +316,7 @@ namespace BriveMex.MainUI.ViewModels
                 }
 
                 IsBusy = true;
-                using (var context = _dataContextFactory.GetContext(openForReading: false))
+                using (var context = _dataContextFactory.GetContext())
                 {
                     // designs is still a query, so each of the two counts below runs as its own
                     // database query with the same filter.
@@ -372,7 +371,7 @@ namespace BriveMex.MainUI.ViewModels
                 if (order != null)
                 {
                     order.CustomerUnit = null;
-                    context.SaveChanges(clearCache: true, useTransaction: false);
+                    context.SaveChanges();
                     _customerUnit = null;
                     OnPropertyChanged("CustomerUnit");
                     CustomerUnitId = 0;

@@ -619,7 +619,7 @@ namespace BriveMex.MainUI.ViewModels
         private async void AddCustomer_Executed(object parameter)
         {
             using var context = _dataContextFactory.GetContext(false);
-            var vm = new NewCustomerViewModel(CommonServices)
+            var vm = new NewCustomerViewModel(CommonServices, false)
             {
                 SelectedUnits = new ObservableCollectionEx<CustomerUnitViewModel>()
             };

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Common.DataModel.Interfaces;
-using Common.TelerikInfrustructure.ViewModels;
+using BriveMex.DataModel.Models;
 using Common.UI;
 using Common.UI.Collections;
 using Common.Utils;
@@ -403,7 +403,7 @@ namespace BriveMex.MainUI.ViewModels
 		protected async void CancelCommand_Executed(object parameter)
 		{
 			// DialogResult is set and the dialog closed only after the refresh has finished.
-			await Refresh(minorRefresh: true, resetOldValues: false);
+			await Refresh(minorRefresh: true);
 			SetTextsForModifyPopup();
 			DialogResult = false;
 			Close();

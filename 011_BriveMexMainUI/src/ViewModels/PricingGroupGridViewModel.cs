@@ -1,4 +1,3 @@
-using Common.DataModel.Classes;
 using Common.UI.Collections;
 using Common.UITelerik.Classes;
 using ZALRIRO.Common.Utils.Extensions;
@@ -25,7 +24,7 @@ namespace BriveMex.MainUI.ViewModels
         public override DelegateCommand DeleteItemsCommand { get; }
 
 
-        public PricingGroupGridViewModel(PricingGroupSettingManagerViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, multipleSelect: true)
+        public PricingGroupGridViewModel(PricingGroupSettingManagerViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, multipleSelections: true)
         {
             AddPricingGroupCommand = new DelegateCommand(AddPricingGroupCommand_Executed);
             EditPricingGroupCommand = new DelegateCommand(EditPricingGroupCommand_Executed, SingleItemSelected);

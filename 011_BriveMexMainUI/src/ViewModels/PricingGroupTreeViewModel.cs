@@ -1,4 +1,3 @@
-using Common.DataModel.Classes;
 using Common.DataModel.Models;
 using Common.UI.Collections;
 using Common.UITelerik.Classes;
@@ -11,7 +10,6 @@ using System.Windows;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Data;
 
 namespace BriveMex.MainUI.ViewModels
 {
@@ -28,7 +26,7 @@ namespace BriveMex.MainUI.ViewModels
         private bool _dropCommandOnGoing = false;
         private int _latestCount = 0;
 
-        public PricingGroupTreeViewModel(PricingGroupSettingManagerViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, multipleSelect: false)
+        public PricingGroupTreeViewModel(PricingGroupSettingManagerViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, multipleSelections: false)
         {
             AddGroupCommand = new DelegateCommand(AddGroupCommand_Executed);
             EditGroupCommand = new DelegateCommand(EditGroupCommand_Executed, CategorySelected);

@@ -10,11 +10,7 @@ using Common.UI.ViewModels;
 using Common.UITelerik.Classes;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
-using Common.Utils.Extenders;
 using Common.Utils.Misc;
-using Common.Utils.WPF.Converters;
-using Fusion.Scripting.CSharp;
-using Fusion.Scripting.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.CommonLib.Pricing;
@@ -22,9 +18,7 @@ using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.Interfaces;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TreeView;
 using Tomers.WPF.Localization;
-using Common.UI.VisualEffects;
 using System.Windows.Media.Effects;
 
 namespace BriveMex.MainUI.ViewModels
@@ -164,14 +158,13 @@ namespace BriveMex.MainUI.ViewModels
             // true.
             if (!ScriptEditor.HasError)
             {
+                Script script = null;
                 using (var context = _dataContextFactory.GetContext(false))
                 {
                     // Attached as Modified so every column is written, including discount and
                     // margin changed through the setters, without reloading the row.
                     context.Attach(Entity);
                     context.SetState(Entity, Microsoft.EntityFrameworkCore.EntityState.Modified);
-
-                    Script script;
 
                     if (!string.IsNullOrEmpty(ScriptEditor.Result))
                     {

@@ -1,9 +1,7 @@
 using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
 using Common.UI.Collections;
-using Common.UICommon.Classes;
 using Common.UITelerik;
-using Common.UITelerik.Enums;
 using Common.UITelerik.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Helpers;
@@ -150,7 +148,7 @@ public class ProjectApartmentsMainViewModel : EntityEditorViewModelBase<EntityBa
                 }
             }
         }
-        OnPropertyChanged(nameof(SetGridViewModel));
+        OnPropertyChanged(nameof(GridViewModel));
         OnPropertyChanged(nameof(PropertyViewModels));
     }
 

@@ -7,7 +7,6 @@ using Common.UITelerik.Interfaces;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Models;
 using BriveMex.MainUI.Helpers;
-using Common.Utils.Types.Extensions;
 using Tomers.WPF.Localization;
 using System.Resources;
 

@@ -4,8 +4,6 @@ namespace BriveMex.MainUI.ViewModels
     using BriveMex.DataModel.Entities;
     using BriveMex.MainUI.Helpers;
     using Common.UI;
-    using Common.UI.Classes;
-    using Common.UI.Interfaces;
     using Common.UITelerik.Classes;
     using Common.UITelerik.Interfaces;
 

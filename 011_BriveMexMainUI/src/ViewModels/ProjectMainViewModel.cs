@@ -7,8 +7,6 @@ namespace BriveMex.MainUI.ViewModels
     using BriveMex.MainUI.Helpers;
     using BriveMex.MainUI.Models;
     using Common.UI;
-    using Common.UI.Classes;
-    using Common.UI.Interfaces;
     using Common.UITelerik.Classes;
     using Common.UITelerik.Interfaces;
     using System.Windows;

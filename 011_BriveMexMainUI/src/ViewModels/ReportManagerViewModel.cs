@@ -1,8 +1,6 @@
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.Interfaces;
 using Common.DataModel.Models;
-using Common.UI.Export;
-using Common.Utils.Export;
 using System.Windows;
 using BriveMex.CommonLib.Helpers;
 using Common.UITelerik.Interfaces;

@@ -3,29 +3,24 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using Common.Licensing;
-using Common.Licensing.Extenders;
 using Common.UI.Helpers;
 using Common.UI.MVVM;
 using Common.UITelerik.Classes;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
 using Common.Utils.Misc;
-using Common.Utils.ViewModels;
 using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.CommonLib.Pricing;
 using BriveMex.DataModel.Entities;
 using BriveMex.DataModel.Helpers;
-using BriveMex.MainUI.Commands;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.Interfaces;
 using Telerik.Windows.Controls;
 using Tomers.WPF.Localization;
 using Common.UI.Collections;
-using Common.Licensing.Interfaces;
 using Common.DataModel.Interfaces;
 using System.Security.Policy;
-using static Fusion.Scripting.CSharp.ScriptEngine;
 
 namespace BriveMex.MainUI.ViewModels
 {

@@ -1,8 +1,6 @@
 namespace BriveMex.MainUI.ViewModels
 {
     using Common.DataModel.Interfaces;
-    using Common.UI.Classes;
-    using Common.UI.Interfaces;
     using Common.UITelerik.Classes;
     using BriveMex.DataModel.Entities;
     using BriveMex.MainUI.Helpers;

@@ -1,6 +1,5 @@
 using Common.DataModel.Helpers;
 using Common.DataModel.Models;
-using Common.UITelerik.ViewModels;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
 using System;

@@ -1,6 +1,5 @@
 using Common.DataModel.Interfaces;
 using Common.UITelerik.Dialogs;
-using Common.UITelerik.Helpers;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
 using BriveMex.CommonLib.Helpers;
@@ -22,10 +21,7 @@ using BriveMex.MainUI.Interfaces;
 using System.Windows.Data;
 using Microsoft.EntityFrameworkCore;
 using static BriveMex.MainUI.Helpers.SettingData;
-using static BriveMex.MainUI.Helpers.Constants;
 using System.Linq;
-using BriveMex.MainUI.UserControls;
-using BriveMex.CommonLib.Models;
 
 namespace BriveMex.MainUI.ViewModels
 {
@@ -58,7 +54,7 @@ namespace BriveMex.MainUI.ViewModels
             }
         }
 
-        public SettingsManagerViewModel(MainViewModel parent, CommonUiServices commonServices) : base(parent, commonServices)
+        public SettingsManagerViewModel(MainViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, 0)
         {
 
             // This order is the display order inside each group, and the first entry is the page
@@ -76,7 +72,7 @@ namespace BriveMex.MainUI.ViewModels
 				new PricingColumnManagerViewModel(this, commonServices),
 				new PricingGroupSettingManagerViewModel(this, commonServices),
 				new PricingGroupConditionManagerViewModel(this, commonServices),
-				new ScriptVariableManagerViewModel(this, commonServices),
+				new ScriptVariableManagerViewModel(this, commonServices, 0),
 				new FusionCatalogueManagerViewModel(this, commonServices),
 				new FusionCustomFieldManagerViewModel(this, commonServices),
 			};

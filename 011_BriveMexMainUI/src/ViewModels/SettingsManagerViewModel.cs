@@ -1,5 +1,4 @@
 using Common.UI.Collections;
-using Common.UITelerik.Classes.Collections.Sorting;
 using Common.UITelerik.Classes;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
@@ -19,13 +18,8 @@ using System.Threading.Tasks;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Common.DataModel.Interfaces;
-using Common.FusionUtils.Models;
 using Common.FusionUtils;
-using Common.UITelerik.Classes.Filters;
-using BriveMex.MainUI.Enums;
-using BriveMex.FusionService;
 using BriveMex.FusionSalesService;
-using BriveMex.FusionSalesService.Services;
 using Common.Licensing;
 
 using Task = System.Threading.Tasks.Task;
@@ -192,7 +186,7 @@ namespace BriveMex.MainUI.ViewModels
 
                 //Save Docx to file and make it report template file 
                 TemplateEngine.Docx.ReportProcessor.ReportProcessor.Create(filePath).Dispose();
-                var file = FileData.AddFile(filePath, context, processDocTemplates: false);
+                var file = FileData.AddFile(filePath, context, useExistingIfValid: false);
 
                 Entity.File = file;
                 context.Add(Entity);

@@ -1,6 +1,5 @@
 using System.Linq;
 using Common.UI.Collections;
-using BriveMex.CommonLib.Contexts;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.ViewModels.Delivery;

@@ -63,9 +63,9 @@ namespace BriveMex.MainUI.ViewModels
             UserAction editCommand = new UserAction(GetTranslation.Edit, Icons.Edit, EditCommand);
             UserAction deleteCommand = new UserAction(GetTranslation.Delete, Icons.Delete, DeleteItemsCommand);
 
-            UserActionGroup editGroup = new UserActionGroup(GetTranslation.UserManager, new[] { addCommand, editCommand, deleteCommand });
+            UserActionGroup editGroup = new UserActionGroup(GetTranslation.SupplierSpecificSettings, new[] { addCommand, editCommand, deleteCommand });
 
-            UserActionTab = new UserActionTab(GetTranslation.UserManager, new UserActionGroup[] { editGroup });
+            UserActionTab = new UserActionTab(GetTranslation.SupplierSpecificSettings, new UserActionGroup[] { editGroup });
 
             Commands.AddRange(new[] { AddCommand, EditCommand, DeleteItemsCommand });
             IsAutoInvalidateEnabled = true;
@@ -126,7 +126,7 @@ namespace BriveMex.MainUI.ViewModels
         {
             using (var context = _dataContextFactory.GetContext())
             {
-                var result = _dialogService.ShowModalDialog(SelectedItem, GetTranslation.User, 300, 375);
+                var result = _dialogService.ShowModalDialog(SelectedItem, GetTranslation.Supplier, 300, 375);
                 if (result != null)
                 {
                     if ((bool)result == true)
@@ -134,10 +134,6 @@ namespace BriveMex.MainUI.ViewModels
                         context.Attach(SelectedItem.Entity);
                         context.SetState(SelectedItem.Entity, Microsoft.EntityFrameworkCore.EntityState.Modified);
                         context.SaveChanges();
-                        if (SelectedItem.Entity.Id == CommonServices.LoginService.LoggedInUser.Id)//update information if it is same user as logged in
-                        {
-                            CommonServices.LoginService.Refresh();
-                        }
                     }
                 }
             }
@@ -149,7 +145,7 @@ namespace BriveMex.MainUI.ViewModels
 
         private void DeleteCommand_Executed(object param)
         {
-            var message = GetTranslation.GetDefault("Haluatko varmasti poistaa toimittajan?", "ConfirmDeleteUser");
+            var message = GetTranslation.GetDefault("Haluatko varmasti poistaa toimittajan?", "ConfirmDeleteSupplier");
 
             if (UIHelper.ConfirmDelete(_dialogService, message))
             {

@@ -1,3 +1,4 @@
+using Common.UITelerik.Interfaces;
 using Common.DataModel.Interfaces;
 using BriveMex.CommonLib.Pricing;
 using BriveMex.DataModel.Entities;

@@ -62,7 +62,7 @@ namespace BriveMex.MainUI.ViewModels
             using (var context = _dataContextFactory.GetContext())
             {
                 var newUser = new UserViewModel(this, CommonServices);
-                await newUser.Refresh(minor: false);
+                await newUser.Refresh(minorRefresh: false);
 
                 var dialogResult = _dialogService.ShowModalDialog(newUser, GetTranslation.NewUser, 300, 375);
 
@@ -121,7 +121,7 @@ namespace BriveMex.MainUI.ViewModels
                 var users = context.GetQuery<User>().ToList();
 
                 Items = new ObservableCollectionEx<UserViewModel>(users.Select(user => new UserViewModel(this, CommonServices, user)));
-                await Task.WhenAll(Items.Select(x => x.Refresh(minor: false)));
+                await Task.WhenAll(Items.Select(x => x.Refresh(minorRefresh: false)));
             }
         }
     }

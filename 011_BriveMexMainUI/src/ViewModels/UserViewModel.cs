@@ -180,7 +180,7 @@ namespace BriveMex.MainUI.ViewModels
                 .ToList();
 
             Companies = new ObservableCollectionEx<CustomerViewModel>(companies);
-            Task.WhenAll(companies.Select(async x => await x.Refresh(minor: false))).GetAwaiter().GetResult();
+            Task.WhenAll(companies.Select(async x => await x.Refresh(minorRefresh: false))).GetAwaiter().GetResult();
             SelectedCompany = companies.FirstOrDefault(x => x.Id == Entity.CustomerId);
 
             return Task.FromResult(Entity);

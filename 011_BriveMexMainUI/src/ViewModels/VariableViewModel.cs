@@ -4,7 +4,6 @@ using Common.UITelerik.Interfaces;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
-using Telerik.Windows.Data;
 
 namespace BriveMex.MainUI.ViewModels
 {

@@ -7,14 +7,11 @@ using Common.UITelerik.Classes;
 using BriveMex.MainUI.Attached;
 using BriveMex.MainUI.Models;
 using BriveMex.MainUI.ViewModels;
-using static BriveMex.MainUI.Helpers.WPFHelper;
 using DataGridCell = System.Windows.Controls.DataGridCell;
 using DataGridRow = System.Windows.Controls.DataGridRow;
 using MenuItem = System.Windows.Controls.MenuItem;
 using UserControl = System.Windows.Controls.UserControl;
-using BriveMex.MainUI.Enums;
 using TextBox = System.Windows.Controls.TextBox;
-using Telerik.Windows.Controls.Data.ValueFormatting;
 using Telerik.Windows.Controls.GridView;
 using MenuItemExtended = Common.UITelerik.Controls.MenuItemExtended;
 

@@ -12,6 +12,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using BriveMex.MainUI.Attached;
 using BriveMex.CommonLib.Helpers;
+using Style = System.Windows.Style;
 
 namespace BriveMex.MainUI.Views
 {

@@ -1,5 +1,4 @@
 using BriveMex.CommonLib;
-using BriveMex.FusionSalesService.Enums;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Telerik.Windows.Controls;
 using BriveMex.MainUI.Converters;
+using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 
 namespace BriveMex.MainUI.Views
 {

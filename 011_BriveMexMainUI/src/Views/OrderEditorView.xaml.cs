@@ -1,7 +1,6 @@
 using BriveMex.MainUI.Attached;
 using BriveMex.MainUI.Models;
 using BriveMex.MainUI.ViewModels;
-using BriveMex.MainUI.Views.OrderEditor.PropertyGrid;
 using Telerik.Windows.Controls;
 
 namespace BriveMex.MainUI.Views;
