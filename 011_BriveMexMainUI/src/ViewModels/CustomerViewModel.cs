@@ -77,6 +77,7 @@ namespace BriveMex.MainUI.ViewModels
                 if (_selectedUnits == null)
                 {
                     _selectedUnits = new ObservableCollectionEx<CustomerUnitViewModel>();
+                    _selectedUnits.CollectionChanged += SelectedUnits_CollectionChanged;
                 }
                 return _selectedUnits;
             }

@@ -260,6 +260,12 @@ namespace BriveMex.MainUI.ViewModels
                 await OrderDesignsViewModel.Refresh(false, true);
             }
 
+            // The general-info child loads its order as well; nothing else refreshes it.
+            if (OrderGeneralInfoViewModel is not null)
+            {
+                await OrderGeneralInfoViewModel.Refresh(false, false);
+            }
+
             return entity;
         }
 

@@ -6,15 +6,23 @@ namespace BriveMex.MainUI.ViewModels
     using Common.UI;
     using Common.UITelerik.Classes;
     using Common.UITelerik.Interfaces;
+    using Microsoft.EntityFrameworkCore;
+    using System.Linq;
+    using System.Threading.Tasks;
 
     /// <summary>
-    /// Adds no behaviour of its own; it binds the base editor to the project's id, with the project
-    /// screen as parent.
+    /// Loads the project of its id, with its state, for the project screen's general tab.
     /// </summary>
     public class ProjectGeneralInfoViewModel : EntityEditorViewModelBase<Project, ProjectMainViewModel>
     {
         public ProjectGeneralInfoViewModel(ProjectMainViewModel parent, CommonUiServices services, int projectId) : base(parent, services, projectId)
         {
+        }
+
+        protected override Task<Project> ViewModelFromEntity(IDataContext context, bool minorRefresh)
+        {
+            var entity = context.GetQuery<Project>().Include(o => o.State).Where(o => o.Id == Id).FirstOrDefault();
+            return Task.FromResult(entity);
         }
     }
 }

@@ -1,6 +1,7 @@
 using Common.UI.Collections;
 using Common.UITelerik.Interfaces;
 using Microsoft.EntityFrameworkCore;
+using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.Interfaces;
@@ -125,6 +126,7 @@ namespace BriveMex.MainUI.ViewModels
             // Must run before AddRange below, which would otherwise register null command entries.
             InitializeCommands();
             Commands.AddRange(new DelegateCommand[] { SearchCommand, CancelCommand, SelectCustomerCommand });
+            UserActionTab = new UserActionTab(GetTranslation.Customers, new UserActionGroup(GetTranslation.Customers, new UserAction(GetTranslation.Select, Icons.Ok, SelectCustomerCommand)));
 
             IsAutoInvalidateEnabled = true;
         }
