@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using BriveMex.DataModel.Entities;
+using BriveMex.MainUI.Helpers;
+using BriveMex.MainUI.ViewModels;
+using BriveMex.Tests.DataModel;
+using Common.DataModel.Interfaces;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace BriveMex.Tests.MainUI
+{
+    [TestClass]
+    public class NewApartmentViewModelTests
+    {
+        private static IDataContextFactory Factory => TestDatabase.Factory;
+
+        private static House CreateHouse()
+        {
+            using (var context = Factory.GetContext())
+            {
+                var order = TestData.CreateOrder(context);
+                var house = new House { Name = TestData.Name("House"), ProjectId = order.ProjectId };
+                context.Add(house);
+                context.SaveChanges();
+                return house;
+            }
+        }
+
+        [TestMethod]
+        public void CreateHandsOutApartmentsStairByStairFloorByFloor()
+        {
+            var house = CreateHouse();
+            var services = new CommonUiServices(null, Factory, null, null, null, null, null);
+            var viewModel = new NewApartmentViewModel(null, services, house.ProjectId, house.Id) { SelectedHouse = house };
+            var row = viewModel.NewApartmentRowValues.Single();
+            row.Floor = "1-2";
+            row.Stairs = "A-B";
+            row.Apartments = "1-9";
+            row.DeliveryDate = new DateTime(2027, 3, 1);
+
+            viewModel.CreateCommand.Execute(null);
+
+            Assert.IsTrue(viewModel.DialogResult == true);
+            using (var context = Factory.GetContext())
+            {
+                var apartments = context.GetQuery<Apartment>().Where(x => x.HouseId == house.Id).OrderBy(x => x.Id).ToList()
+                    .Select(x => $"{x.Identifier}:{x.Stair}{x.Floor}").ToArray();
+                // Two apartments per stair floor, and the one left over goes to the first slot.
+                CollectionAssert.AreEqual(new[] { "1:A1", "2:A1", "3:A1", "4:A2", "5:A2", "6:B1", "7:B1", "8:B2", "9:B2" }, apartments);
+                Assert.IsTrue(context.GetQuery<Apartment>().Where(x => x.HouseId == house.Id).All(x => x.InitialDeliveryDate == new DateTime(2027, 3, 1)));
+            }
+        }
+    }
+}
