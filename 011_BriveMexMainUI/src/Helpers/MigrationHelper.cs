@@ -41,7 +41,17 @@ public class MigrationHelper
         {
             if (pendingMigrations.Any(x => x == EFCoreInitialCreateMigration))
             {
-                var result = await ((DbSet<OldMigrationHistory>)_dataContext.GetNonEntityQuery<OldMigrationHistory>()).FromSqlRaw("SELECT TOP 1 MigrationId FROM __MigrationHistory").ToListAsync();
+                List<OldMigrationHistory> result;
+                try
+                {
+                    result = await ((DbSet<OldMigrationHistory>)_dataContext.GetNonEntityQuery<OldMigrationHistory>()).FromSqlRaw("SELECT TOP 1 MigrationId FROM __MigrationHistory").ToListAsync();
+                }
+                catch (System.Data.Common.DbException)
+                {
+                    // A new database has no old history table (or no database yet): nothing to
+                    // upgrade with the older version first.
+                    result = new List<OldMigrationHistory>();
+                }
                 if (result.Count > 0)
                 {
                     var msg = Tomers.WPF.Localization.LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Text.DatabaseHasToMigratedWithOlderVersion", "Text", @"Tietokanta on ensin päivitettävä BriveMex:n versiolla 2019.4!");
