@@ -24,6 +24,7 @@ namespace BriveMex.Tests.FusionScripting
     [DoNotParallelize]
     public class FusionScriptingTests
     {
+        private FusionStandInSession _session;
         private string _folder;
         private string _catalogue;
         private ScriptManager _scripts;
@@ -32,34 +33,20 @@ namespace BriveMex.Tests.FusionScripting
         [TestInitialize]
         public void Setup()
         {
-            HostSystem.Restart();
-            _folder = Path.Combine(Path.GetTempPath(), "FusionScriptingTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            _catalogue = Path.Combine(_folder, "Demo.cat");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Catalogues", "Demo.cat"), _catalogue);
-            _scripts = new ScriptManager(IntPtr.Zero);
-            _system = (PPSystem)_scripts.WrapScriptObject(1801, NativeHeap.AddressOf(HostSystem.Current.PP));
-            using (var manager = new CatalogueManager())
-            using (var catalogue = manager.OpenCatalogue(_catalogue))
-            {
-                _system.CatLib.Add(catalogue);
-            }
+            _session = new FusionStandInSession("FusionScriptingTests");
+            _folder = _session.Folder;
+            _catalogue = _session.CatalogueFile;
+            _scripts = _session.Scripts;
+            _system = _session.System;
         }
 
         [TestCleanup]
         public void TearDown()
         {
-            _scripts.Dispose();
-            Directory.Delete(_folder, true);
+            _session.Dispose();
         }
 
-        private Room NewRoom(string name)
-        {
-            string file = Path.Combine(_folder, name + ".rom");
-            var created = _system.CreateNewRoomWithCatalogues(file, new List<int> { 1001 });
-            _system.CloseRoom(created);
-            return _system.OpenRoomForEditing(file);
-        }
+        private Room NewRoom(string name) => _session.NewRoom(name);
 
         [TestMethod]
         public void OpenCatalogue_ReadsUnitsTypesAndEntriesFromTheFile()

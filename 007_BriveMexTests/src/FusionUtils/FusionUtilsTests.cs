@@ -9,6 +9,7 @@ using Common.FusionUtils.Serialized;
 using Common.Utils;
 using Fusion.Scripting;
 using FusionHost;
+using BriveMex.Tests.FusionScripting;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace BriveMex.Tests.FusionUtils
@@ -22,6 +23,7 @@ namespace BriveMex.Tests.FusionUtils
     [DoNotParallelize]
     public class FusionUtilsTests
     {
+        private FusionStandInSession _session;
         private string _folder;
         private ScriptManager _scripts;
         private PPSystem _system;
@@ -29,34 +31,19 @@ namespace BriveMex.Tests.FusionUtils
         [TestInitialize]
         public void Setup()
         {
-            HostSystem.Restart();
-            _folder = Path.Combine(Path.GetTempPath(), "FusionUtilsTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_folder);
-            string catalogueFile = Path.Combine(_folder, "Demo.cat");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Catalogues", "Demo.cat"), catalogueFile);
-            _scripts = new ScriptManager(IntPtr.Zero);
-            _system = (PPSystem)_scripts.WrapScriptObject(1801, NativeHeap.AddressOf(HostSystem.Current.PP));
-            using (var manager = new CatalogueManager())
-            using (var catalogue = manager.OpenCatalogue(catalogueFile))
-            {
-                _system.CatLib.Add(catalogue);
-            }
+            _session = new FusionStandInSession("FusionUtilsTests");
+            _folder = _session.Folder;
+            _scripts = _session.Scripts;
+            _system = _session.System;
         }
 
         [TestCleanup]
         public void TearDown()
         {
-            _scripts.Dispose();
-            Directory.Delete(_folder, true);
+            _session.Dispose();
         }
 
-        private Room NewRoom(string name)
-        {
-            string file = Path.Combine(_folder, name + ".rom");
-            var created = _system.CreateNewRoomWithCatalogues(file, new List<int> { 1001 });
-            _system.CloseRoom(created);
-            return _system.OpenRoomForEditing(file);
-        }
+        private Room NewRoom(string name) => _session.NewRoom(name);
 
         private static ActionXml Action(FusionAction action, params (string Name, string Value)[] parameters)
         {
