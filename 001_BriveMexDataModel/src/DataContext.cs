@@ -223,6 +223,13 @@ namespace BriveMex.DataModel
         .WithOne(x => x.Project)
         .OnDelete(DeleteBehavior.Restrict);
 
+      // An address is always present, as with the old model's complex types: columns that are all
+      // NULL load as an empty Address, which can then be filled.
+      builder.Entity<Entities.Customer>().Navigation(x => x.Address).IsRequired();
+      builder.Entity<Entities.CustomerUnit>().Navigation(x => x.Address).IsRequired();
+      builder.Entity<Entities.House>().Navigation(x => x.Address).IsRequired();
+      builder.Entity<Entities.Project>().Navigation(x => x.Address).IsRequired();
+
       // Keyless types only map query results. They are never tracked and cannot be saved.
       builder.Entity<Models.NumberSequence>().HasNoKey().ToView(null);
       builder.Entity<Models.SequenceInfo>().HasNoKey().ToView(null);

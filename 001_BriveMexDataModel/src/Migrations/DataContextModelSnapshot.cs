@@ -2676,7 +2676,8 @@ namespace BriveMex.DataModel.Migrations
                                 .HasForeignKey("CustomerId");
                         });
 
-                    b.Navigation("Address");
+                    b.Navigation("Address")
+                        .IsRequired();
                 });
 
             modelBuilder.Entity("BriveMex.DataModel.Entities.CustomerUnit", b =>
@@ -2715,7 +2716,8 @@ namespace BriveMex.DataModel.Migrations
                                 .HasForeignKey("CustomerUnitId");
                         });
 
-                    b.Navigation("Address");
+                    b.Navigation("Address")
+                        .IsRequired();
 
                     b.Navigation("Customer");
                 });
@@ -2844,7 +2846,8 @@ namespace BriveMex.DataModel.Migrations
                                 .HasForeignKey("HouseId");
                         });
 
-                    b.Navigation("Address");
+                    b.Navigation("Address")
+                        .IsRequired();
 
                     b.Navigation("Project");
                 });
@@ -3053,7 +3056,8 @@ namespace BriveMex.DataModel.Migrations
                                 .HasForeignKey("ProjectId");
                         });
 
-                    b.Navigation("Address");
+                    b.Navigation("Address")
+                        .IsRequired();
 
                     b.Navigation("State");
                 });

@@ -24,6 +24,7 @@ namespace Common.UITelerik.Classes
         private readonly object _busySync = new object();
         private bool _instanceIsBusy;
         private int _busyChildren;
+        private int _refreshes;
         private bool? _dialogResult;
 
         /// <summary>
@@ -98,9 +99,10 @@ namespace Common.UITelerik.Classes
         public bool SetParentAsBusy { get; set; }
 
         /// <summary>
-        /// Busy by this view model's own work, not by a child's.
+        /// Busy by this view model's own work, not by a child's: also while a refresh runs, whether
+        /// or not it shows the busy indicator.
         /// </summary>
-        public bool InstanceIsBusy => _instanceIsBusy;
+        public bool InstanceIsBusy => _instanceIsBusy || Volatile.Read(ref _refreshes) > 0;
 
         /// <summary>
         /// Busy by its own work or by a child that has SetParentAsBusy.
@@ -305,12 +307,14 @@ namespace Common.UITelerik.Classes
             {
                 if (busyIndicator)
                     IsBusy = true;
+                Interlocked.Increment(ref _refreshes);
                 try
                 {
                     await Task.Run(() => OnRefresh(minorRefresh));
                 }
                 finally
                 {
+                    Interlocked.Decrement(ref _refreshes);
                     if (busyIndicator)
                         IsBusy = false;
                 }
