@@ -180,7 +180,9 @@ namespace BriveMex.MainUI.ViewModels
 		}
 
 		/// <summary>
-		/// Hooks every current option so edits to an option rebuild the default-value editor.
+		/// Hooks every current option so edits to an option rebuild the default-value editor, and
+		/// hands the change on at once: a handler subscribed here would miss the first change after
+		/// Items is replaced, such as the removal of a drop.
 		/// </summary>
 		public override void OnItemsCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
@@ -190,8 +192,7 @@ namespace BriveMex.MainUI.ViewModels
 				enumValue.PropertyChanged += EnumValue_PropertyChanged;
 			}
 
-			Items.CollectionChanged -= CustomFieldEnumValues_CollectionChanged;
-			Items.CollectionChanged += CustomFieldEnumValues_CollectionChanged;
+			CustomFieldEnumValues_CollectionChanged(Items, e);
 		}
 
 		/// <summary>
