@@ -243,7 +243,7 @@ namespace BriveMex.MainUI.Models
             }
 
             if (openReport)
-                new Process { StartInfo = { FileName = outputPath } }.Start();
+                new Process { StartInfo = { FileName = outputPath, UseShellExecute = true } }.Start();
             // False when a report syntax error dialog was shown, true otherwise.
             return !errorShown;
         }

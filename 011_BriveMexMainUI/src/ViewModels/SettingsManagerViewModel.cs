@@ -208,7 +208,7 @@ namespace BriveMex.MainUI.ViewModels
             var tempFile = Entity.File.SaveWithTempFileName(".docx");
             var process = new System.Diagnostics.Process
             {
-                StartInfo = new System.Diagnostics.ProcessStartInfo { FileName = tempFile },
+                StartInfo = new System.Diagnostics.ProcessStartInfo { FileName = tempFile, UseShellExecute = true },
                 EnableRaisingEvents = true,
             };
             process.Start();
