@@ -84,7 +84,8 @@ namespace Common.DataModel
 
         /// <summary>
         /// Each call returns a new context, which the caller must dispose. Returns null for an
-        /// unknown provider.
+        /// unknown provider. Only a context asked for lazy loading gets lazy-loading proxies, since
+        /// DataExtensions.CopyDatabaseFieldsFrom can't clone a proxy.
         /// </summary>
         public IDataContext GetContext(bool startTransaction = false, bool lazyLoadingEnabled = false)
         {
@@ -95,11 +96,15 @@ namespace Common.DataModel
                 case MsSqlProviderName:
                     var optionsBuilder1 = new DbContextOptionsBuilder<TDataContext>();
                     optionsBuilder1.UseSqlServer(ConnectionString);
+                    if (lazyLoadingEnabled)
+                        optionsBuilder1.UseLazyLoadingProxies();
                     dataContext = _createNewContext(optionsBuilder1, _writeToLog, startTransaction, lazyLoadingEnabled);
                     break;
                 case MySqlProviderName:
                     var optionsBuilder2 = new DbContextOptionsBuilder<TDataContext>();
                     optionsBuilder2.UseMySQL(ConnectionString);
+                    if (lazyLoadingEnabled)
+                        optionsBuilder2.UseLazyLoadingProxies();
                     dataContext = _createNewContext(optionsBuilder2, _writeToLog, startTransaction, lazyLoadingEnabled);
                     break;
             }

@@ -25,7 +25,7 @@ namespace BriveMex.Tests.DataModel
 
         public static DataContext CreateContext(DbContextOptionsBuilder<DataContext> optionsBuilder, BaseDataContext.WriteToLog log, bool startTransaction, bool lazyLoadingEnabled)
         {
-            return new DataContext(optionsBuilder.Options, log, NullLoggerFactory.Instance, startTransaction);
+            return new DataContext(optionsBuilder.Options, log, NullLoggerFactory.Instance, startTransaction) { LazyLoadingEnabled = lazyLoadingEnabled };
         }
 
         public static IDataContextFactory Factory
