@@ -98,5 +98,30 @@ namespace BriveMex.Tests
             Assert.AreEqual(10, row.SaleDiscountPercent.Value.Value, 0.0001);
             Assert.AreEqual(56.25, row.Total.Value.Value, 0.0001);
         }
+
+        // A cost price edit keeps the margin and the sale discount, and recalculates the rest.
+        [TestMethod]
+        [TestCategory("WindowsDesktop")]
+        public void EditingTheCostPriceKeepsTheMarginAndRecalculatesTheRow()
+        {
+            var context = new DummyContext();
+            var order = new Order();
+            context.Add(order);
+            var group = new PricingGroup();
+            var provider = new PriceRowProvider(new PricingParameters(new List<UnitsWithQuantity>(), new[] { order.Id }, 1), context, order.Id, false);
+            var pricingRow = new PricingRow { PurchaseDiscountPercent = 50, GrossProfitPercent = 10 };
+            var row = new PriceRow(provider, group, new[] { new PriceSource(group, order.Id, 1, new Unit { Id = 1, UnitPrice = 100 }) }, pricingRow, null);
+
+            row.CostPrice.Value = 60;
+            // Cost 60 of 100 is a 40 % purchase discount; at a 10 % margin it sells at 66.6666.
+            Assert.AreEqual(40, row.PurchaseDiscountPercent.Value.Value, 0.0001);
+            Assert.AreEqual(10, row.ProfitPercent.Value.Value, 0.0001);
+            Assert.AreEqual(66.6666, row.SuggestedPrice.Value.Value, 0.0001);
+            Assert.AreEqual(66.6666, row.Total.Value.Value, 0.0001);
+
+            // The row still recalculates after the edit.
+            row.SaleDiscountPercent.Value = 10;
+            Assert.AreEqual(60, row.Total.Value.Value, 0.0001);
+        }
     }
 }

@@ -236,12 +236,12 @@ namespace BriveMex.CommonLib.Pricing
                 new RequiredCell(PurchaseDiscountPercent, true, true)
             );
             ((PriceRowCell)Multiplier1).SetRequiredCells(
-                new RequiredCell((PriceRowCell)CostPrice, false),
+                new RequiredCell((PriceRowCell)CostPrice, causesRecalculation: false),
                 new RequiredCell(new[] { SuggestedPrice, (PriceRowCell)ProfitMoney, (PriceRowCell)ProfitPercent }, strongRef: false)
             );
 
             ((PriceRowCell)ProfitPercent).SetRequiredCells(
-                new RequiredCell((PriceRowCell)CostPrice, false),
+                new RequiredCell((PriceRowCell)CostPrice, causesRecalculation: false),
                 new RequiredCell(new[] { SuggestedPrice, (PriceRowCell)ProfitMoney, (PriceRowCell)Multiplier1 }, strongRef: false)
             );
             ((PriceRowCell)ProfitMoney).SetRequiredCells(
@@ -255,7 +255,7 @@ namespace BriveMex.CommonLib.Pricing
                 new RequiredCell(new[] { (PriceRowCell)ProfitPercent, (PriceRowCell)ProfitMoney, (PriceRowCell)Multiplier1 }, strongRef: false)
             );
             SaleDiscountPercent.SetRequiredCells(
-                new RequiredCell(SuggestedPrice, false),
+                new RequiredCell(SuggestedPrice, causesRecalculation: false),
                 new RequiredCell(new[] { (PriceRowCell)Total }, strongRef: false)
             );
             SaleProfitPercent.SetRequiredCells(

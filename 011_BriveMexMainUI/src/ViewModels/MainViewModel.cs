@@ -1265,7 +1265,7 @@ namespace BriveMex.MainUI.ViewModels
                                 }
                             }
 
-                            provider.Initialize(false);
+                            provider.Initialize(true);
                         }
                         else if (SelectedDeliveryMainViewModel != null)
                         {
