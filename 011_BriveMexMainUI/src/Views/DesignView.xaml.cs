@@ -3,6 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using BriveMex.MainUI.ViewModels;
+using Microsoft.Xaml.Behaviors;
+using BriveMex.MainUI.Attached;
 
 namespace BriveMex.MainUI.Views
 {
@@ -14,6 +16,8 @@ namespace BriveMex.MainUI.Views
         public DesignView()
         {
             InitializeComponent();
+            // Runs the view model's LoadedCommand each time the view is shown or gets another view model.
+            Interaction.GetBehaviors(this).Add(new DataContextChangedBehavior());
         }
 
         private void RadAutoCompleteBox_KeyDown(object sender, KeyEventArgs e)

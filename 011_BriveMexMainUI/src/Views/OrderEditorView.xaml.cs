@@ -2,6 +2,7 @@ using BriveMex.MainUI.Attached;
 using BriveMex.MainUI.Models;
 using BriveMex.MainUI.ViewModels;
 using Telerik.Windows.Controls;
+using Microsoft.Xaml.Behaviors;
 
 namespace BriveMex.MainUI.Views;
 /// <summary>
@@ -11,11 +12,13 @@ public partial class OrderEditorView
 {
     #region Constructors
     /// <summary>
-    /// Only loads the XAML-defined content. There is no code-behind logic.
+    /// Loads the XAML-defined content; the behavior runs the editor's LoadedCommand, which loads
+    /// the order, each time the view is shown or gets another editor.
     /// </summary>
     public OrderEditorView()
     {
         InitializeComponent();
+        Interaction.GetBehaviors(this).Add(new DataContextChangedBehavior());
     }
     #endregion
 }
