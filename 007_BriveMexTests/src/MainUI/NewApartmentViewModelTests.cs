@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using BriveMex.DataModel.Entities;
 using BriveMex.MainUI.Helpers;
 using BriveMex.MainUI.ViewModels;
@@ -49,6 +50,28 @@ namespace BriveMex.Tests.MainUI
                 CollectionAssert.AreEqual(new[] { "1:A1", "2:A1", "3:A1", "4:A2", "5:A2", "6:B1", "7:B1", "8:B2", "9:B2" }, apartments);
                 Assert.IsTrue(context.GetQuery<Apartment>().Where(x => x.HouseId == house.Id).All(x => x.InitialDeliveryDate == new DateTime(2027, 3, 1)));
             }
+        }
+
+        [TestMethod]
+        public async Task ViewStartListsTheProjectsHousesAndEnablesCreate()
+        {
+            // NewApartmentView runs the view model's LoadedCommand (a refresh) when the dialog opens.
+            StringAssert.Contains(CompiledViews.Markup("NewApartmentView"), "LoadedCommand");
+            var house = CreateHouse();
+            var services = new CommonUiServices(null, Factory, null, null, null, null, null);
+            var viewModel = new NewApartmentViewModel(null, services, house.ProjectId, house.Id);
+            var row = viewModel.NewApartmentRowValues.Single();
+            row.Floor = "1";
+            row.Stairs = "A";
+            row.Apartments = "1-2";
+            Assert.IsFalse(viewModel.CreateCommand.CanExecute(null));
+
+            viewModel.LoadedCommand.Execute(null);
+            (await viewModel.RefreshLock.WaitAsync()).Dispose();
+
+            Assert.AreEqual(house.Id, viewModel.Houses.Single().Id);
+            Assert.AreEqual(house.Id, viewModel.SelectedHouse.Id);
+            Assert.IsTrue(viewModel.CreateCommand.CanExecute(null));
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using Microsoft.Xaml.Behaviors;
+using BriveMex.MainUI.Attached;
 
 namespace BriveMex.MainUI.Views
 {
@@ -10,6 +12,8 @@ namespace BriveMex.MainUI.Views
         public AboutView()
         {
             InitializeComponent();
+            // Runs the view model's LoadedCommand each time the view is shown or gets another view model.
+            Interaction.GetBehaviors(this).Add(new DataContextChangedBehavior());
         }
     }
 }
