@@ -125,7 +125,8 @@ namespace BriveMex.Tests.FusionWebIntegration
             // No extra hole: the template's extra holes are cleared.
             Assert.That(worktop.ParameterReplacements[10072], Is.EqualTo(0.01));
             Assert.That(worktop.ParameterReplacements[10082], Is.EqualTo(0.01));
-            Assert.That(worktop.RetailPrice, Is.EqualTo(1234.50));
+            // Stored in cents, rounded: truncating would give 1024.09.
+            Assert.That(worktop.RetailPrice, Is.EqualTo(1024.10));
             Assert.That(worktop.VATCategory, Is.EqualTo(1));
             Assert.That(session.Room.VATProfileName, Is.EqualTo("ALV 24 %"));
             Assert.That(worktop.SubItems.Select(x => x.OrderCode), Is.EqualTo(new[] { "VESILUKKO" }));
@@ -162,7 +163,7 @@ namespace BriveMex.Tests.FusionWebIntegration
             Assert.That(new[] { panel.Width, panel.Length, panel.Height }, Is.EqualTo(new[] { 8.0, 1200.0, 600.0 }));
             // The high lower cabinet's 880 plus 30 wins over the worktop top.
             Assert.That(panel.Z, Is.EqualTo(910.0));
-            Assert.That(panel.RetailPrice, Is.EqualTo(250.0));
+            Assert.That(panel.RetailPrice, Is.EqualTo(19.99));
             Assert.That(session.Room.VATProfileName, Is.EqualTo("ALV 24 %"));
         }
     }

@@ -693,7 +693,7 @@ namespace FusionExtensions.FusionWebIntegration
         Distance newTempX = new Distance(curPosX.Value + Math.Cos(2 * Math.PI * curOrientationZ / 360f) * aldavexInfo.Length);
         Distance newTempY = new Distance(curPosY.Value + Math.Sin(2 * Math.PI * curOrientationZ / 360f) * aldavexInfo.Length);
         CurRoom.SetCursorPosition(newTempX, newTempY, curPosZ);
-        curRoomObj.SetRetailPrice((int)(price * 100));
+        curRoomObj.SetRetailPrice((int)((price + 0.005) * 100));
         curRoomObj.SetVATCategory(1);
         var vatProfiles = CurRoom.GetSystem().GetVATProfileNames();
         if (vatProfiles.Count > 0 && string.IsNullOrEmpty(CurRoom.VATProfileName))

@@ -18,9 +18,9 @@ namespace FusionHostExample
             { "LedcutIntegration", new object[] { "LC-2026-0042", 150.0, LedcutJson } },
             // Seven worktop: A sink, 2400 long, 30 thick, left-handed, heightened edge against the
             // wall, sink 300 from the left end, 600 wide, mixer hole in the middle; plus a water trap.
-            { "AldavexDesignerIntegration", new object[] { "A2400-V-0300NM0000", "1234.50", "PLAN2026", "VESILUKKO" } },
+            { "AldavexDesignerIntegration", new object[] { "A2400-V-0300NM0000", "1024.10", "PLAN2026", "VESILUKKO" } },
             // A smooth back panel 1200 by 600, print 5.
-            { "AldavexBackPanelIntegration", new object[] { "PASX1200X060005", "250.00", "", "" } },
+            { "AldavexBackPanelIntegration", new object[] { "PASX1200X060005", "19.99", "", "" } },
         };
 
         /// <summary>What the page sends when the user cancels in it, for pages that have a cancel.</summary>

@@ -243,8 +243,8 @@ namespace FusionExtensions.AldavexBackPanelIntegration
                     CurRoom.SetCursorPosition(newCursorX, newCursorY, instZ);
                     roomObj.SetObjectPos(instX, instY, instZ);
 
-                    // The price is stored in hundredths and truncated: 12.345 gives 1234.
-                    roomObj.SetRetailPrice((int)(price * 100));
+                    // The price is stored in hundredths, rounded: 19.99 gives 1999.
+                    roomObj.SetRetailPrice((int)((price + 0.005) * 100));
                     roomObj.SetVATCategory(1);
                     ReadOnlyCollection<string> vatProfilesNames = CurRoom.GetSystem().GetVATProfileNames();
                     // A VAT profile is set only when the room has none, and then it is the first
