@@ -84,7 +84,7 @@ namespace BriveMex.MainUI.ViewModels
         internal void SetError(string value)
         {
             _error = value;
-            OnPropertyChanged();
+            OnPropertyChanged(nameof(Error));
         }
         #endregion
         #endregion
