@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BriveMex.DataModel.Models;
 using Tomers.WPF.Localization;
 
@@ -44,13 +45,14 @@ namespace BriveMex.CommonLib.Helpers
         }
 
         /// <summary>
-        /// Ordered by underlying enum value. A stage added to the enum without a case in AsString
-        /// makes this throw.
+        /// One entry per stage (the enum's alias names share their stage's value), ordered by
+        /// underlying enum value. A stage added to the enum without a case in AsString makes this
+        /// throw.
         /// </summary>
         public static List<string> ToList()
         {
             var list = new List<string>();
-            foreach (OrderStage value in Enum.GetValues(typeof(OrderStage)))
+            foreach (OrderStage value in Enum.GetValues(typeof(OrderStage)).Cast<OrderStage>().Distinct())
             {
                 list.Add(AsString(value));
             }

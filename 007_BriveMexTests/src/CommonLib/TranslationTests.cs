@@ -54,5 +54,14 @@ namespace BriveMex.Tests.CommonLib
                 Assert.AreEqual(column, PricingColumnTypeExtensions.FromString(column.AsString()));
             }
         }
+
+        [TestMethod]
+        public void TheStageListHasOneEntryPerStageInStageOrder()
+        {
+            // The delivery batch dialogs index this list by stage and default to its last entry.
+            var stages = OrderStageExtensions.ToList();
+            CollectionAssert.AreEqual(new[] { "Ennakkotarjous", "Tarjous", "Tilaus" }, stages);
+            Assert.AreEqual(OrderStage.Order, (OrderStage)(stages.Count - 1));
+        }
     }
 }
