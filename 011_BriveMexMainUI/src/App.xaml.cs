@@ -100,6 +100,7 @@ namespace BriveMex.MainUI
             {
                 if (!await new MigrationHelper(context, dialogService, _log).Migrate())
                     return false;
+                ProjectState.AddDefaultStates(context);
             }
 
             // The licence: the floating licence service when its address is set, else the local

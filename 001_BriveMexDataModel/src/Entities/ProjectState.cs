@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using Common.DataModel.Interfaces;
 
 namespace BriveMex.DataModel.Entities
 {
@@ -15,5 +17,20 @@ namespace BriveMex.DataModel.Entities
         public virtual string Name { get; set; }
 
         public virtual ICollection<Project> Projects { get; set; }
+
+        /// <summary>
+        /// A project needs a state, so the start gives an empty table these, in this order.
+        /// </summary>
+        public static void AddDefaultStates(IDataContext context)
+        {
+            if (context.GetQuery<ProjectState>().Any())
+                return;
+            string[] names = { "Uusi", "Käynnissä", "Valmis" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                context.Add(new ProjectState { Index = i, Name = names[i] });
+            }
+            context.SaveChanges();
+        }
     }
 }
