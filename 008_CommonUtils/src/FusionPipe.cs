@@ -8,7 +8,8 @@ namespace Common.Utils
 {
 	/// <summary>
 	/// One message per connection: a sender connects, writes one serialized object and disconnects.
-	/// The listener reads it to end of stream and then opens a fresh server instance.
+	/// The listener reads it to end of stream and opens a fresh server instance (off Windows, before
+	/// reading).
 	/// </summary>
 	public class FusionPipe<TPipeObject> where TPipeObject: SerializableXmlObject<TPipeObject>
 	{
@@ -137,12 +138,21 @@ namespace Common.Utils
 					try {
 						WriteMessage("Received data");
 						Func<TPipeObject, Task> pipeCallback = (Func<TPipeObject, Task>)ar.AsyncState;
-						_pipeServer.EndWaitForConnection(ar);
+						NamedPipeServerStream pipeServer = _pipeServer;
+						pipeServer.EndWaitForConnection(ar);
 
-						using (System.IO.StreamReader streamReader = new System.IO.StreamReader(_pipeServer)) {
+						// Off Windows the instances share one listening socket, which closes with
+						// the last instance and drops the senders waiting on it: the next instance
+						// listens before this one is read. On Windows a sender waits for it.
+						if (!OperatingSystem.IsWindows()) {
+							_pipeServer = null;
+							CreatePipeServerStream(pipeCallback);
+						}
+
+						using (System.IO.StreamReader streamReader = new System.IO.StreamReader(pipeServer)) {
 							// ReadToEnd returns only when the sender closes its end. Empty text,
 							// as sent for a null object, ends the loop without a callback.
-							while ((_pipeServer != null && _pipeServer.IsConnected) && streamReader.ReadToEnd() is string serverString && !string.IsNullOrEmpty(serverString)) {
+							while (pipeServer.IsConnected && streamReader.ReadToEnd() is string serverString && !string.IsNullOrEmpty(serverString)) {
 								TPipeObject pipeObject = GetCallbackObject(serverString);
 								// The callback is not awaited, so a slow handler does not hold the
 								// reading lock. Its failures do not reach the catch below.
@@ -150,11 +160,13 @@ namespace Common.Utils
 							}
 						}
 						
-						_pipeServer.Dispose();
-						_pipeServer = null;
+						pipeServer.Dispose();
 
 						// A new instance is needed to accept the next sender.
-						CreatePipeServerStream(pipeCallback);
+						if (OperatingSystem.IsWindows()) {
+							_pipeServer = null;
+							CreatePipeServerStream(pipeCallback);
+						}
 					} catch (Exception ex) {
 						WriteError("CreateCallbackObjectFromStream Exception!", ex);
 					}
