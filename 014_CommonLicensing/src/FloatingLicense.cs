@@ -209,7 +209,9 @@ namespace Common.Licensing
                 Services.Get<IMessage>().ShowDialog(messsage, Common.UI.Windows.MessageType.Error);
                 return false;
             }
-            catch (EndpointNotFoundException ex)
+            // .NET's WCF reports a refused connection as a CommunicationException around the
+            // HttpRequestException, where the .NET Framework's gave EndpointNotFoundException.
+            catch (CommunicationException ex) when (ex is EndpointNotFoundException || ex.InnerException is System.Net.Http.HttpRequestException)
             {
                 var messsage = LanguageDictionary.Current.Translate<string>("Loc.Common.Licensing.EndpointNotFound", "Text", "The floating license service count not be reached. Make sure that it is online and accessible from this computer.");
 

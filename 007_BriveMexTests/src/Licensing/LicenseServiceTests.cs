@@ -75,6 +75,7 @@ namespace BriveMex.Tests.Licensing
 
             Assert.IsFalse(licence.CheckLicense());
             Assert.AreEqual(1, _messages.Calls.Count);
+            StringAssert.Contains(_messages.Texts("ShowDialog").Single(), "not be reached");
         }
 
         [TestMethod]
