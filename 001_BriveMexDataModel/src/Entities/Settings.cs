@@ -1,5 +1,6 @@
 using Common.DataModel.Interfaces;
 using Common.DataModel.Models;
+using Microsoft.EntityFrameworkCore;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
@@ -45,7 +46,8 @@ namespace BriveMex.DataModel.Entities
 
 		/// <summary>
 		/// Reads the setting as T. A missing setting is created with the default value and type,
-		/// saved at once, and the default is returned.
+		/// saved at once, and the default is returned. When another context saves the same key
+		/// first (the key is unique), its row is read instead.
 		/// </summary>
 		public static T GetExistingOrNew<T>(IDataContext context, string key, T defaultValue, Models.SettingType settingType = Models.SettingType.Text)
 		{
@@ -54,8 +56,18 @@ namespace BriveMex.DataModel.Entities
 			{
 				settings = new Settings { Key = key, Value = Convert.ToString(defaultValue, CultureInfo.InvariantCulture), SettingType = settingType };
 				context.Add(settings);
-				context.SaveChanges();
-				return defaultValue;
+				try
+				{
+					context.SaveChanges();
+					return defaultValue;
+				}
+				catch (DbUpdateException)
+				{
+					context.Detach(settings);
+					settings = context.GetQuery<Settings>().FirstOrDefault(o => o.Key == key);
+					if (settings == null)
+						throw;
+				}
 			}
 			return (T)Convert.ChangeType(settings.Value, typeof(T), CultureInfo.InvariantCulture);
 		}
