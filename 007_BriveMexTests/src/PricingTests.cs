@@ -73,11 +73,8 @@ namespace BriveMex.Tests
             }
         }
 
-        // Total and SaleDiscountPercent each list the other among their inputs: an edit of either
-        // recalculates the row once and returns.
-        [TestMethod]
-        [TestCategory("WindowsDesktop")]
-        public void EditingTheDiscountAndTheMarginRecalculatesTheRowAndStops()
+        // One unit of 100 at a 50 % purchase discount and a 10 % margin.
+        private static PriceRow CreateRow()
         {
             var context = new DummyContext();
             var order = new Order();
@@ -85,7 +82,16 @@ namespace BriveMex.Tests
             var group = new PricingGroup();
             var provider = new PriceRowProvider(new PricingParameters(new List<UnitsWithQuantity>(), new[] { order.Id }, 1), context, order.Id, false);
             var pricingRow = new PricingRow { PurchaseDiscountPercent = 50, GrossProfitPercent = 10 };
-            var row = new PriceRow(provider, group, new[] { new PriceSource(group, order.Id, 1, new Unit { Id = 1, UnitPrice = 100 }) }, pricingRow, null);
+            return new PriceRow(provider, group, new[] { new PriceSource(group, order.Id, 1, new Unit { Id = 1, UnitPrice = 100 }) }, pricingRow, null);
+        }
+
+        // Total and SaleDiscountPercent each list the other among their inputs: an edit of either
+        // recalculates the row once and returns.
+        [TestMethod]
+        [TestCategory("WindowsDesktop")]
+        public void EditingTheDiscountAndTheMarginRecalculatesTheRowAndStops()
+        {
+            var row = CreateRow();
 
             row.SaleDiscountPercent.Value = 10;
             // 55.5555 less 10 % sells at cost, 50.
@@ -104,13 +110,7 @@ namespace BriveMex.Tests
         [TestCategory("WindowsDesktop")]
         public void EditingTheCostPriceKeepsTheMarginAndRecalculatesTheRow()
         {
-            var context = new DummyContext();
-            var order = new Order();
-            context.Add(order);
-            var group = new PricingGroup();
-            var provider = new PriceRowProvider(new PricingParameters(new List<UnitsWithQuantity>(), new[] { order.Id }, 1), context, order.Id, false);
-            var pricingRow = new PricingRow { PurchaseDiscountPercent = 50, GrossProfitPercent = 10 };
-            var row = new PriceRow(provider, group, new[] { new PriceSource(group, order.Id, 1, new Unit { Id = 1, UnitPrice = 100 }) }, pricingRow, null);
+            var row = CreateRow();
 
             row.CostPrice.Value = 60;
             // Cost 60 of 100 is a 40 % purchase discount; at a 10 % margin it sells at 66.6666.
