@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BriveMex.DataModel.Entities;
@@ -10,7 +9,6 @@ using BriveMex.Tests.DataModel;
 using BriveMex.Tests.Licensing;
 using Common.DataModel.Interfaces;
 using Common.Licensing;
-using Common.UI.ServiceLocator;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
@@ -27,9 +25,9 @@ namespace BriveMex.Tests.MainUI
 
         private static CommonUiServices Services()
         {
-            // The refusing local licence (no licence file): the test starts behind the licence check.
-            var config = new LocalLicenseConfig("<AuthenticatedLicenseParameters/>", "http://127.0.0.1:9/auth", Path.GetTempPath(), "missing.lic", "evaluation", "waiting");
-            return new CommonUiServices(null, Factory, null, null, new LocalLicense(config, null, CallRecorder<IMessage>.Create().Service), null, null);
+            // The licence answers no to every feature, as OrderEditorViewModelTests' does: the test
+            // starts behind the licence check.
+            return new CommonUiServices(null, Factory, null, null, CallRecorder<ILicenseService>.Create().Service, null, null);
         }
 
         private static Address FullAddress() => new Address { Street = "Katu 1", Index = "00100", PostOffice = "Helsinki", City = "Helsinki", Country = "Suomi" };
