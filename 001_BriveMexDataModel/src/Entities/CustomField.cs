@@ -51,8 +51,8 @@ namespace BriveMex.DataModel.Entities
         {
             get
             {
-                // Type.GetType returns null when the name cannot be resolved.
-                return Type.GetType(TableTypeText);
+                // A short name (as GetExistingOrNew stores it) is looked up among the entities.
+                return Type.GetType(TableTypeText) ?? typeof(CustomField).Assembly.GetType($"{typeof(CustomField).Namespace}.{TableTypeText}");
             }
         }
         #endregion
