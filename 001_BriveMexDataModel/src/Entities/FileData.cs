@@ -106,7 +106,7 @@ namespace BriveMex.DataModel.Entities
                     // a reference to it is saved.
                     if (autoCleanEnabled)
                     {
-                        CleanFiles(context, existingFile);
+                        CleanFiles(context, (existingFiles ?? new List<FileData>()).Concat(new[] { existingFile }).ToArray());
                     }
                     if (existingFiles != null)
                     {
@@ -129,7 +129,7 @@ namespace BriveMex.DataModel.Entities
             if (autoCleanEnabled)
             {
                 // The new row has no references yet, so it is excluded from its own cleanup.
-                CleanFiles(context, newFile);
+                CleanFiles(context, existingFiles?.ToArray() ?? new[] { newFile });
             }
             return newFile;
         }
@@ -165,6 +165,7 @@ namespace BriveMex.DataModel.Entities
                 var unusedFiles = context.GetQuery<FileData>().Where(x => !validFileIds.Contains(x.Id)
                                                                     && !x.DesignsWithRomFiles.Any()
                                                                     && !x.DesignsWithImageFiles.Any()
+                                                                    && !x.DesignImages.Any()
                                                                     && !x.ReportTemplates.Any()
                                                                     && !x.Images.Any())
                     .Select(x => new { x.Id, x.ModifiedDate }).Take(1000).ToList();

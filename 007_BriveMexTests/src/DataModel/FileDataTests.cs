@@ -113,6 +113,31 @@ namespace BriveMex.Tests.DataModel
         }
 
         [TestMethod]
+        public void CleanFilesKeepsFileUsedOnlyAsDesignImage()
+        {
+            int designId, imageId;
+            using (var context = Factory.GetContext())
+            {
+                var design = TestData.CreateDesign(context, TestData.CreateOrder(context));
+                var image = FileData.AddFile("images", $"{TestData.Name("image")}.png", NewContent(), context, false, autoCleanEnabled: false);
+                design.OtherImages.Add(image);
+                context.SaveChanges();
+                designId = design.Id;
+                imageId = image.Id;
+            }
+            using (var context = Factory.GetContext())
+            {
+                FileData.CleanFiles(context);
+                context.SaveChanges();
+            }
+            Assert.IsTrue(Exists(imageId));
+            using (var context = Factory.GetContext())
+            {
+                Assert.IsTrue(context.GetQuery<Design>().Any(x => x.Id == designId && x.DesignImages.Any(i => i.ImageId == imageId)));
+            }
+        }
+
+        [TestMethod]
         public void SaveAsTemporaryFileWritesDataUnderASafeUniqueName()
         {
             var data = NewContent();
