@@ -31,7 +31,7 @@ namespace BriveMex.DataModel.Entities
         /// </summary>
         public override string ToString()
         {
-            return $"({Value.DltEntryId}:{string.Join(",", OrderedColorIds)})";
+            return $"({Value.DltEntryId}:{string.Join(",", OrderedColorIds ?? new List<int>())})";
         }
     }
 }

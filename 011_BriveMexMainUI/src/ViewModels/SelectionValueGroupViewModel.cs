@@ -63,7 +63,7 @@ namespace BriveMex.MainUI.ViewModels
                 // ToString are dropped, keeping the first.
                 List<SelectedSelectionValue> otherValues = d.PrivateStyles.SelectMany(x => x.SelectedSelectionValues).Where(x => 
                 {
-                    return x.Value.SelectionType.DltTypeId == SelectionType.DltTypeId && (x.ValueId != selectionValue.Value.Id || !x.OrderedColorIds.SequenceEqual(selectionValue.OrderedColorIds));
+                    return x.Value.SelectionType.DltTypeId == SelectionType.DltTypeId && (x.ValueId != selectionValue.Value.Id || !(x.OrderedColorIds ?? new List<int>()).SequenceEqual(selectionValue.OrderedColorIds ?? new List<int>()));
                 }).GroupBy(x => x.ToString()).Select(x => x.First()).ToList();
 
                 // Designs with no other values end up in no group.
