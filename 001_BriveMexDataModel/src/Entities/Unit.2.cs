@@ -211,6 +211,8 @@ namespace BriveMex.DataModel.Entities
         /// </summary>
         public Color GetColorWithColorLinkName(string colorLinkName)
         {
+	        if (PricingTypeValue == null)
+		        return null;
 	        return Style.SelectedSelectionValues.SelectMany(x => x.SelectedColors).Where(x => x.ColorLink.Name == colorLinkName).Select(x => x.Color).FirstOrDefault(x => x.ValueColorLinks.Any(y => y.SelectionValueId == PricingTypeValue.Id));
         }
 
