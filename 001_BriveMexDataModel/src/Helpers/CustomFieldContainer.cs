@@ -420,7 +420,7 @@ namespace BriveMex.DataModel.Helpers
 
                 try
                 {
-                    result = Convert.ChangeType(value, type);
+                    result = Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
                 }
                 catch
                 {
