@@ -17,11 +17,11 @@ namespace BriveMex.DataModel.Helpers
 		public UnitsWithQuantity(int quantity, IEnumerable<Unit> units)
 		{
 			this.Quantity = quantity;
-			foreach(Unit unit in units)
+			this.Units = units.ToArray();
+			foreach(Unit unit in this.Units)
 			{
 				unit.TotalAmount = unit.Amount * quantity;
 			}
-			this.Units = units.ToArray();
 		}
 
 	}
