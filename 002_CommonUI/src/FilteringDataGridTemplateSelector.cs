@@ -73,6 +73,16 @@ namespace Common.UI
                 {
                     DataGridItemsSourceChanged(dataGrid, column, dataGridColumnHeader);
                 }
+                else
+                {
+                    RoutedEventHandler loadedHandler = null;
+                    loadedHandler = (sender, args) =>
+                    {
+                        dataGrid.Loaded -= loadedHandler;
+                        DataGridItemsSourceChanged(dataGrid, column, dataGridColumnHeader);
+                    };
+                    dataGrid.Loaded += loadedHandler;
+                }
             }
             else
             {
@@ -104,7 +114,7 @@ namespace Common.UI
             // Drops values that are blank or whitespace, removes duplicates and sorts, e.g.
             // "b","a","b"," " becomes ["a","b"].
             FilteringDataGrid.SetPossibleFilterValues(dataGridColumnHeader, values.Where(
-                       o => !String.IsNullOrWhiteSpace(o.ToString())).Distinct().OrderBy(o => o).ToList());
+                       o => o != null && !String.IsNullOrWhiteSpace(o.ToString())).Distinct().OrderBy(o => o).ToList());
         }
 
     }
