@@ -185,9 +185,12 @@ namespace Common.UI.Helpers
         {
             // The child is appended to Children before GetIndex runs, because GetIndex locates it
             // by its position among its siblings. parent and its Children must be non-null, and
-            // Children must implement IList. Level of newChild is not set here.
+            // Children must implement IList. Level of newChild is set from parent.
             HandleNewItem(newChild);
+            newChild.Level = parent.Level + 1;
             ((IList)parent.Children).Add(newChild);
+            if (!parent.IsExpanded || !_CollectionAsList.Contains(parent))
+                return;
             //sort that is being done every time add item is being added
             //is very costly, which is why in our case Index should be calculated 
             //and item should be added to a specific index.
@@ -240,13 +243,15 @@ namespace Common.UI.Helpers
 
         /// <summary>
         /// Follows the last shown child downward while it is expanded, yielding the deepest last
-        /// row of that subtree. Last throws if parent has no child in the flat list.
+        /// row of that subtree. Returns parent itself if it has no child in the flat list.
         /// </summary>
         private ITreeCollectionItem GetLastItem(ITreeCollectionItem parent, ITreeCollectionItem newChild)
         {
             IEnumerable<ITreeCollectionItem> col = Collection;
             List<ITreeCollectionItem> treeCollectionItemsAsList = col.ToList();
-            ITreeCollectionItem lastChild = parent.Children.ToList().Where(o => treeCollectionItemsAsList.Contains(o)).Last();
+            ITreeCollectionItem lastChild = parent.Children.ToList().Where(o => treeCollectionItemsAsList.Contains(o)).LastOrDefault();
+            if (lastChild == null)
+                return parent;
             if (lastChild.IsExpanded)
             {
                 return GetLastItem(lastChild, newChild);

@@ -89,6 +89,32 @@ namespace BriveMex.Tests.CommonUI
         }
 
         [TestMethod]
+        public void AddedChildTakesLevelFromParentAndStaysHiddenUnderCollapsedParent()
+        {
+            var b = new Node("b", new Node("b1"));
+            var c = new Node("c", new Node("c1"));
+            var manager = TreeCollectionManager<Node>.CreateWithNewCollectionEx(new[] { b, c });
+            b.IsExpanded = true;
+
+            manager.AddItem(b, new Node("b2"));
+            manager.AddItem(c, new Node("c2"));
+
+            Assert.AreEqual("b0,b11,b21,c0", Shown(manager));
+            manager.CollapseAll();
+            Assert.AreEqual("b0,c0", Shown(manager));
+        }
+
+        [TestMethod]
+        public void ItemsExpandedBeforeConstructionAreShown()
+        {
+            var b1 = new Node("b1", new Node("x")) { IsExpanded = true };
+            var b = new Node("b", b1, new Node("b2")) { IsExpanded = true };
+            var manager = TreeCollectionManager<Node>.CreateWithNewCollectionEx(new[] { b, new Node("c") });
+
+            Assert.AreEqual("b0,b11,b21,c0", Shown(manager));
+        }
+
+        [TestMethod]
         public void ExpandToLevelCollapsesDeeperItems()
         {
             var b1 = new Node("b1", new Node("x"));
