@@ -27,11 +27,7 @@ namespace Common.UI
 
         private void EditorUserControlBase_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Unhooks itself so that loading the control again does not add a second mask.
-            Loaded -= EditorUserControlBase_Loaded;
-            Unloaded -= EditorUserControlBase_Unloaded;
-            PreviewKeyDown -= EditorUserControlBase_PreviewKeyDown;
-
+            // The mask is taken off the window here and added back when the control is loaded again.
             var destinationPanel = _window?.Content as Panel;
             if ((destinationPanel != null))
             {
@@ -87,7 +83,16 @@ namespace Common.UI
         void EditorUserControlBase_Loaded(object sender, RoutedEventArgs e)
         {
             // The mask is built once per instance, even if Loaded fires more than once.
-            if (_initializedAlready) return;
+            if (_initializedAlready)
+            {
+                var panel = _window?.Content as Panel;
+                if (panel != null && !panel.Children.Contains(_canvasMask))
+                    panel.Children.Add(_canvasMask);
+                // IsLoaded raises no change and was still false when IsVisible came back, so the
+                // mask's visibility is worked out again now.
+                BindingOperations.GetMultiBindingExpression(_canvasMask, VisibilityProperty)?.UpdateTarget();
+                return;
+            }
 
             if (DesignerProperties.GetIsInDesignMode(this))
             {
@@ -123,6 +128,9 @@ namespace Common.UI
 
         void Window_Closed(object sender, EventArgs e)
         {
+            Loaded -= EditorUserControlBase_Loaded;
+            Unloaded -= EditorUserControlBase_Unloaded;
+            PreviewKeyDown -= EditorUserControlBase_PreviewKeyDown;
         }
 
         void Window_LayoutUpdated(object sender, EventArgs e)
@@ -152,8 +160,7 @@ namespace Common.UI
             public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
                 // The state is read from the control passed as parameter, and the bound values
-                // only trigger a new evaluation. IsVisible is not bound, so a change to it alone
-                // does not update the mask.
+                // only trigger a new evaluation.
                 var usc = (MaskedUserControl)parameter;
 
                 if (usc.IsVisible == false || usc.IsLoaded == false || usc.IsMasked == false || usc.Visibility != Visibility.Visible)
@@ -218,11 +225,13 @@ namespace Common.UI
             var bindingLoaded = new Binding { Source = this, Path = new PropertyPath("IsLoaded") };
             var bindingMasked = new Binding { Source = this, Path = new PropertyPath("IsMasked") };
             var bindingVisibility = new Binding { Source = this, Path = new PropertyPath("Visibility") };
+            var bindingIsVisible = new Binding { Source = this, Path = new PropertyPath("IsVisible") };
             // The order of the bindings does not matter because the converter ignores the values.
             MultiBinding multiBinding = new MultiBinding();
             multiBinding.Bindings.Add(bindingMasked);
             multiBinding.Bindings.Add(bindingLoaded);
             multiBinding.Bindings.Add(bindingVisibility);
+            multiBinding.Bindings.Add(bindingIsVisible);
             multiBinding.Converter = new MaskVisibilityConverter();
             multiBinding.ConverterParameter = this;
             canvas.SetBinding(VisibilityProperty, multiBinding);
