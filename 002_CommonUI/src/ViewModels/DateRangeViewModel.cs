@@ -414,12 +414,12 @@ namespace Common.UI.ViewModels
                     {
                         if (DeliveryDateBegin.Value.StartOfWeek() == DeliveryDateEnd.Value.StartOfWeek())
                         {
-                            return string.Format("{0:00}/{1}", WeekBegin, DeliveryDateBegin.Value.ToString("yy"));
+                            return string.Format("{0:00}/{1:00}", WeekBegin, YearBegin % 100);
                         }
 
                         // Only the end's year is shown, so a range from week 52 into week 2 reads
                         // 52-02 followed by the end year's two digits.
-                        return string.Format("{0:00}-{1:00}/{2}", WeekBegin, WeekEnd, DeliveryDateEnd.Value.ToString("yy"));
+                        return string.Format("{0:00}-{1:00}/{2:00}", WeekBegin, WeekEnd, YearEnd % 100);
                     }
 
                     if (DeliveryDateBegin == DeliveryDateEnd)
@@ -434,7 +434,7 @@ namespace Common.UI.ViewModels
                 {
                     if (ShowWeeks)
                     {
-                        return string.Format("{0:00}/{1}", WeekBegin, DeliveryDateBegin.Value.ToString("yy"));
+                        return string.Format("{0:00}/{1:00}", WeekBegin, YearBegin % 100);
                     }
 
                     return DeliveryDateBegin.Value.ToString("dd.MM");
@@ -442,7 +442,7 @@ namespace Common.UI.ViewModels
 
                 if (ShowWeeks)
                 {
-                    return string.Format("{0:00}/{1}", WeekEnd, DeliveryDateEnd.Value.ToString("yy"));
+                    return string.Format("{0:00}/{1:00}", WeekEnd, YearEnd % 100);
                 }
 
                 return DeliveryDateEnd.Value.ToString("dd.MM");
@@ -450,20 +450,21 @@ namespace Common.UI.ViewModels
         }
 
         /// <summary>
-        /// Begin moves first and can drag the end along through its setter before the end is
-        /// shifted. A begin that lands on a blackout day is refused with the warning, while the end
-        /// still moves.
+        /// Both sides move by days from where they stood: the end is read before begin moves, so
+        /// the begin setter dragging it along does not add to the shift. A begin that lands on a
+        /// blackout day is refused with the warning, while the end still moves.
         /// </summary>
         public void AddDays(int days)
         {
+            DateTime? end = DeliveryDateEnd;
             if (DeliveryDateBegin != null)
             {
                 DeliveryDateBegin = DeliveryDateBegin.Value.AddDays(days);
             }
 
-            if (DeliveryDateEnd != null)
+            if (end != null)
             {
-                DeliveryDateEnd = DeliveryDateEnd.Value.AddDays(days);
+                DeliveryDateEnd = end.Value.AddDays(days);
             }
         }
 
