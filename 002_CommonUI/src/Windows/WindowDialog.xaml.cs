@@ -269,9 +269,17 @@ namespace Common.UI.Windows
 
 
             // The whole layout is rewritten on every save, replacing the existing file.
-            using (System.Xml.XmlTextWriter xmlWriter = new System.Xml.XmlTextWriter(path, System.Text.Encoding.UTF8))
+            try
             {
-                xmlSerializer.Serialize(xmlWriter, layoutData);
+                using (System.Xml.XmlTextWriter xmlWriter = new System.Xml.XmlTextWriter(path, System.Text.Encoding.UTF8))
+                {
+                    xmlSerializer.Serialize(xmlWriter, layoutData);
+                }
+            }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
+            {
+                Services.TryGet<ILogWriter>()?.Warning(ex);
+                return false;
             }
             return true;
         }
