@@ -583,17 +583,17 @@ namespace BriveMex.CommonLib.Pricing
 
         private double? CalculateSellingPrice()
         {
-            // Priority: SaleProfitMoney, then SaleProfitPercent, then SaleDiscountPercent, applied
-            // to SuggestedPrice.
+            // Priority: SaleProfitMoney, then SaleProfitPercent (both applied to CostPrice), then
+            // SaleDiscountPercent, applied to SuggestedPrice.
             double? result = null;
 
             if (SaleProfitMoney.IsCalculated)
             {
-                result = CalculatePriceFromGrossProfit(SuggestedPrice.Value, SaleProfitMoney.Value);
+                result = CalculatePriceFromGrossProfit(CostPrice.Value, SaleProfitMoney.Value);
             }
             else if (SaleProfitPercent.IsCalculated)
             {
-                result = CalculatePriceFromGrossProfitPercent(SuggestedPrice.Value, SaleProfitPercent.Value);
+                result = CalculatePriceFromGrossProfitPercent(CostPrice.Value, SaleProfitPercent.Value);
             }
             else if (SaleDiscountPercent.IsCalculated)
             {
