@@ -73,11 +73,10 @@ namespace Fusion.Scripting {
         }
 
         /// <summary>
-        /// Handlers run in the order they were added. If one throws, the rest are skipped. If a
-        /// handler adds or removes one, the List enumerator throws InvalidOperationException.
+        /// Handlers run in the order they were added. If one throws, the rest are skipped.
         /// </summary>
         internal void DoClick(object sender, PPSystemEventArgs e) {
-            foreach (CustomButtonEventHandler handler in fHandlers) {
+            foreach (CustomButtonEventHandler handler in fHandlers.ToArray()) {
                 handler(sender, e);
             }
             System.GC.KeepAlive(this);

@@ -53,7 +53,7 @@ namespace Fusion.Scripting {
         /// Handlers run in the order they were added. An exception from one skips the rest.
         /// </summary>
         internal virtual void DoClick(object sender, MenuEventArgs e) {
-            foreach (MenuEventHandler handler in fHandlers) {
+            foreach (MenuEventHandler handler in fHandlers.ToArray()) {
                 handler(sender, e);
             }
             System.GC.KeepAlive(this);
