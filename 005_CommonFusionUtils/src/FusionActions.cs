@@ -206,6 +206,7 @@ namespace Common.FusionUtils
                             // The loop iterates over a copy because the list is changed inside it.
                             foreach (SelectedSelectionValueCom selectedSelectionValueCom in style.SelectedSelectionValues.ToList())
                             {
+                                if (!style.SelectedSelectionValues.Contains(selectedSelectionValueCom)) { continue; }
                                 if (SetValue(matchingDltBlock, selectedSelectionValueCom, out List<int> changedDependencyTypes)) //When new dependency type is created changedDependencyTypes contains list of types changed when setting currect type.
                                 {
                                     style.SelectedSelectionValues.Remove(selectedSelectionValueCom);
@@ -241,6 +242,7 @@ namespace Common.FusionUtils
                                 var retailTypeValueList = retailDLTBlock[retailTypeKey];
 
                                 var entry = dltBlock.GetDLTEntry(dltType);
+                                if (entry is null) { continue; }
 
                                 var matchingRetailTypeValue = retailTypeValueList.Where(x => x.Value.DltEntryId == entry.EntryID);
 
