@@ -6,6 +6,7 @@ using Common.DataModel.Models;
 using Common.DataModel.Interfaces;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
+using System.Data.Common;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Storage;
 
@@ -40,11 +41,34 @@ namespace Common.DataModel
             ProviderName = providerName ?? throw new ArgumentNullException(nameof(providerName));
             ConnectionString = connectionString ?? throw new ArgumentNullException(nameof(connectionString));
             _createNewContext = createNewContext ?? throw new ArgumentNullException(nameof(createNewContext));
-            var sb = new SqlConnectionStringBuilder(ConnectionString);
-            DataSource =sb.DataSource;
-            InitialCatalog = sb.InitialCatalog;
+            if (ProviderName == MySqlProviderName)
+            {
+                var msb = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
+                DataSource = GetConnectionValue(msb, "Server", "Host", "Data Source");
+                InitialCatalog = GetConnectionValue(msb, "Database", "Initial Catalog");
+            }
+            else
+            {
+                var sb = new SqlConnectionStringBuilder(ConnectionString);
+                DataSource =sb.DataSource;
+                InitialCatalog = sb.InitialCatalog;
+            }
             _writeToLog = writeToLog;
         }
+
+        private static string GetConnectionValue(DbConnectionStringBuilder sb, params string[] keys)
+        {
+            foreach (var key in keys)
+            {
+                if (sb.TryGetValue(key, out var value) && value != null)
+                    return value.ToString();
+            }
+            return string.Empty;
+        }
+
+        private DbConnectionStringBuilder NewConnectionStringBuilder() => ProviderName == MySqlProviderName
+            ? new DbConnectionStringBuilder { ConnectionString = ConnectionString }
+            : new SqlConnectionStringBuilder(ConnectionString);
 
         /// <summary>
         /// The factory is returned only after its connection test passes. Any failure is logged and
@@ -114,18 +138,20 @@ namespace Common.DataModel
         public async Task TestConnection()
         {
             _writeToLog?.Invoke(LogLevel.Information, "Testing SQL connection...");
-            var logSb = new SqlConnectionStringBuilder(ConnectionString);
+            var logSb = NewConnectionStringBuilder();
             // The password is masked only in this logged copy. ConnectionString itself is
             // untouched.
-            if (!string.IsNullOrEmpty(logSb.Password))
-                logSb.Password = "*****";
+            foreach (var key in new[] { "Password", "Pwd" })
+                if (logSb.TryGetValue(key, out var password) && !string.IsNullOrEmpty(password as string))
+                    logSb[key] = "*****";
             _writeToLog?.Invoke(LogLevel.Information, $"Connection string is '{logSb.ConnectionString}'");
             // The test runs with InitialCatalog cleared, so it reaches the server even when the
             // database does not exist yet. The original string is put back in finally, including
             // when the test throws.
             var originalConnectionString = ConnectionString;
-            var sb = new SqlConnectionStringBuilder(ConnectionString);
-            sb.InitialCatalog = "";
+            var sb = NewConnectionStringBuilder();
+            sb.Remove("Initial Catalog");
+            sb.Remove("Database");
             ConnectionString = sb.ConnectionString;
             try
             {

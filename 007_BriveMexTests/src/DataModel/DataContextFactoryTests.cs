@@ -1,6 +1,11 @@
+using System.Configuration;
+using System.Data.Common;
 using System.Linq;
+using BriveMex.DataModel;
 using BriveMex.DataModel.Entities;
+using Common.DataModel;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace BriveMex.Tests.DataModel
@@ -31,6 +36,18 @@ namespace BriveMex.Tests.DataModel
                 Assert.IsTrue(project.IsActive);
                 Assert.AreNotEqual(default, project.CreatedDate);
             }
+        }
+
+        [TestMethod]
+        public void FactoryTakesMySqlConnectionStringWithPort()
+        {
+            var given = new DbConnectionStringBuilder { ConnectionString = TestDatabase.ConnectionStringSettings.ConnectionString };
+            var mySqlForm = $"Server={given["Data Source"]};Port=3306;Database={given["Initial Catalog"]};User ID={given["User ID"]};Password={given["Password"]}";
+            var factory = DataContextFactory<DataContext>.CreateDataContextFactory(NullLoggerFactory.Instance, TestDatabase.CreateContext,
+                new ConnectionStringSettings("DataContext", mySqlForm, "MySql.Data.MySqlClient")).GetAwaiter().GetResult();
+            Assert.AreEqual(given["Data Source"], factory.DataSource);
+            Assert.AreEqual(given["Initial Catalog"], factory.InitialCatalog);
+            Assert.IsTrue(factory.DatabaseExists());
         }
     }
 }
