@@ -66,7 +66,7 @@ namespace Common.DataModel.Models
         public override int GetHashCode()
         {
             if (this.Id > 0)
-                return this.GetType().GetHashCode() + this.Id.GetHashCode();
+                return this.Id.GetHashCode();
 
             return base.GetHashCode();
         }
