@@ -68,6 +68,8 @@ namespace ZALRIRO.Common.DataModel.Helpers
 
         public bool Remove(TTargetItem targetItem)
         {
+            if (TargetItems == null)
+                return false;
             var result = false;
             // The result is true if either side removed something.
             result |= TargetItems.Remove(targetItem);
@@ -83,33 +85,33 @@ namespace ZALRIRO.Common.DataModel.Helpers
 
         public void Clear()
         {
-            TargetItems.Clear();
-            JoinItems.Clear();
+            TargetItems?.Clear();
+            JoinItems?.Clear();
         }
 
         public bool Contains(TTargetItem targetItem)
         {
-            return TargetItems.Contains(targetItem);
+            return TargetItems?.Contains(targetItem) ?? false;
         }
 
         public void CopyTo(TTargetItem[] array, int arrayIndex)
         {
-            TargetItems.CopyTo(array, arrayIndex);
+            TargetItems?.CopyTo(array, arrayIndex);
         }
 
         public IEnumerator<TTargetItem> GetEnumerator()
         {
-            return TargetItems.GetEnumerator();
+            return (TargetItems ?? Enumerable.Empty<TTargetItem>()).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return TargetItems.GetEnumerator();
+            return (TargetItems ?? Enumerable.Empty<TTargetItem>()).GetEnumerator();
         }
 
         public TJoinItem GetJoinItem(TTargetItem targetItem)
         {
-            return JoinItems.FirstOrDefault(x => Equals(_getTargetItem.Invoke(x), targetItem));
+            return JoinItems?.FirstOrDefault(x => Equals(_getTargetItem.Invoke(x), targetItem));
         }
     }
 }
