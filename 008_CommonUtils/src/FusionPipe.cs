@@ -43,6 +43,7 @@ namespace Common.Utils
 				WriteMessage($"Connected to pipe {_pipeName}");
 			} catch (Exception ex) {
 				WriteMessage($"Exception in connecting to pipe {_pipeName}. Message: {ex.Message}");
+				ClosePipeClient();
 				throw;
 			}
 		}
@@ -67,7 +68,7 @@ namespace Common.Utils
 				// if we are reading the stream and we call StopListening, then the code will wait here until the task 
 				// inside the CreateCallbackObjectFromStream is finished
 				using (_readingLock.Wait()) {
-					if (_pipeServer != null) {
+					if (_pipeServer != null && !_isListening) {
 						_pipeServer.Dispose();
 						_pipeServer = null;
 						WriteMessage($"Stopped listening objects");
@@ -135,10 +136,10 @@ namespace Common.Utils
 			// will wait here. However, StopListening can still call this and wait for the task to get completed
 			using (await _readingLock.WaitAsync()) {
 				if (_isListening) {
+					NamedPipeServerStream pipeServer = _pipeServer;
 					try {
 						WriteMessage("Received data");
 						Func<TPipeObject, Task> pipeCallback = (Func<TPipeObject, Task>)ar.AsyncState;
-						NamedPipeServerStream pipeServer = _pipeServer;
 						pipeServer.EndWaitForConnection(ar);
 
 						// Off Windows the instances share one listening socket, which closes with
@@ -169,6 +170,18 @@ namespace Common.Utils
 						}
 					} catch (Exception ex) {
 						WriteError("CreateCallbackObjectFromStream Exception!", ex);
+						// The failed instance is closed. A new one is opened unless one already
+						// listens (off Windows it was opened before reading).
+						try {
+							if (_pipeServer == pipeServer) {
+								_pipeServer = null;
+							}
+							CreatePipeServerStream((Func<TPipeObject, Task>)ar.AsyncState);
+						} catch (Exception recreateEx) {
+							WriteError("CreateCallbackObjectFromStream Exception!", recreateEx);
+						} finally {
+							pipeServer?.Dispose();
+						}
 					}
 				}
 			}
@@ -184,27 +197,29 @@ namespace Common.Utils
 				OpenPipeClient();
 			}
 
-			if (_pipeClient.IsConnected) {
+			try {
+				if (_pipeClient.IsConnected) {
 
-				WriteMessage("Sending data");
-				string sendableObject = GetSendableObject(pipeObject);
+					WriteMessage("Sending data");
+					string sendableObject = GetSendableObject(pipeObject);
 
-				if (sendableObject != null) {
-					using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(_pipeClient)) {
-						streamWriter.Write(sendableObject);
-						streamWriter.Flush();
-						// Blocks until the listener has read every written byte. Off Windows there is
-						// no drain: the bytes stay in the socket for the listener after the close.
-						if (OperatingSystem.IsWindows()) {
-							_pipeClient.WaitForPipeDrain();
+					if (sendableObject != null) {
+						using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(_pipeClient)) {
+							streamWriter.Write(sendableObject);
+							streamWriter.Flush();
+							// Blocks until the listener has read every written byte. Off Windows there is
+							// no drain: the bytes stay in the socket for the listener after the close.
+							if (OperatingSystem.IsWindows()) {
+								_pipeClient.WaitForPipeDrain();
+							}
+							WriteMessage("Data sent");
 						}
-						WriteMessage("Data sent");
 					}
 				}
-			}
-
-			if (isConnectedNow) {
-				ClosePipeClient();
+			} finally {
+				if (isConnectedNow) {
+					ClosePipeClient();
+				}
 			}
 		}
 
