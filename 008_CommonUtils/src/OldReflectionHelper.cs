@@ -35,6 +35,9 @@ namespace Common.Utils
 				// to that indexer's first parameter type.
 				if (pathPart.StartsWith("[")) {
 					var indexerProperty = GetIndexerProperty(value.GetType());
+					if (indexerProperty == null) {
+						return null;
+					}
 					var parameterInfo = indexerProperty.GetIndexParameters()[0];
 					var parameterType = parameterInfo.ParameterType;
 					object index = null;
@@ -86,7 +89,20 @@ namespace Common.Utils
 						return null;
 					}
 
-					value = indexerProperty.GetValue(collectionValue, new object[] { valueIndex });
+					if (indexerProperty == null) {
+						if (!(collectionValue is Array array) || array.Rank != 1 || valueIndex < 0 || valueIndex >= array.Length) {
+							return null;
+						}
+
+						value = array.GetValue(valueIndex);
+					} else {
+						try {
+							value = indexerProperty.GetValue(collectionValue, new object[] { valueIndex });
+						} catch (TargetInvocationException ex) {
+							Services.Get<ILogWriter>().Warning(ex);
+							return null;
+						}
+					}
 				} else {
 					propertyInfo = valueType.GetProperty(pathPart);
 
