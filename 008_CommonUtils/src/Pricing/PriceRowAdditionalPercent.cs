@@ -95,8 +95,8 @@ namespace Common.Utils.Pricing
                 },
                 setter: value =>
                 {
-                     // Dividing by the multiplier gives back the children's sum before the edit.
-                     var valueInPreviouscurrency = Total.Value / TotalMultiplier;
+                     // The children's sum before the edit, read directly so a zero multiplier still yields it.
+                     var valueInPreviouscurrency = (double?)GetGroupChildren().Sum(r => r.Total.Value.GetActualNumberOrZero());
 
                     var newValue = value.GetActualNumberOrZero();
                     var denominator = valueInPreviouscurrency.GetActualNumberOrNull();
