@@ -195,7 +195,17 @@ namespace BriveMex.FusionSalesService
             if (getState)
             {
                 FusionSalesService.FusionSalesServiceClient client = new FusionSalesService.FusionSalesServiceClient("WSHttpBinding_IFusionSalesService", url);
-                serverState = client.GetTransactionState(fssGuid, out stateText);
+                try
+                {
+                    serverState = client.GetTransactionState(fssGuid, out stateText);
+                    client.Close();
+                }
+                catch
+                {
+                    // A failed call leaves the channel faulted, and Close would throw on it.
+                    client.Abort();
+                    throw;
+                }
             }
 
             // This cast relies on the service's TransactionComState and the local TransactionState
