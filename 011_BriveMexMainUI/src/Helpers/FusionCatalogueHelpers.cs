@@ -407,10 +407,12 @@ namespace BriveMex.MainUI.Helpers
                 Dictionary<int, SecondaryType> subTypes = new Dictionary<int, SecondaryType>();
                 retVal.Add(priKey, subTypes);
                 Dictionary<int, string> secondaryTypeData = fusionCat.GetSecondaryTypeData(priKey);
+                List<SecondaryType> secondaryTypes = new List<SecondaryType>();
                 foreach (int secKey in secondaryTypeData.Keys)
                 {
                     SecondaryType secondaryType = new SecondaryType { Name = secondaryTypeData[secKey], FusionId = secKey, PrimaryType = primaryType };
-                    primaryType.SecondaryTypes = new List<SecondaryType> { secondaryType };
+                    secondaryTypes.Add(secondaryType);
+                    primaryType.SecondaryTypes = secondaryTypes;
                     subTypes.Add(secKey, secondaryType);
                 }
             }
