@@ -123,7 +123,6 @@ namespace BriveMex.MainUI.Models
         public bool CreateReport(MainViewModel mainViewModel, string fixedFilePath = null, bool openReport = true, Dictionary<string, object> otherParameters = null)
         {
             bool errorShown = false;
-            FileFormat format = _template.FileFormat;
 
 			var log = mainViewModel.CommonServices.LogWriterFactory.CreateWriter(GetType().Name);
 			var dialogService = mainViewModel.CommonServices.DialogService;
@@ -138,6 +137,7 @@ namespace BriveMex.MainUI.Models
                 return false;
             }
 
+            FileFormat format = _template.FileFormat;
             string outputPath;
 			if (fixedFilePath == null)
 			{
@@ -194,12 +194,23 @@ namespace BriveMex.MainUI.Models
 					// dispatcher because it belongs to the UI thread.
 					Task.Run(() =>
 					{
-						repDoc.Modify(GetMissingValue, ShowException, param);
-						progress.Finish();
-						Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+						try
 						{
-							progressDialog.Finish();
-						}));
+							repDoc.Modify(GetMissingValue, ShowException, param);
+						}
+						catch (Exception e)
+						{
+							log.Error(e.ToString());
+							ShowException(e, param);
+						}
+						finally
+						{
+							progress.Finish();
+							Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+							{
+								progressDialog.Finish();
+							}));
+						}
 					});
 
 					// The progress is time-based, not tied to the fill. The loop ends once Current
