@@ -153,8 +153,10 @@ public class CatalogueGroupViewModel : EntityEditorViewModelBase<FusionCatalogue
     private List<SelectionValueGroupViewModel> GetSourceVMs(SelectionValue parentValue)
     {
         // The reverse of GetTargetVMs: groups whose type has a dependency link that points at this
-        // value.
-        var sourceTypeIds = parentValue.LinksTarget.Where(x => x.IsDependency).Select(x => x.Source.SelectionTypeId);
+        // value, or that hold a box whose value has a dependency link to any value of its
+        // selection type (as CheckBoxChecked disables by type).
+        var sourceTypeIds = parentValue.LinksTarget.Where(x => x.IsDependency).Select(x => x.Source.SelectionTypeId)
+            .Concat(SelectionValueGroups.Where(x => x.DesignGroups.Any(d => d.CheckBoxes.Any(c => c.Key.Value.Links.Any(y => y.IsDependency && y.Target.SelectionTypeId == parentValue.SelectionTypeId)))).Select(x => x.SelectionType.Id)).ToList();
         return SelectionValueGroups.Where(x => sourceTypeIds.Contains(x.SelectionType.Id)).ToList();
     }
 }
