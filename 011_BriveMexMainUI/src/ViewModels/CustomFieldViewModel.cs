@@ -374,7 +374,7 @@ namespace BriveMex.MainUI.ViewModels
                     {
                         // A default that points at a new option still holds its temporary id. Once
                         // saved, it is replaced by the real id. For example, "-2" becomes "17".
-                        if (DefaultValue != null && int.Parse(DefaultValue) == id)
+                        if (int.TryParse(DefaultValue, out var defaultId) && defaultId == id)
                         {
                             foundDefaultEnumValue = true;
                             var enumValue = newEnums[id];
