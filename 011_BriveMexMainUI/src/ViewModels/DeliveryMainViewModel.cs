@@ -73,7 +73,7 @@ namespace BriveMex.MainUI.ViewModels
                 _selectedTab = value;
                 OnPropertyChanged(nameof(SelectedTab));
 
-                if (oldVal != null && oldVal.Name != value?.Name)
+                if (oldVal == null ? value != null : oldVal.Name != value?.Name)
                 {
                     OnPropertyChanged(nameof(SelectedViewModel));
                 }
