@@ -482,6 +482,14 @@ namespace BriveMex.MainUI.ViewModels
       // callback running at that moment has finished.
       using (await _progressDialogLock.WaitAsync())
       {
+        if (_fusionProgress != null)
+        {
+          _fusionProgress.Finish();
+          _fusionProgress = null;
+          _fusionDataPipe?.StopListening();
+          _fusionProgressPipe?.StopListening();
+          _fusionUnitPipe?.StopListening();
+        }
       }
     }
 
@@ -495,7 +503,21 @@ namespace BriveMex.MainUI.ViewModels
       vm.UpdateProgress(0);
       // The import runs on a worker thread because ShowModalDialog blocks until the dialog closes.
       // The dialog then shows the import's progress.
-      Task.Run(() => ImportRomFiles(files, progress));
+      Task.Run(() =>
+      {
+        try
+        {
+          ImportRomFiles(files, progress);
+        }
+        catch (Exception ex)
+        {
+          _log.Error(ex);
+          _fusionDataPipe?.StopListening();
+          _fusionUnitPipe?.StopListening();
+          progress.Finish();
+          Application.Current.Dispatcher.BeginInvoke(new Action(() => _dialogService.ShowErrorDialog(ex)));
+        }
+      });
       var importTitle = files.Length == 1 ? GetTranslation.ImportingRomFile : GetTranslation.ImportingRomFiles;
       _dialogService.ShowModalDialog(vm, $"{(string)importTitle}...", 700, 230);
     }
@@ -854,11 +876,11 @@ namespace BriveMex.MainUI.ViewModels
 
             if (!string.IsNullOrEmpty(romFile) && File.Exists(romFile))
             {
-              byte[] romData = File.ReadAllBytes(romFile);
               using (IDataContext context = _dataContextFactory.GetContext())
               {
                 try
                 {
+                  byte[] romData = File.ReadAllBytes(romFile);
                   DesignViewModel vm = await AddNewDesign(context, Path.GetFileNameWithoutExtension(romFile), romData, false, false, false);
                   if (vm != null)
                   {
