@@ -184,7 +184,12 @@ namespace BriveMex.MainUI.ViewModels
             }).ContinueWith(x =>
             {
                 IsBusy = false;
-
+                if (x.IsFaulted)
+                {
+                    var error = x.Exception.GetBaseException();
+                    Application.Current.Dispatcher.Invoke(() => { MessageBox.Show(error.Message); });
+                    return;
+                }
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     DialogClosed?.Invoke(true);

@@ -250,9 +250,15 @@ namespace BriveMex.MainUI.ViewModels
                 }
             }).ContinueWith(x =>
             {
-                // This continuation runs once the background task ends. The dialog is closed as
-                // accepted on the UI thread.
+                // This continuation runs once the background task ends. If the task succeeded,
+                // the dialog is closed as accepted on the UI thread.
                 IsBusy = false;
+                if (x.IsFaulted)
+                {
+                    var error = x.Exception.GetBaseException();
+                    Application.Current.Dispatcher.Invoke(() => { MessageBox.Show(error.Message); });
+                    return;
+                }
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     DialogClosed?.Invoke(true);
