@@ -48,6 +48,7 @@ namespace BriveMex.Tests
             
             new InputAndResults("paskaa", null, new []{"paskaa" }), //OK nyt. Ei ole numero muttei myöskään inkrementti
             new InputAndResults("aa, bb, cc", null, new string[]{"aa", "bb", "cc" }), 
+            new InputAndResults("A-1,A-2", null, new string[]{"A-1", "A-2" }), //OK nyt. Tavuviivallinen tunnus säilyy kokonaisena
             new InputAndResults("1-2,kakkamoi,3", new []{1, 2, 3 }, new string[]{"kakkamoi" })
         };
 

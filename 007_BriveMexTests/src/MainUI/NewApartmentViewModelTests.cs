@@ -53,6 +53,21 @@ namespace BriveMex.Tests.MainUI
         }
 
         [TestMethod]
+        [Timeout(5000)]
+        public void AHugeFloorRunIsRefusedWithoutExpandingIt()
+        {
+            var services = new CommonUiServices(null, null, null, null, null, null, null);
+            var viewModel = new NewApartmentViewModel(null, services, 0) { SelectedHouse = new House() };
+            var row = viewModel.NewApartmentRowValues.Single();
+            row.Floor = "1-200000000";
+            row.Stairs = "A";
+            row.Apartments = "1";
+
+            Assert.IsFalse(viewModel.CreateCommand.CanExecute(null));
+            Assert.AreEqual("Liikaa kerroksia", row.Info);
+        }
+
+        [TestMethod]
         public async Task ViewStartListsTheProjectsHousesAndEnablesCreate()
         {
             // NewApartmentView runs the view model's LoadedCommand (a refresh) when the dialog opens.

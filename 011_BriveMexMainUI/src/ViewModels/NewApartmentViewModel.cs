@@ -249,7 +249,7 @@ namespace BriveMex.MainUI.ViewModels
 						return null;
 					}
 
-					(textResult as List<string>).Add(params2[0]);
+					(textResult as List<string>).Add(itemCopy);
 				}
 			}
 			result = result.Distinct().ToList();
@@ -569,7 +569,7 @@ namespace BriveMex.MainUI.ViewModels
 			{
 				newApartmentRowValueViewModel.IsRowOk = false;
 
-				int? countFloors = CountNumerics<int>(newApartmentRowValueViewModel.Floor, true);
+				int? countFloors = LargestRun(newApartmentRowValueViewModel.Floor, true) > 1000 ? int.MaxValue : CountNumerics<int>(newApartmentRowValueViewModel.Floor, true);
 				if (countFloors == null)
 				{
 					newApartmentRowValueViewModel.Info = (TranslationObject)GetTranslation.GetDefault("Kerrosteksti virheellinen", "ApartmentErrorFloors");
@@ -586,7 +586,7 @@ namespace BriveMex.MainUI.ViewModels
 					continue;
 				}
 
-				int? countApartments = CountNumerics<string>(newApartmentRowValueViewModel.Apartments);
+				int? countApartments = LargestRun(newApartmentRowValueViewModel.Apartments, false) > 1000 ? int.MaxValue : CountNumerics<string>(newApartmentRowValueViewModel.Apartments);
 				if (countApartments == null)
 				{
 					newApartmentRowValueViewModel.Info = (TranslationObject)GetTranslation.GetDefault("Asuntoteksti virheellinen", "ApartmentErrorApartments");
@@ -673,6 +673,28 @@ namespace BriveMex.MainUI.ViewModels
 				return null;
 			}
 			return result.Count();
+		}
+
+		private static long LargestRun(string input, bool allowNegatives)
+		{
+			long largest = 0;
+			if (input == null)
+			{
+				return largest;
+			}
+			foreach (var item in input.Replace(" ", "").Split(','))
+			{
+				string itemCopy = item;
+				int? plusValue = ParsePlusPart(ref itemCopy);
+				List<int> ends = plusValue == null ? null : ParseMainPart<int>(itemCopy, plusValue.Value, allowNegatives);
+				if (ends == null)
+				{
+					continue;
+				}
+				long run = plusValue.Value >= 0 ? (long)plusValue.Value : (ends.Count == 1 ? 1 : (long)ends[1] - ends[0] + 1);
+				largest = Math.Max(largest, run);
+			}
+			return largest;
 		}
 
 		private Apartment CreateEntity(IDataContext context, int houseId, string identifier, string stairs, int floor, DateTime deliveryDate)
