@@ -110,8 +110,11 @@ namespace BriveMex.MainUI.ViewModels
 
         private void CreateCommand_Execute(object obj)
         {
-            // CanExecute always returns true, so a catalogue must already be chosen here or this
-            // line throws.
+            // CanExecute always returns true, so without a chosen catalogue the command does nothing.
+            if (Entity.FusionCatalogue == null)
+            {
+                return;
+            }
             Entity.FusionCatalogueId = Entity.FusionCatalogue.Id;
             if (_isDefault)
             {
