@@ -84,7 +84,8 @@ namespace BriveMex.MainUI.ViewModels
                     // Clear and Add each raise a change event, so the parent is notified twice for
                     // one assignment.
                     SelectedItems.Clear();
-                    SelectedItems.Add(value);
+                    if (value != null)
+                        SelectedItems.Add(value);
                 }
                 else
                 {
