@@ -210,6 +210,10 @@ namespace BriveMex.MainUI.ViewModels
                 // Again assigned to the field, so pricing is not rebuilt here; callers need
                 // RefreshPricing to get new prices.
                 _units = Designs.SelectMany(x => x.Units ?? new List<Unit>()).ToList();
+                OnPropertyChanged(nameof(Units));
+                OnPropertyChanged(nameof(CubicMeters));
+                InstallUnits = _units.Select(x => x.UnitType.InstallUnits).Sum();
+                RowCount = _units.Count;
             }
 
             IsBusy = false;

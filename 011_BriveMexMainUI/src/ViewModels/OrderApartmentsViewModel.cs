@@ -411,6 +411,7 @@ namespace BriveMex.MainUI.ViewModels
                             apartmentVm.Units = toAdd.SelectMany(x => x.Value).ToList();
                             // RowCount follows the unit count, not the design count.
                             apartmentVm.RowCount = apartmentVm.Units.Count;
+                            apartmentVm.InstallUnits = apartmentVm.Units.Select(x => x.UnitType.InstallUnits).Sum();
                         }
                     }
                 }
