@@ -374,12 +374,13 @@ namespace BriveMex.MainUI.ViewModels
                             }
 
                             // A copy is iterated so the loop is not disturbed if a deletion
-                            // changes the collection. Links whose design was neither checked nor
-                            // indeterminate are deleted.
+                            // changes the collection. Links to this order's designs that were
+                            // neither checked nor indeterminate are deleted.
                             foreach (var existing in apartment.ApartmentsForDesign.ToList())
                             {
                                 if (
-                                    !deselectedButIndeterminateInDialog.Contains(existing.DesignId) 
+                                    allDesigns.Any(x => x.Id == existing.DesignId)
+                                    && !deselectedButIndeterminateInDialog.Contains(existing.DesignId) 
                                     && dialogSelectedDesigns.FirstOrDefault(x => x.Id == existing.DesignId) == null
                                 )
                                 {
@@ -392,7 +393,7 @@ namespace BriveMex.MainUI.ViewModels
                             context.SaveChanges();
 
                             // One entry per link, so a design linked 3 times appears 3 times here.
-                            apartmentVm.Designs = apartment.ApartmentsForDesign.Select(x => x.Design).ToList();
+                            apartmentVm.Designs = apartment.ApartmentsForDesign.Where(x => allDesigns.Any(d => d.Id == x.DesignId)).Select(x => x.Design).ToList();
 
                             // Deferred; it is evaluated inside the unit query below.
                             var designIds = apartmentVm.Designs.Select(x => x.Id);
