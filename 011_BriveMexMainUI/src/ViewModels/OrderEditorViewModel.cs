@@ -294,7 +294,9 @@ namespace BriveMex.MainUI.ViewModels
                 }
                 else
                 {
+                    _customerUnit = null;
                     CustomerUnit = null;
+                    CustomerUnitId = 0;
                 }
 
                 CustomFieldContainer = new CustomFieldValueContainerViewModel(this, CommonServices, order.GetCustomFields(context));
