@@ -98,8 +98,16 @@ namespace BriveMex.MainUI.ViewModels
                     var entity = SelectedItem.Entity;
                     context.Attach(entity);
                     context.Delete(entity);
+                    try
+                    {
+                        context.SaveChanges();
+                    }
+                    catch (Exception ex)
+                    {
+                        _dialogService.ShowErrorDialog(ex);
+                        return;
+                    }
                     Items.Remove(SelectedItem);
-                    context.SaveChanges();
                 }
             }
         }

@@ -175,8 +175,16 @@ namespace BriveMex.MainUI.ViewModels
                 // marked for deletion.
                 context.Attach(condition);
                 context.Delete(condition);
+                try
+                {
+                    context.SaveChanges();
+                }
+                catch (Exception ex)
+                {
+                    _dialogService.ShowErrorDialog(ex);
+                    return;
+                }
                 Items.Remove(SelectedItem);
-                context.SaveChanges();
             }
         }
         protected void CloneCommand_Executed(object parameter)

@@ -124,13 +124,25 @@ namespace BriveMex.MainUI.ViewModels
                 {
                     // The selection is copied because removing from Items can change SelectedItems
                     // during the loop. All deletes are written by the single SaveChanges below.
-                    foreach (var item in SelectedItems.ToArray())
+                    var selected = SelectedItems.ToArray();
+                    foreach (var item in selected)
                     {
                         context.Attach(item.Entity);
                         context.Delete(item.Entity);
+                    }
+                    try
+                    {
+                        context.SaveChanges();
+                    }
+                    catch (Exception ex)
+                    {
+                        _dialogService.ShowErrorDialog(ex);
+                        return;
+                    }
+                    foreach (var item in selected)
+                    {
                         Items.Remove(item);
                     }
-                    context.SaveChanges();
                 }
             }
         }
