@@ -78,18 +78,21 @@ public class StyleViewModel : EntityEditorViewModelBase<Style, StyleCollectionVi
             {
                 ParentViewModel.IsBusy = true;
                 List<SelectionType> selectionTypes;
-                if (CatalogueDictionary.ContainsKey(Entity.FusionCatalogueId))
+                lock (CatalogueDictionary)
                 {
-                    selectionTypes = CatalogueDictionary[Entity.FusionCatalogueId];
-                }
-                else
-                {
-                    lock (_context)
+                    if (CatalogueDictionary.ContainsKey(Entity.FusionCatalogueId))
                     {
-                        // The first ToList runs the query; sorting by SortSequence then happens in
-                        // memory.
-                        selectionTypes = _context.GetQuery<SelectionType>().Where(x => Entity.FusionCatalogueId == x.FusionCatalogueId).ToList().OrderBy(x => x.SortSequence).ToList();
-                        CatalogueDictionary.Add(Entity.FusionCatalogueId, selectionTypes);
+                        selectionTypes = CatalogueDictionary[Entity.FusionCatalogueId];
+                    }
+                    else
+                    {
+                        lock (_context)
+                        {
+                            // The first ToList runs the query; sorting by SortSequence then happens in
+                            // memory.
+                            selectionTypes = _context.GetQuery<SelectionType>().Where(x => Entity.FusionCatalogueId == x.FusionCatalogueId).ToList().OrderBy(x => x.SortSequence).ToList();
+                            CatalogueDictionary.Add(Entity.FusionCatalogueId, selectionTypes);
+                        }
                     }
                 }
 
