@@ -44,14 +44,14 @@ public partial class DesignManagerView : UserControl
     }
 
     /// <summary>
-    /// Only drops that carry the "FileName" format are handled. Any other drop is ignored, and the
+    /// Only drops that carry the FileDrop format are handled. Any other drop is ignored, and the
     /// names are passed to ImportRomFiles as they arrive.
     /// </summary>
     private void Grid_Drop(object sender, DragEventArgs e)
     {
-        if (e.Data.GetDataPresent("FileName"))
+        if (e.Data.GetDataPresent(DataFormats.FileDrop))
         {
-            string[] files = (string[])e.Data.GetData("FileName");
+            string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
             ((DesignManagerViewModel)DataContext).ImportRomFiles(files);
         }
     }
