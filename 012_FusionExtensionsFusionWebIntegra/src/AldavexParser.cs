@@ -193,9 +193,9 @@ namespace FusionExtensions.FusionWebIntegration
                 }
 
                 // A letter gives a fixed width, from U 400 to E 635. Otherwise four digits are
-                // read, and non-numeric digits give 0.
+                // read, and non-numeric digits give 0, which rejects the code.
                 result.Width = ParseWidth(ref parseStr);
-                if (parseStr == null)
+                if (parseStr == null || result.Width == 0)
                 {
                     return null;
                 }
