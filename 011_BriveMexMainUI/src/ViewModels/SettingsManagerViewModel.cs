@@ -1,274 +1,379 @@
-using Common.UI.Collections;
-using Common.UITelerik.Classes;
+using Common.DataModel.Interfaces;
+using Common.UITelerik.Dialogs;
 using Common.UITelerik.Interfaces;
 using Common.Utils;
-using Common.Utils.Misc;
-using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
+using BriveMex.DataModel.Helpers;
 using BriveMex.DataModel.Models;
-using BriveMex.MainUI.Helpers;
-using BriveMex.MainUI.Interfaces;
-using BriveMex.MainUI.Models;
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
+using System.Collections;
+using System.Configuration;
+using System.Windows;
+using System.Windows.Controls;
 using System.Threading.Tasks;
-using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Common.DataModel.Interfaces;
-using Common.FusionUtils;
-using BriveMex.FusionSalesService;
-using Common.Licensing;
-
-using Task = System.Threading.Tasks.Task;
-using System.Text.RegularExpressions;
+using System.Windows.Input;
+using System.Collections.Generic;
+using BriveMex.MainUI.Helpers;
+using BriveMex.MainUI.Models;
+using BriveMex.MainUI.Interfaces;
+using System.Windows.Data;
+using Microsoft.EntityFrameworkCore;
+using static BriveMex.MainUI.Helpers.SettingData;
+using System.Linq;
 
 namespace BriveMex.MainUI.ViewModels
 {
-    public class ReportTemplateManagerViewModel : ObjectManagerViewModel<ReportTemplateViewModel, SettingsManagerViewModel>, ISettingsView
+    /// <summary>
+    /// Hosts the settings pages and groups them by each page's Group text for the navigation list.
+    /// </summary>
+    public class SettingsManagerViewModel : EntityEditorViewModelBase<Common.DataModel.Models.EntityBase, MainViewModel>
     {
-        public DelegateCommand AddCommand { get; }
+        public ISettingsView[] Items { get; private set; }
+        private ISettingsView _selectedView;
+        public CollectionViewSource CollectionView { get; private set; }
 
-        public override DelegateCommand DeleteItemsCommand { get; }
-
-        public string Group { get; } = GetTranslation.General;
-        public Uri Image { get; } = Icons.ReportSmall;
-
-        public ReportTemplateManagerViewModel(SettingsManagerViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, true)
+        public ISettingsView SelectedView
         {
-            _text = GetTranslation.ReportTemplates;
-
-            AddCommand = new DelegateCommand(AddCommand_Execute);
-            DeleteItemsCommand = new DelegateCommand(DeleteCommand_Execute, AnySelectedItems);
-
-            UserAction addCommand = new UserAction(GetTranslation.Add, Icons.AddNew, AddCommand);
-            UserAction edxitCommand = new UserAction(GetTranslation.Delete, Icons.Delete, DeleteItemsCommand);
-            UserActionGroup editGroup = new UserActionGroup(GetTranslation.ReportTemplates, new[] { addCommand, edxitCommand });
-
-            UserActionTab = new UserActionTab(GetTranslation.ReportTemplates, new UserActionGroup[] { editGroup });
-
-            SetCommands(AddCommand, DeleteItemsCommand);
-
-            IsAutoInvalidateEnabled = true;
-        }
-
-
-        protected override Task OnRefresh(bool minorRefresh)
-        {
-            using (var context = _dataContextFactory.GetContext())
+            get
             {
-                var templateViewModels = new List<ReportTemplateViewModel>();
-                foreach (var template in context.GetQuery<ReportTemplate>().Include(x => x.File).ToList())
+                // Falls back to the first page; Items is filled in the constructor, so index 0
+                // always exists.
+                if (_selectedView == null)
                 {
-
-                    templateViewModels.Add(new ReportTemplateViewModel(this, CommonServices, template));
+                    SelectedView = Items[0];
                 }
-                Items = new ObservableCollectionEx<ReportTemplateViewModel>(templateViewModels);
+                return _selectedView;
             }
-            return Task.CompletedTask;
-        }
-
-        public bool AnySelectedItems(object parameter)
-        {
-            return SelectedItems?.Count > 0;
-        }
-
-
-
-        public void AddCommand_Execute(object parameter)
-        {
-            var newTempViewModel = new ReportTemplateViewModel(this, CommonServices, new ReportTemplate());
-
-            var result = _dialogService.ShowModalDialog(newTempViewModel);
-            if (result.HasValue && result.Value == true)
+            set
             {
-                Items.Add(newTempViewModel);
+                _selectedView = value;
+                ((IViewModelBaseExtension)_selectedView)?.Refresh(false, false);
+                OnPropertyChanged("SelectedView");
             }
         }
 
-        public void DeleteCommand_Execute(object parameter)
+        public SettingsManagerViewModel(MainViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, 0)
         {
-            var selectedIds = SelectedItems.Select(x => x.Entity.Id).ToList();
-            var message = GetTranslation.GetDefault("Haluatko varmasti poistaa valitut raporttipohjat?", "ConfirmDeleteReportTemplates");
-            if (selectedIds.Count == 1)
+
+            // This order is the display order inside each group, and the first entry is the page
+            // shown by default.
+            Items = new ISettingsView[]
             {
-                message = GetTranslation.GetDefault("Haluatko varmasti poistaa valitun raporttipohjan?", "ConfirmDeleteReportTemplate");
-            }
-            if (UIHelper.ConfirmDelete(_dialogService, message))
+                new CommonSettingManagerViewModel(this, commonServices),
+                new MachineSettingManagerViewModel(this, commonServices),
+                new CustomerManagerViewModel(this, commonServices, true), 
+                new UserManagerViewModel(this, commonServices),
+                new ReportTemplateManagerViewModel(this, CommonServices),
+				new NumberSeriesSettingManagerViewModel(this, commonServices),
+				new CustomFieldSettingManagerViewModel(this, commonServices),
+				new SupplierSettingManagerViewModel(this, commonServices),
+				new PricingColumnManagerViewModel(this, commonServices),
+				new PricingGroupSettingManagerViewModel(this, commonServices),
+				new PricingGroupConditionManagerViewModel(this, commonServices),
+				new ScriptVariableManagerViewModel(this, commonServices, 0),
+				new FusionCatalogueManagerViewModel(this, commonServices),
+				new FusionCustomFieldManagerViewModel(this, commonServices),
+			};
+
+			CollectionView = new CollectionViewSource();
+			// Groups by the Group property of each page, so pages sharing a Group text appear
+			// under one heading.
+			CollectionView.GroupDescriptions.Add(new PropertyGroupDescription("Group"));
+			CollectionView.Source = Items;
+		}
+    }
+
+    /// <summary>
+    /// Picks the value editor by SettingType: Message gets a read-only text block and any other
+    /// unmatched type gets a plain text box. Items that are not SettingEditorViewModel get null,
+    /// which leaves the default template.
+    /// </summary>
+    public class SettingsValueTemplateSelector : DataTemplateSelector
+    {
+        public override DataTemplate SelectTemplate(object item, DependencyObject container)
+        {
+            if (item is SettingEditorViewModel)
             {
-                using (var context = _dataContextFactory.GetContext())
-                {
-                    var templates = context.GetQuery<ReportTemplate>().Include(x => x.File).Where(x => selectedIds.Contains(x.Id)).ToList();
-                    foreach (var template in templates)
-                    {
-                        var file = template.File;
-                        context.Delete(template);
-                        context.Delete(file);
-                    }
-                    context.SaveChanges();
-                }
-                foreach (var template in SelectedItems.ToArray())
-                {
-                    Items.Remove(template);
-                }
+                SettingEditorViewModel sev = item as SettingEditorViewModel;
+                if (sev.SettingType == SettingType.Directory)
+                    return FolderSelector;
+                if (sev.SettingType == SettingType.FilePath)
+                    return FileSelector;
+                if (sev.SettingType == SettingType.Message)
+                    return TextBlock;
+                if (sev.SettingType == SettingType.ComboBox)
+                    return ComboBox;
+                return TextBox;
             }
+            else
+                return null;
+        }
+
+        public DataTemplate FolderSelector
+        {
+            get;
+            set;
+        }
+
+        public DataTemplate FileSelector
+        {
+            get;
+            set;
+        }
+
+        public DataTemplate TextBox
+        {
+            get;
+            set;
+        }
+
+        public DataTemplate TextBlock
+        {
+            get;
+            set;
+        }
+
+        public DataTemplate ComboBox
+        {
+            get;
+            set;
         }
     }
 
-    public class ReportTemplateViewModel : EntityEditorViewModelBase<ReportTemplate, ReportTemplateManagerViewModel>
+    public class SettingEditorViewModel : EntityEditorViewModelBase<DataModel.Entities.Settings>
     {
-        private FileLockWatcher _fileWatcher;
+        private SettingsPropertyValue _property;
 
-        public DelegateCommand CreateCommand { get; }
+        public DelegateCommand BrowseFolderCommand { get; private set; }
+        public DelegateCommand BrowseFileCommand { get; private set; }
 
-        public DelegateCommand CancelCommand { get; }
-
-        public DelegateCommand EditCommand { get; }
-
-        public ObservableCollectionEx<FileFormat> AllFileFormats { get; }
-
-        public string Name
+        private string _key;
+        public string Key
         {
-            get { return Entity.Name; }
-            set { Entity.Name = value; OnPropertyChanged(nameof(Name)); }
-        }
-
-        public string RibbonGroup
-        {
-            get { return Entity.RibbonGroup; }
-            set { Entity.RibbonGroup = value; OnPropertyChanged(nameof(RibbonGroup)); }
-        }
-
-        public FileFormat FileFormat
-        {
-            get { return Entity.FileFormat; }
-            set { Entity.FileFormat = value; OnPropertyChanged(nameof(FileFormat)); }
-        }
-
-        private readonly string[][] _typePriorities = new string[][]
-        {
-            new string[] {"Project"},
-            new string[] {"Order"},
-            new string[] {"Design", "DeliveryBatch" },
-        };
-
-        public ReportTemplateViewModel(ReportTemplateManagerViewModel parent, CommonUiServices commonServices, ReportTemplate entity) : base(parent, commonServices, entity)
-        {
-            AllFileFormats = new ObservableCollectionEx<FileFormat>(((FileFormat[])Enum.GetValues(typeof(FileFormat))).Cast<FileFormat>());
-            _fileWatcher = new FileLockWatcher(FileReleased);
-
-            CreateCommand = new DelegateCommand(CreateCommand_Execute, CreateCommand_CanExecute);
-            CancelCommand = new DelegateCommand(CancelCommand_Execute);
-            EditCommand = new DelegateCommand(EditCommand_Execute);
-            Commands.AddRange(new[] { CreateCommand, CancelCommand, EditCommand });
-            IsAutoInvalidateEnabled = true;
-
-            AutoSaveProperties.AddRange(new[] { nameof(Name), nameof(RibbonGroup), nameof(FileFormat) });
-
-            if (entity.Id > 0)
+            get { return _key; }
+            set
             {
-                IsAutoSaveEnabled = true;
+                _key = value;
+                OnPropertyChanged("Key");
             }
         }
 
-        public bool CreateCommand_CanExecute(object parameter)
+        private object _value;
+        public object Value
         {
-            return !string.IsNullOrEmpty(Name) && !string.IsNullOrEmpty(RibbonGroup);
-        }
-
-        public void CreateCommand_Execute(object parameter)
-        {
-            using (var context = _dataContextFactory.GetContext())
+            get { return _value; }
+            set
             {
-                var filePath = Path.ChangeExtension(Path.GetTempFileName(), ".docx");
-
-                //Save Docx to file and make it report template file 
-                TemplateEngine.Docx.ReportProcessor.ReportProcessor.Create(filePath).Dispose();
-                var file = FileData.AddFile(filePath, context, useExistingIfValid: false);
-
-                Entity.File = file;
-                context.Add(Entity);
-                context.SaveChanges();
+                _value = value;
+                OnPropertyChanged("Value");
             }
-
-            DialogResult = true;
-            Close();
         }
 
-        public void CancelCommand_Execute(object parameter)
+        private SettingType _settingType;
+        public SettingType SettingType
         {
-            DialogResult = false;
-            Close();
-        }
-
-        public void EditCommand_Execute(object parameter)
-        {
-            var tempFile = Entity.File.SaveWithTempFileName(".docx");
-            var process = new System.Diagnostics.Process
+            get { return _settingType; }
+            set
             {
-                StartInfo = new System.Diagnostics.ProcessStartInfo { FileName = tempFile, UseShellExecute = true },
-                EnableRaisingEvents = true,
-            };
-            process.Start();
-
-            _fileWatcher.AddFile(tempFile);
-        }
-
-        private int GetTypePriority(string type)
-        {
-            if (type == null)
-            {
-                return 0;
+                _settingType = value;
+                OnPropertyChanged("SettingType");
             }
+        }
 
-            for (var i = 0; i < _typePriorities.Length; i++)
+        /// <summary>
+        /// Keys in AllKeys use their own description and two further keys have fixed texts. An
+        /// unknown key gives an empty string; a null key gives null.
+        /// </summary>
+        public string Description
+        {
+            get
             {
-                if (_typePriorities[i].Any(x => x == type))
+                if (Key == null)
+                    return null;
+                else if (AllKeys.ContainsKey(Key))
+                    return AllKeys[Key].ToString();
+                else if (Key == "SonetExportFile")
+                    return GetTranslation.GetDefault("Sonet siirtotiedosto", "SonetExportFile");
+                else if (Key == "FusionPath")
+                    return GetTranslation.FusionPathDescription;
+                else
+                    return String.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Only keys listed in AllKeys supply combo box options; every other key gives null.
+        /// </summary>
+        public IEnumerable<string> Options
+        {
+            get
+            {
+                if(Key == null)
+                    return null;
+                else if(AllKeys.ContainsKey(Key))
                 {
-                    return i + 1;
+                    return AllKeys[Key].Options;
                 }
+                else
+                    return null;
             }
-
-            return 0;
         }
 
-        private void FileReleased(string filePath)
+        private bool _isReadOnly;
+        public bool IsReadOnly
         {
-            // Use highest priority content control type as RequiredSelectionType
-            using (var document = TemplateEngine.Docx.ReportProcessor.ReportProcessor.Open(filePath))
+            get { return _isReadOnly; }
+            set
             {
-                var bestPrio = 0;
-                foreach (var contentControl in document.GetContentControls())
+                _isReadOnly = value;
+                OnPropertyChanged("IsReadOnly");
+            }
+        }
+
+        /// <summary>
+        /// Used for database settings. Changes to Value are saved automatically.
+        /// </summary>
+        public SettingEditorViewModel(IEntityEditorViewModelBase parent, CommonUiServices commonServices, int settingId) : base(parent, commonServices, settingId)
+        {
+            InitializeCommands();
+            AutoSaveProperties.Add(nameof(Value));
+            IsAutoSaveEnabled = true;
+        }
+
+        /// <summary>
+        /// Used for application config settings; Id 0 marks them. The field is written instead of
+        /// Value so that loading raises no change for Value.
+        /// </summary>
+        public SettingEditorViewModel(IEntityEditorViewModelBase parent, CommonUiServices commonServices,
+            SettingsPropertyValue property, SettingType settingType) : this(parent, commonServices, 0)
+        {
+            this._property = property;
+            this.Key = property.Name;
+            this._value = property.PropertyValue;
+            this.SettingType = settingType;
+            // Read-only for Message settings and whenever App.CheckRights denies access to the
+            // config file path.
+            IsReadOnly = SettingType == SettingType.Message || !App.CheckRights(App.AppConfigFilePath);
+        }
+
+        protected override Settings EntityFromViewModel(IDataContext context)
+        {
+            Settings s = null;
+            // Id above zero means a database row; otherwise the value goes to the application
+            // config file and no entity is returned.
+            if (Id > 0)
+            {
+                if (context != null)
                 {
-                    var parts = contentControl.Key.Split('.');
-                    var tag = parts[0];
-                    var prio = GetTypePriority(tag);
-                    if (prio > bestPrio)
+                    s = context.GetQuery<Settings>().Where(o => o.Id == Id).FirstOrDefault();
+                    if (s != null)
                     {
-                        bestPrio = prio;
-                        Entity.RequiredSelectionType = tag;
+                        s.Value = Value.ToString();
                     }
                 }
             }
-
-            using (var context = _dataContextFactory.GetContext())
+            else
             {
-                context.Attach(Entity);
-                context.SetState(Entity, Microsoft.EntityFrameworkCore.EntityState.Modified);
-                Entity.File.UpdateData(filePath);
-                context.SaveChanges();
+                _property.PropertyValue = Value;
+                // The config file is written at once, not through the data context.
+                ZALRIRO.Common.Utils.IOHelper.ReplaceApplicationSetting(_property.Name, _property.PropertyValue.ToString());
             }
+            return s;
+        }
 
-            // Refresh report commands.
-            CommonServices.RibbonService
-                .Commands
-                .Where(x => x is ReportCommand)
-                .Cast<ReportCommand>()
-                .FirstOrDefault(x => x.Id == Entity.Id)?
-                .Refresh();
+        protected override Task<Settings> ViewModelFromEntity(IDataContext context, bool minorRefresh)
+        {
+            if (Id > 0)
+            {
+                var setting = context.GetQuery<Settings>().Where(o => o.Id == Id).FirstOrDefault();
+                if (setting != null)
+                {
+                    Key = setting.Key;
+                    Value = setting.Value;
+                    SettingType = setting.SettingType;
+                    // Database rows are read-only only for Message settings; no file rights check
+                    // applies here.
+                    IsReadOnly = SettingType == SettingType.Message;
+                }
+                return Task.FromResult(setting);
+            }
+            else
+            {
+                // Config settings keep the values given to the constructor; nothing is reloaded.
+                return Task.FromResult<Settings>(null);
+            }
+        }
+
+        private void InitializeCommands()
+        {
+            BrowseFolderCommand = new DelegateCommand(BrowseFolderCommand_Executed);
+            BrowseFileCommand = new DelegateCommand(BrowseFileCommand_Executed);
+        }
+
+        private void BrowseFolderCommand_Executed(Object parameter)
+        {
+            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            // Cancelling the dialog leaves Value unchanged.
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                Value = dialog.SelectedPath;
+        }
+
+        private void BrowseFileCommand_Executed(Object parameter)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.FileName = String.Empty;
+            if (dialog.ShowDialog() == true)
+                    Value = dialog.FileName;
         }
     }
 
+    /// <summary>
+    /// Offers the recent and search project lists. Opening a project from either list goes to the
+    /// main view model.
+    /// </summary>
+    public class OpenProjectViewModel : CustomViewModelBaseExtension<MainViewModel>
+    {
+        private ISettingsView[] _views;
+        public ISettingsView[] Views { get { return _views; } }
+
+        private ISettingsView _selectedView;
+        public ISettingsView SelectedView
+        {
+            get
+            {
+                if (_selectedView == null)
+                {
+                    SelectedView = _views[0];
+                }
+                return _selectedView;
+            }
+            set
+            {
+                _selectedView = value;
+                // The recent projects list is not refreshed on selection; other views are.
+                if(!(_selectedView is RecentProjectsViewModel))
+                    ((IViewModelBaseExtension)_selectedView)?.Refresh(false, false);
+                OnPropertyChanged("SelectedView");
+            }
+        }
+
+        public OpenProjectViewModel(MainViewModel parent, CommonUiServices commonServices) :
+            base(parent, commonServices)
+        {
+            RecentProjectsViewModel rprojViewModel = new RecentProjectsViewModel(this, commonServices);
+            rprojViewModel.ProjectOpenedCallback  = ProjectOpened;
+
+            SearchProjectsViewModel sprojViewModel = new SearchProjectsViewModel(this, commonServices);
+            sprojViewModel.ProjectOpenedCallback  = ProjectOpened;
+
+            _views = new ISettingsView[] { rprojViewModel, sprojViewModel };
+        }
+
+        public async Task ProjectOpened(int projectId)
+        {
+            await ParentViewModel.OpenProject(projectId);
+        }
+    }
 }
