@@ -34,7 +34,7 @@ namespace Fusion.Scripting {
         /// <summary>
         /// The library belongs to the host; the wrapper only lets go of it.
         /// </summary>
-        private unsafe void ely() {
+        private unsafe void ReleaseLibrary() {
             fLibrary = null;
         }
     }

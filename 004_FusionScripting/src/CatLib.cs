@@ -76,13 +76,13 @@ namespace Fusion.Scripting {
         #region IDisposable Members
 
         /// <summary>
-        /// Only the explicit path runs ely. Dispose(false) does nothing.
+        /// Only the explicit path runs ReleaseLibrary. Dispose(false) does nothing.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-            if (A_0) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
                 #region Dispose of all resources
                 try {
-                    this.ely();
+                    this.ReleaseLibrary();
                 }
                 finally {
                 }

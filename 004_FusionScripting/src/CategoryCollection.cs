@@ -18,7 +18,7 @@ namespace Fusion.Scripting {
             private int fPos;
             private ulong fItems;
 
-            private void elx() {
+            private void ReleaseResources() {
             }
 
             #region IEnumerator<Category> Members
@@ -63,13 +63,13 @@ namespace Fusion.Scripting {
             #endregion
 
             /// <summary>
-            /// Only the explicit path calls elx. There is no finalization work.
+            /// Only the explicit path calls ReleaseResources. There is no finalization work.
             /// </summary>
-            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-                if (A_0) {
+            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+                if (disposing) {
                     #region Dispose of all resources
         try {
-                        this.elx();
+                        this.ReleaseResources();
                     }
                     finally {
                     }

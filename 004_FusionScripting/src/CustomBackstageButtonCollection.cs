@@ -18,7 +18,7 @@ namespace Fusion.Scripting {
             int fPos;
             ulong fItems;
 
-            private void emb() {
+            private void ReleaseResources() {
             }
 
             #region IEnumerator<CustomButton> Members
@@ -71,13 +71,13 @@ namespace Fusion.Scripting {
             #endregion
 
             /// <summary>
-            /// Only the explicit path calls emb. Dispose(false) does nothing.
+            /// Only the explicit path calls ReleaseResources. Dispose(false) does nothing.
             /// </summary>
-            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-                if (A_0) {
+            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+                if (disposing) {
                     #region Dispose of all resources
         try {
-                        this.emb();
+                        this.ReleaseResources();
                     }
                     finally {
                     }

@@ -19,7 +19,7 @@ namespace Fusion.Scripting {
             int fPos;
             ulong fItems;
 
-            private void ema() {
+            private void ReleaseResources() {
             }
 
             #region IEnumerator<CustomButton> Members
@@ -77,13 +77,13 @@ namespace Fusion.Scripting {
             #endregion
 
             /// <summary>
-            /// Only the explicit path calls ema. There is no finalizer work.
+            /// Only the explicit path calls ReleaseResources. There is no finalizer work.
             /// </summary>
-            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-                if (A_0) {
+            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+                if (disposing) {
                     #region Dispose of all resources
         try {
-                        this.ema();
+                        this.ReleaseResources();
                     }
                     finally {
                     }

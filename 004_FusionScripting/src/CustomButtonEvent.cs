@@ -20,11 +20,11 @@ namespace Fusion.Scripting {
             fHandlers = new List<CustomButtonEventHandler>();
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-            if (A_0) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
                 #region Dispose of all resources
                 try {
-                    elz();
+                    ReleaseResources();
                 }
                 finally {
                 }
@@ -38,7 +38,7 @@ namespace Fusion.Scripting {
             System.GC.KeepAlive(this);
         }
 
-        private void elz() {
+        private void ReleaseResources() {
         }
 
         /// <summary>

@@ -36,13 +36,13 @@ namespace Fusion.Scripting {
             }
 
             /// <summary>
-            /// Only the explicit path calls emd. There is no finalizer work.
+            /// Only the explicit path calls ReleaseResources. There is no finalizer work.
             /// </summary>
-            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-                if (A_0) {
+            protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+                if (disposing) {
                     #region Dispose of all resources
         try {
-                        this.emd();
+                        this.ReleaseResources();
                     }
                     finally {
                     }
@@ -50,7 +50,7 @@ namespace Fusion.Scripting {
                 }
             }
 
-            private void emd() {
+            private void ReleaseResources() {
             }
 
             public void Dispose() {

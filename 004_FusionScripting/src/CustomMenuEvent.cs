@@ -14,11 +14,11 @@ namespace Fusion.Scripting {
             fHandlers = new List<MenuEventHandler>();
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-            if (A_0) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
                 #region Dispose of all resources
                 try {
-                    emc();
+                    ReleaseResources();
                 }
                 finally {
                 }
@@ -32,7 +32,7 @@ namespace Fusion.Scripting {
             System.GC.KeepAlive(this);
         }
 
-        private void emc() {
+        private void ReleaseResources() {
         }
 
         /// <summary>

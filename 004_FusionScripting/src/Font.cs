@@ -20,7 +20,7 @@ namespace Fusion.Scripting {
 
         private ISubscribable fSubscriber;
 
-        private void elu() {
+        private void ReleaseOnDispose() {
             Cleanup();
         }
 
@@ -28,7 +28,7 @@ namespace Fusion.Scripting {
         /// Used only on the finalizer path. It runs Cleanup and then suppresses any further
         /// finalization.
         /// </summary>
-        private void elv() {
+        private void ReleaseOnFinalize() {
             Cleanup();
             System.GC.SuppressFinalize(this);
         }
@@ -60,13 +60,13 @@ namespace Fusion.Scripting {
         }
          
         [HandleProcessCorruptedStateExceptions()]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             // True means explicit disposal and false means finalization. Either way the finally
             // runs base.Dispose with the same flag, even when Cleanup throws.
-            if (A_0) {
+            if (disposing) {
                 #region Dispose of all resources
         try {
-                    elu();
+                    ReleaseOnDispose();
                 }
                 finally {
                     base.Dispose(true);
@@ -76,7 +76,7 @@ namespace Fusion.Scripting {
             else {
                 #region Finalize all resources
         try {
-                    elv();
+                    ReleaseOnFinalize();
                 }
                 finally {
                     base.Dispose(false);

@@ -69,13 +69,13 @@ namespace Fusion.Scripting {
         /// below still call base.Dispose on both paths.
         /// </summary>
         [HandleProcessCorruptedStateExceptions()]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             // True means explicit disposal and false means finalization. In both cases the base
             // gets the same flag after Cleanup, even if Cleanup throws.
-            if (A_0) {
+            if (disposing) {
                 #region Dispose of all resources
         try {
-                    eme();
+                    ReleaseOnDispose();
                 }
                 finally {
                     base.Dispose(true);
@@ -85,7 +85,7 @@ namespace Fusion.Scripting {
             else {
                 #region Finalize all resources
         try {
-                    emf();
+                    ReleaseOnFinalize();
                 }
                 finally {
                     base.Dispose(false);
@@ -94,14 +94,14 @@ namespace Fusion.Scripting {
             }
         }
 
-        private void eme() {
+        private void ReleaseOnDispose() {
             Cleanup();
         }
 
         /// <summary>
         /// Used on the finalizer path. It suppresses further finalization after Cleanup.
         /// </summary>
-        private void emf() {
+        private void ReleaseOnFinalize() {
             Cleanup();
             System.GC.SuppressFinalize(this);
         }

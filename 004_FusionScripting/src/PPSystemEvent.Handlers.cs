@@ -29,7 +29,7 @@ namespace Fusion.Scripting {
             GC.KeepAlive(this);
         }
 
-        private void elw() {
+        private void FreeHandles() {
             foreach (var handle in fEventList.Values) {
                 handle.Free();
             }

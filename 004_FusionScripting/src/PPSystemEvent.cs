@@ -35,11 +35,11 @@ namespace Fusion.Scripting {
         /// Only the explicit path does any work. Dispose(false) returns without touching the event
         /// list.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-            if (A_0) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
                 #region Dispose of all resources
                 try {
-                    elw();
+                    FreeHandles();
                 }
                 finally {
                 }

@@ -21,15 +21,15 @@ namespace Fusion.Scripting {
 
         private ISubscribable fSubscriber;
 
-        private void els() {
+        private void ReleaseOnDispose() {
             Cleanup();
         }
 
         /// <summary>
-        /// This is the finalizer-path twin of els. The only difference is that it also suppresses
-        /// finalization after Cleanup.
+        /// This is the finalizer-path twin of ReleaseOnDispose. The only difference is that it also
+        /// suppresses finalization after Cleanup.
         /// </summary>
-        private void elt() {
+        private void ReleaseOnFinalize() {
             Cleanup();
             System.GC.SuppressFinalize(this);
         }
@@ -62,13 +62,13 @@ namespace Fusion.Scripting {
         }
          
         [HandleProcessCorruptedStateExceptions()]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-            // A_0 is true for an explicit Dispose and false for finalization. In both branches the
-            // finally passes the same flag to the base, even if Cleanup throws.
-            if (A_0) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            // disposing is true for an explicit Dispose and false for finalization. In both branches
+            // the finally passes the same flag to the base, even if Cleanup throws.
+            if (disposing) {
                 #region Dispose of all resources
         try {
-                    els();
+                    ReleaseOnDispose();
                 }
                 finally {
                     base.Dispose(true);
@@ -78,7 +78,7 @@ namespace Fusion.Scripting {
             else {
                 #region Finalize all resources
         try {
-                    elt();
+                    ReleaseOnFinalize();
                 }
                 finally {
                     base.Dispose(false);
