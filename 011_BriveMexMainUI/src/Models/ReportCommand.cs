@@ -150,11 +150,11 @@ namespace BriveMex.MainUI.Models
                 bool ok = false;
                 // Matches the extension against FileFormat names case-insensitively, e.g. ".PDF"
                 // selects pdf.
-                foreach (var tmp in ((FileFormat[])Enum.GetValues(typeof(FileFormat))))
+                foreach (var candidate in ((FileFormat[])Enum.GetValues(typeof(FileFormat))))
                 {
-                    if(ext == "." + tmp.ToString().ToLower())
+                    if(ext == "." + candidate.ToString().ToLower())
                     {
-                        format = tmp;
+                        format = candidate;
                         ok = true;
                         break;
                     }

@@ -35,8 +35,8 @@ namespace BriveMex.MainUI.ViewModels
 		{
 			_text = GetTranslation.NumberSeries;
 			EditSeriesCommand = new DelegateCommand(EditSeries_Executed, EditSeries_CanExecute);
-			UserAction editProject = new UserAction(GetTranslation.Edit, Icons.Edit, EditSeriesCommand);
-			UserActionTab = new UserActionTab(GetTranslation.NumberSeries, new UserActionGroup(GetTranslation.NumberSeries, editProject));
+			UserAction editSeries = new UserAction(GetTranslation.Edit, Icons.Edit, EditSeriesCommand);
+			UserActionTab = new UserActionTab(GetTranslation.NumberSeries, new UserActionGroup(GetTranslation.NumberSeries, editSeries));
 
 			SetCommands(EditSeriesCommand);
 		}

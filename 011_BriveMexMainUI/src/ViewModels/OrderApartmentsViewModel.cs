@@ -255,10 +255,10 @@ namespace BriveMex.MainUI.ViewModels
                     // 2 and B with 3 shows 3.
                     foreach (var design in Design.FormGroup(apartment.Designs))
                     {
-                        Design temp = allDesigns.FirstOrDefault(x => x.Id == design.Id);
-                        if (temp != null)
+                        Design orderDesign = allDesigns.FirstOrDefault(x => x.Id == design.Id);
+                        if (orderDesign != null)
                         {
-                            temp.Count = design.Count;
+                            orderDesign.Count = design.Count;
                         }
                     }
                 }

@@ -43,10 +43,10 @@ namespace BriveMex.MainUI.ViewModels
             using IDataContext context = _dataContextFactory.GetContext();
             // Categories and groups come from one query. IsCategoryOnly decides which view each
             // one goes to.
-            List<PricingGroup> depCustomers = context.GetQuery<PricingGroup>().Include(x => x.Script).ToList();
+            List<PricingGroup> pricingGroups = context.GetQuery<PricingGroup>().Include(x => x.Script).ToList();
             Tree.Items = new ObservableCollectionEx<PricingGroupCategoryViewModel>();
-            List<PricingGroupViewModel> tmp = new List<PricingGroupViewModel>();
-            foreach (PricingGroup pg in depCustomers.Where(x=>!x.IsCategoryOnly))
+            List<PricingGroupViewModel> groupViewModels = new List<PricingGroupViewModel>();
+            foreach (PricingGroup pg in pricingGroups.Where(x=>!x.IsCategoryOnly))
             {
                 // The view models are created on the UI thread because refresh may run off it.
                 // Each is wired to the tree's collection handler.
@@ -54,24 +54,24 @@ namespace BriveMex.MainUI.ViewModels
                 {
                     return new PricingGroupViewModel(this, CommonServices, pg, Tree.OnItemsCollectionChanged);
                 });
-                tmp.Add(groupViewModel);
+                groupViewModels.Add(groupViewModel);
             };
-            Grid.Items = new ObservableCollectionEx<PricingGroupViewModel>(tmp);
-            List<PricingGroupCategoryViewModel> tmp2 = new List<PricingGroupCategoryViewModel>();
+            Grid.Items = new ObservableCollectionEx<PricingGroupViewModel>(groupViewModels);
+            List<PricingGroupCategoryViewModel> categoryViewModels = new List<PricingGroupCategoryViewModel>();
 
-            foreach (PricingGroup cat in depCustomers.Where(x => x.IsCategoryOnly))
+            foreach (PricingGroup cat in pricingGroups.Where(x => x.IsCategoryOnly))
             {
                 PricingGroupCategoryViewModel categoryViewModel = Application.Current.Dispatcher.Invoke(() =>
                 {
                     return new PricingGroupCategoryViewModel(this, CommonServices, cat, Tree.OnItemsCollectionChanged);
                 });
-                tmp2.Add(categoryViewModel);
+                categoryViewModels.Add(categoryViewModel);
             };
             List<PricingGroupCategoryViewModel> cats = new List<PricingGroupCategoryViewModel>();
             // Groups and categories are merged so that a group can be placed under its category in
             // the tree.
-            cats.AddRange(tmp);
-            cats.AddRange(tmp2);
+            cats.AddRange(groupViewModels);
+            cats.AddRange(categoryViewModels);
             List<PricingGroupCategoryViewModel> items = GenerateHierarchialList(cats);
             // Tree.Items is bound to the view, so it is filled on the UI thread.
             Application.Current.Dispatcher.Invoke(() =>

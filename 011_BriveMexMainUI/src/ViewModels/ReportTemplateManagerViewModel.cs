@@ -44,8 +44,8 @@ namespace BriveMex.MainUI.ViewModels
             DeleteItemsCommand = new DelegateCommand(DeleteCommand_Execute, AnySelectedItems);
 
             UserAction addCommand = new UserAction(GetTranslation.Add, Icons.AddNew, AddCommand);
-            UserAction edxitCommand = new UserAction(GetTranslation.Delete, Icons.Delete, DeleteItemsCommand);
-            UserActionGroup editGroup = new UserActionGroup(GetTranslation.ReportTemplates, new[] { addCommand, edxitCommand });
+            UserAction deleteCommand = new UserAction(GetTranslation.Delete, Icons.Delete, DeleteItemsCommand);
+            UserActionGroup editGroup = new UserActionGroup(GetTranslation.ReportTemplates, new[] { addCommand, deleteCommand });
 
             UserActionTab = new UserActionTab(GetTranslation.ReportTemplates, new UserActionGroup[] { editGroup });
 

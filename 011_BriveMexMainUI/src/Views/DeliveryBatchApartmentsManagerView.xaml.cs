@@ -371,12 +371,12 @@ namespace BriveMex.MainUI.Views
 
                 // The cell background shows the design status of apartment i through the
                 // converter.
-                var bindinsx = new System.Windows.Data.Binding($"{nameof(ProjectApartmentsRowViewModel.Apartments)}[{i}].Status")
+                var statusBinding = new System.Windows.Data.Binding($"{nameof(ProjectApartmentsRowViewModel.Apartments)}[{i}].Status")
                 {
                     Converter = new CollectionFillConverter(),
                 };
 
-                gridFactory.SetBinding(Panel.BackgroundProperty, bindinsx);
+                gridFactory.SetBinding(Panel.BackgroundProperty, statusBinding);
 
                 // After sealing, the template and its factories can no longer change, so every
                 // value and binding must be set before this call.
