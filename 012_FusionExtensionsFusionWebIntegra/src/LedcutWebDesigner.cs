@@ -205,7 +205,7 @@ namespace FusionExtensions.FusionWebIntegration
             {
                 // Height refs are 1-based and counted in step with the table. If no entry has ref
                 // 7, the default of 1360 stays.
-                if ((cat as Catalogue).HeightGetNthsHeightRef(index) == 7) // install height
+                if (cat.HeightGetNthsHeightRef(index) == 7) // install height
                 {
                     var h = height.GetEntryHeight(blockRef.SeriesID);
                     _installHeight = h.Value;

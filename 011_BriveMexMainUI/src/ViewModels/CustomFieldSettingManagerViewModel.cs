@@ -20,8 +20,8 @@ namespace BriveMex.MainUI.ViewModels
         public DelegateCommand EditCommand { get; private set; }
         public DelegateCommand DropCommand { get; private set; }
 
-        public override string Text => (string)(TranslationObject)GetTranslation.CustomFields;
-        public string Group { get; } = (string)(TranslationObject)GetTranslation.General;
+        public override string Text => (string)GetTranslation.CustomFields;
+        public string Group { get; } = (string)GetTranslation.General;
         public System.Uri Image => Icons.ExtraSmall;
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace BriveMex.MainUI.ViewModels
             // result counts as cancel.
             var vm = new CustomFieldViewModel(this,CommonServices, 0);
             bool? modalResult = _dialogService.ShowModalDialog(vm,
-                (string)(TranslationObject)GetTranslation.NewCustomField);
+                (string)GetTranslation.NewCustomField);
             if (modalResult != null && modalResult.Value)
             {
                 Items.Add(vm);
@@ -88,7 +88,7 @@ namespace BriveMex.MainUI.ViewModels
 
         protected void DeleteCommand_Executed(object parameter)
         {
-            string confirmMsg = (string)(TranslationObject)GetTranslation.GetDefault("Haluatko varmasti poistaa lisäkentän?", "ConfirmDeleteCustomField");
+            string confirmMsg = (string)GetTranslation.GetDefault("Haluatko varmasti poistaa lisäkentän?", "ConfirmDeleteCustomField");
             if (UIHelper.ConfirmDelete(_dialogService, confirmMsg))
             {
                 using (var context = _dataContextFactory.GetContext(false,false))

@@ -125,7 +125,7 @@ namespace BriveMex.MainUI.ViewModels
 
         private void DependencyDataChanged(object sender, EventArgs<KeyValueViewModel<SelectedSelectionValue, bool>> e)
         {
-            var model = (KeyValueViewModel<SelectedSelectionValue, bool>)e.Parameter;
+            var model = e.Parameter;
 
             // Only changes to values with at least one dependency link are passed up the chain.
             if (model.Key.Value.Links.Count(x => x.IsDependency) > 0)

@@ -21,12 +21,12 @@ namespace BriveMex.MainUI.ViewModels
         public override DelegateCommand DeleteItemsCommand { get; }
         public DelegateCommand EditCommand { get; }
 
-        public string Group { get; } = (string)(TranslationObject)GetTranslation.Fusion;
+        public string Group { get; } = (string)GetTranslation.Fusion;
         public System.Uri Image { get; } = Icons.FusionSmall;
 
         public FusionCustomFieldManagerViewModel(SettingsManagerViewModel parent, CommonUiServices commonServices) : base(parent, commonServices, true)
         {
-            this.Text = (string)(TranslationObject)GetTranslation.FusionCustomFields;
+            this.Text = (string)GetTranslation.FusionCustomFields;
             AddCommand = new DelegateCommand(AddCommand_Executed);
             DeleteItemsCommand = new DelegateCommand(DeleteCommand_Executed, CustomFieldSelected);
             EditCommand = new DelegateCommand(EditCommand_Executed, CustomFieldSelected);
@@ -74,7 +74,7 @@ namespace BriveMex.MainUI.ViewModels
             // dialog returns true.
             var entity = new FusionCustomField();
             var vm = new FusionCustomFieldViewModel(this, CommonServices, entity);
-            var title = (string)(TranslationObject)GetTranslation.FusionCustomFields;
+            var title = (string)GetTranslation.FusionCustomFields;
             var modalResult = _dialogService.ShowModalDialog(vm, title);
             if (modalResult != null && modalResult.Value)
             {
@@ -84,7 +84,7 @@ namespace BriveMex.MainUI.ViewModels
 
         protected void DeleteCommand_Executed(object parameter)
         {
-            var confirmMsg = (string)(TranslationObject)GetTranslation.ConfirmDeleteFusionCustomField;
+            var confirmMsg = (string)GetTranslation.ConfirmDeleteFusionCustomField;
             if (UIHelper.ConfirmDelete(_dialogService, confirmMsg))
             {
                 using (var context = _dataContextFactory.GetContext())

@@ -180,10 +180,10 @@ namespace BriveMex.MainUI.ViewModels
             // Assembly.GetType.
             _valueSourceTexts = new Dictionary<string, string>()
             {
-                { typeof(Project).FullName, (string)(TranslationObject)GetTranslation.Project },
-                { typeof(Customer).FullName, (string)(TranslationObject)GetTranslation.Customer },
-                { typeof(Order).FullName, (string)(TranslationObject)GetTranslation.Order },
-                { typeof(Design).FullName, (string)(TranslationObject)GetTranslation.Design },
+                { typeof(Project).FullName, (string)GetTranslation.Project },
+                { typeof(Customer).FullName, (string)GetTranslation.Customer },
+                { typeof(Order).FullName, (string)GetTranslation.Order },
+                { typeof(Design).FullName, (string)GetTranslation.Design },
             };
 
             _valueSources = new ObservableCollectionEx<KeyValueViewModel<string, string>>();
@@ -224,14 +224,14 @@ namespace BriveMex.MainUI.ViewModels
 
         private void SetTextsForCreatePopup()
         {
-            Title = (string)(TranslationObject)GetTranslation.NewCustomField;
-            OkButtonText = (string)(TranslationObject)GetTranslation.Create;
+            Title = (string)GetTranslation.NewCustomField;
+            OkButtonText = (string)GetTranslation.Create;
         }
 
         private void SetTextsForModifyPopup()
         {
             Title = GetTranslation.FusionCustomField;
-            OkButtonText = (string)(TranslationObject)GetTranslation.Save;
+            OkButtonText = (string)GetTranslation.Save;
         }
 
 

@@ -39,13 +39,13 @@ namespace BriveMex.MainUI.ViewModels
             }
         }
 
-        public string Group { get; } = (string)(TranslationObject)GetTranslation.General;
+        public string Group { get; } = (string)GetTranslation.General;
         public System.Uri Image { get; } = Icons.ComputerSmall;
 
         public MachineSettingManagerViewModel(IViewModelBaseExtension parent, CommonUiServices commonServices) : base(
             parent, commonServices)
         {
-            this.Text = (string)(TranslationObject)GetTranslation.MachineSpecificSettings;
+            this.Text = (string)GetTranslation.MachineSpecificSettings;
         }
 
         /// <summary>

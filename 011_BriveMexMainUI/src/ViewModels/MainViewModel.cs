@@ -653,7 +653,7 @@ namespace BriveMex.MainUI.ViewModels
         /// </summary>
         private void RemoveCommand_Executed(object obj)
         {
-            string confirmationMessage = (string)(TranslationObject)GetTranslation.GetDefault("Kohteen poistaminen poistaa kaikki kohteeseen liittyvät tiedot esim. tarjoukset, tilaukset, suunnitelmat ja asuntorekisterin. \r\n\r\nOletko aivan varma että haluat poistaa \"" + ProjectMainViewModel.Name + "\" kohteen?", "ConfirmDeleteProject");
+            string confirmationMessage = (string)GetTranslation.GetDefault("Kohteen poistaminen poistaa kaikki kohteeseen liittyvät tiedot esim. tarjoukset, tilaukset, suunnitelmat ja asuntorekisterin. \r\n\r\nOletko aivan varma että haluat poistaa \"" + ProjectMainViewModel.Name + "\" kohteen?", "ConfirmDeleteProject");
             if (UIHelper.ConfirmDelete(_dialogService, confirmationMessage))
             {
                 using (IDataContext context = _dataContextFactory.GetContext())
@@ -836,7 +836,7 @@ namespace BriveMex.MainUI.ViewModels
         private async void ChangeNumberCommand_Execute(object obj)
         {
             ProjectNumberViewModel vm = new ProjectNumberViewModel(this, CommonServices, Entity);
-            bool? result = _dialogService.ShowModalDialog(vm, (string)(TranslationObject)GetTranslation.ProjectNumber);
+            bool? result = _dialogService.ShowModalDialog(vm, (string)GetTranslation.ProjectNumber);
             if (result == true)
             {
                 await ProjectMainViewModel.Refresh(reset: true);
@@ -852,7 +852,7 @@ namespace BriveMex.MainUI.ViewModels
                 list = context.GetQuery<ProjectState>().ToList();
                 // The selector's list and the project come from the same context, so the chosen
                 // state's id is saved against that context.
-                var objectSelector = new ObjectSelectorComboBox<ProjectState>((string)(TranslationObject)GetTranslation.SelectNewState, list, "Name", project.State);
+                var objectSelector = new ObjectSelectorComboBox<ProjectState>((string)GetTranslation.SelectNewState, list, "Name", project.State);
                 bool? state = _dialogService.ShowModalDialog(objectSelector.ViewModel, "");
                 if (state == true)
                 {
@@ -1016,7 +1016,7 @@ namespace BriveMex.MainUI.ViewModels
                 button = RibbonHelper.CreateButton(LanguageDictionary.Current.Translate<string>("Loc.BriveMex.Common.Header.History", "Header", "Historia"), Icons.History, ShowHistoryCommand);
                 stateGroup.Items.Add(button);
                 // Change state
-                button = RibbonHelper.CreateButton((string)(TranslationObject)GetTranslation.Change, Icons.Edit, ChangeStateCommand);
+                button = RibbonHelper.CreateButton((string)GetTranslation.Change, Icons.Edit, ChangeStateCommand);
                 stateGroup.Items.Add(button);
                 yield return stateGroup;
                 #endregion
@@ -1084,7 +1084,7 @@ namespace BriveMex.MainUI.ViewModels
                 // Built once and reused. Later RibbonTabs rebuilds return this same tab instance.
                 if (_projectRibbonTab == null)
                 {
-                    _projectRibbonTab = CommonServices.RibbonService.CreateTab(this, (string)(TranslationObject)GetTranslation.Project, ProjectRibbonGroups);
+                    _projectRibbonTab = CommonServices.RibbonService.CreateTab(this, (string)GetTranslation.Project, ProjectRibbonGroups);
                 }
 
                 return _projectRibbonTab;
@@ -1327,7 +1327,7 @@ namespace BriveMex.MainUI.ViewModels
             bool designMatch = false;
             // The schedule question is asked only for orders. The answer applies to every cloned
             // design.
-            if (vm.OrderEditorViewModel.IsOrder && commonServices.DialogService.ShowConfirmDialog((string)(TranslationObject)GetTranslation.ConfirmTransfer, matchConfirmationMessage) == DialogService.Result.Yes)
+            if (vm.OrderEditorViewModel.IsOrder && commonServices.DialogService.ShowConfirmDialog((string)GetTranslation.ConfirmTransfer, matchConfirmationMessage) == DialogService.Result.Yes)
             {
                 designMatch = true;
             }
@@ -1469,14 +1469,14 @@ namespace BriveMex.MainUI.ViewModels
                             IsOrderRoot = true
                         };
 
-                        TreeViewItem offersTreeItem = new TreeViewItem((string)(TranslationObject)GetTranslation.Offers)
+                        TreeViewItem offersTreeItem = new TreeViewItem((string)GetTranslation.Offers)
                         {
                             ViewModel = offersVM,
                             HasDocumentHost = true,
                             Items = GetOrders(context, OrderStage.Offer, projectId)
                         };
 
-                        TreeViewItem ordersTreeItem = new TreeViewItem((string)(TranslationObject)GetTranslation.Orders)
+                        TreeViewItem ordersTreeItem = new TreeViewItem((string)GetTranslation.Orders)
                         {
                             ViewModel = ordersVM,
                             HasDocumentHost = true,
@@ -1491,7 +1491,7 @@ namespace BriveMex.MainUI.ViewModels
                             CommonServices.LicenseService.IsFeatureEnabled(Features.ProjectVersion) ? new ObservableCollectionEx<TreeViewItem>
                             {
                                 // Esitarjoukset
-                                new TreeViewItem((string)(TranslationObject)GetTranslation.PreOffers)
+                                new TreeViewItem((string)GetTranslation.PreOffers)
                                 {
                                     ViewModel = new OrderMainViewModel(this, CommonServices, OrderStage.Lead) {Stage = OrderStage.Lead, IsOrderRoot = true},
                                     HasDocumentHost = true,
@@ -1499,7 +1499,7 @@ namespace BriveMex.MainUI.ViewModels
                                 },
                                  offersTreeItem,
                                  ordersTreeItem,
-                                 new TreeViewItem((string)(TranslationObject)GetTranslation.Deliveries)
+                                 new TreeViewItem((string)GetTranslation.Deliveries)
                                  {
                                      ViewModel = new DeliveryMainViewModel(this, CommonServices, Entity.Id),
                                      HasDocumentHost = true

@@ -249,7 +249,7 @@ namespace BriveMex.MainUI.ViewModels
 						return null;
 					}
 
-					(textResult as List<string>).Add(itemCopy);
+					textResult.Add(itemCopy);
 				}
 			}
 			result = result.Distinct().ToList();
@@ -639,7 +639,7 @@ namespace BriveMex.MainUI.ViewModels
 				int remaining = (int)countApartments - ((int)countFloors * stairs.Count() * apartmentsPerFloorCount);
 
 				newApartmentRowValueViewModel.IsRowOk = true;
-				string appartmentsPerFloorString = (string)(TranslationObject)GetTranslation.GetDefault("asuntoa per rapun kerros", "ApartmentsPerFloor");
+				string appartmentsPerFloorString = (string)GetTranslation.GetDefault("asuntoa per rapun kerros", "ApartmentsPerFloor");
 				if (remaining == 0)
 				{
 					newApartmentRowValueViewModel.Info = $"{apartmentsPerFloorCount} {appartmentsPerFloorString}";

@@ -80,7 +80,7 @@ namespace BriveMex.MainUI.ViewModels
         /// <summary>
         /// Group and Image are what this view exposes through ISettingsView.
         /// </summary>
-        public string Group { get; } = (string)(TranslationObject)GetTranslation.General;
+        public string Group { get; } = (string)GetTranslation.General;
         public Uri Image { get; } = Icons.Search;
 
         public SearchProjectsViewModel(IViewModelBaseExtension parent, CommonUiServices commonServices) : base(parent, commonServices)
