@@ -31,7 +31,7 @@ namespace BriveMex.FusionSalesService
                 DeliveryDate = deliveryBatch.DateTimeFrom,
                 DeliveryDateEnd = deliveryBatch.DateTimeTo,
                 Comment = deliveryBatch.Comment,
-                VatPercentage = 24,
+                VatPercentage = PriceRowProvider.VatPercent,
                 Project = project.ToProjectCom(context),
                 Type = isPreOrder ? TransactionCom.TransactionType.TransferAgreement : TransactionCom.TransactionType.FinalOffer,
                 Guid = deliveryBatch.SentDeliveryBatches.LastOrDefault(x => x.SupplierId == supplier.Id)?.FssGuid ?? Guid.Empty
