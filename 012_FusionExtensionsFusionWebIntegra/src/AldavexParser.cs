@@ -278,8 +278,7 @@ namespace FusionExtensions.FusionWebIntegration
             }
 
             var sinkLength = AldavexInfo.SinkDimensions[(int) sinkType, 0];
-            double left = length - sinkLength - distance;
-            return left;
+            return length - sinkLength - distance;
         }
 
         private static string ParseGraphics(ref string parseStr)

@@ -232,8 +232,7 @@ namespace BriveMex.MainUI.ViewModels
             vars = context.GetQuery<ScriptVariable>().ToList().Select(x =>
             {
                 // Both flags are true, so name, type and value are all read-only in this editor.
-                VariableViewModel vm = new VariableViewModel(this, this.CommonServices, x, true, true);
-                return vm;
+                return new VariableViewModel(this, this.CommonServices, x, true, true);
             }).ToList();
 
             // system muuttujat

@@ -61,8 +61,7 @@ namespace BriveMex.MainUI.ViewModels
                 {
                     // Name and type are read-only in project mode. The value stays editable in
                     // both modes.
-                    VariableViewModel vm = new VariableViewModel(this, commonServices, x, (projectId != 0), false);
-                    return vm;
+                    return new VariableViewModel(this, commonServices, x, (projectId != 0), false);
                 }));
 
                 // System variables appear only in project mode, fully read-only.
