@@ -98,10 +98,10 @@ namespace BriveMex.DataModel.Entities
         /// Converts cubic millimetres to cubic metres (1000³). For example, 600 × 720 × 560 =
         /// 241,920,000 mm³, which gives 0.24192 m³.
         /// </summary>
-        private const double ConvertFromMillMeterToMeter = 1000000000;
+        private const double CubicMillimetresPerCubicMetre = 1000000000;
         [NotMapped]
         [IgnoreDataMember]
-        public double CubicMeters => Width * Height * Length / ConvertFromMillMeterToMeter;
+        public double CubicMeters => Width * Height * Length / CubicMillimetresPerCubicMetre;
 
         /// <summary>
         /// Returns null when no selected value of the style matches the unit type's pricing type.
