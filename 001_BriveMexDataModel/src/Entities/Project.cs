@@ -30,7 +30,7 @@ namespace BriveMex.DataModel.Entities
         }
 
 
-        #region caauldron
+        #region Properties
 
         /// <summary>
         /// Unique index, so two projects can never share a Number.
