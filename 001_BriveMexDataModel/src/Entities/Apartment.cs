@@ -14,7 +14,7 @@ namespace BriveMex.DataModel.Entities
 	{
 		#region DTO fields
 		public virtual int Floor { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Stair { get; set; }
 		public virtual string Identifier { get; set; }
 

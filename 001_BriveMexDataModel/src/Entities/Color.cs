@@ -14,9 +14,9 @@ namespace BriveMex.DataModel.Entities
 	public class Color : ExtendedEntityBase<Color>
 	{
 		#region DTO fields
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Name { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Description { get; set; }
 		public virtual byte Red { get; set; }
 		public virtual byte Green { get; set; }

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 namespace BriveMex.DataModel.Entities;
 public class ColorLink : ExtendedEntityBase<ColorLink>
 {
-	[StringLength(255)]
+	[StringLength(SmallFieldMaxLength)]
 	public virtual string Name { get; set; }
 	public virtual int LinkedColorRef { get; set; }
 

@@ -17,21 +17,21 @@ namespace BriveMex.DataModel.Entities
         /// <summary>
         /// Key and TableTypeText together must be unique across all rows.
         /// </summary>
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         [IndexColumn("IX_KeyAndTableTypeText",1,IsUnique = true)]
         [Required]
         public virtual string Key { get; set; }
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Text { get; set; }
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string LocalizationUid { get; set; }
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         [IndexColumn("IX_KeyAndTableTypeText",2,IsUnique = true)]
         public virtual string TableTypeText { get; set; }
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string ValueTypeText { get; set; }
 		public virtual int Order { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string DefaultValue { get; set; }
 		public virtual bool ShowInGrids { get; set; }
 

@@ -11,11 +11,11 @@ namespace BriveMex.DataModel.Entities
 	public class CustomFieldEnumValue : ExtendedEntityBase<CustomFieldEnumValue>
     {
         #region DTO fields
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Text { get; set; }
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 		public virtual string Value { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
         public virtual string LocalizationUid { get; set; }
         public virtual int Order { get; set; }
         #endregion

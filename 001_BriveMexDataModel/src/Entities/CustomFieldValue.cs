@@ -8,7 +8,7 @@ namespace BriveMex.DataModel.Entities
 	{
 		#region DTO fields
 
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Value { get; set; }
 
 		#endregion DTO fields

@@ -18,15 +18,15 @@ namespace BriveMex.DataModel.Entities
 		#endregion
 
 		#region DTO fields
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Name { get; set; }
 		/// <summary>
 		/// Not null for instances made with new, because of the constructor.
 		/// </summary>
 		public virtual Address Address { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string UnitName { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string CompanyId { get; set; }
 		public virtual bool IsUserCompany { get; set; }
 		#endregion

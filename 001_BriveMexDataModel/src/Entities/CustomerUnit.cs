@@ -18,7 +18,7 @@ namespace BriveMex.DataModel.Entities
 		#endregion
 
 		#region DTO fields
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Name { get; set; }
 		public virtual Address Address { get; set; }
 		#endregion

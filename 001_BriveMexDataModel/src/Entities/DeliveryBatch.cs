@@ -34,7 +34,7 @@ public class DeliveryBatch : ExtendedEntityBase<DeliveryBatch>
 
     public virtual Customer InstallationCustomer { get; set; }
 
-    [StringLength(255)]
+    [StringLength(SmallFieldMaxLength)]
     public virtual string Comment { get; set; }
 
     [StringLength(9)]

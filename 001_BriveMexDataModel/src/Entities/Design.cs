@@ -25,14 +25,14 @@ namespace BriveMex.DataModel.Entities;
 /// </summary>
 public class Design : ExtendedEntityBase<Design>, ILockSupport
 {
-    [StringLength(255)]
+    [StringLength(SmallFieldMaxLength)]
     public virtual string Name { get; set; }
 
     public virtual int? Quantity { get; set; }
 
     public virtual bool IsAutoQuantity { get; set; }
 
-    [StringLength(4000)]
+    [StringLength(LargeFieldMaxLength)]
     public virtual string Comment { get; set; }
 
     public virtual int OrderId { get; set; }

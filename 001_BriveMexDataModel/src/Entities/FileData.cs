@@ -20,13 +20,13 @@ namespace BriveMex.DataModel.Entities
     public class FileData : ExtendedEntityBase<FileData>
     {
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string FileName { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string FileDirectory { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Hash { get; set; }
 
         public virtual byte[] Data { get; set; }

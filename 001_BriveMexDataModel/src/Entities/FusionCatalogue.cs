@@ -10,7 +10,7 @@ namespace BriveMex.DataModel.Entities
     public class FusionCatalogue : ExtendedEntityBase<FusionCatalogue>
     {
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Name { get; set; }
 
         /// <summary>

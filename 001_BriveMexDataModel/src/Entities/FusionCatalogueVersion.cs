@@ -28,9 +28,9 @@ namespace BriveMex.DataModel.Entities
         [IgnoreDataMember]
         Dictionary<int, SelectionType> _selectionTypeDict;
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Name { get; set; }
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Version { get; set; }
         public virtual bool IsArchived { get; set; }
         public virtual int UniqueCatalogueId { get; set; }

@@ -28,7 +28,7 @@ namespace BriveMex.DataModel.Entities
         /// <summary>
         /// Limited to 255 characters, like other names in this model.
         /// </summary>
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Name { get; set; }
         public virtual Address Address { get; set; }
         /// <summary>

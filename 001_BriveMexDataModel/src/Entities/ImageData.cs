@@ -14,7 +14,7 @@ namespace BriveMex.DataModel.Entities
     /// </summary>
     public class ImageData : ExtendedEntityBase<ImageData>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Description { get; set; }
         public virtual ImageType Type { get; set; }
         /// <summary>

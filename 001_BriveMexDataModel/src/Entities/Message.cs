@@ -19,13 +19,13 @@ namespace BriveMex.DataModel.Entities
         public virtual int SenderId { get; set; }
         public virtual int RecipientId { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Header { get; set; }
 
         /// <summary>
         /// Bodies over 4000 characters fail validation.
         /// </summary>
-        [StringLength(4000)]
+        [StringLength(LargeFieldMaxLength)]
         public virtual string BodyText { get; set; }
         /// <summary>
         /// False until the recipient reads the message.

@@ -17,7 +17,7 @@ namespace BriveMex.DataModel.Entities
     /// </summary>
     public class Order : ExtendedEntityBase<Order>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Name { get; set; }
 
@@ -25,11 +25,11 @@ namespace BriveMex.DataModel.Entities
 
         public virtual long Number { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Site { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string SiteNumber { get; set; }
 

@@ -18,7 +18,7 @@ namespace BriveMex.DataModel.Entities
         public virtual PricingColumnType Type { get; set; }
 
         [Required]
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Text { get; set; }
     }

@@ -9,7 +9,7 @@ namespace BriveMex.DataModel.Entities
     /// </summary>
     public class PricingGroup : ExtendedEntityBase<PricingGroup>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Name { get; set; }
 

@@ -10,7 +10,7 @@ namespace BriveMex.DataModel.Entities
     /// </summary>
     public class PricingGroupCondition : ExtendedEntityBase<PricingGroupCondition>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Description { get; set; }
 

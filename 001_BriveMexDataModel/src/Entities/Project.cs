@@ -39,7 +39,7 @@ namespace BriveMex.DataModel.Entities
 
         public virtual long Number { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Name { get; set; }
 

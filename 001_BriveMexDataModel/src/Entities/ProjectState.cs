@@ -12,7 +12,7 @@ namespace BriveMex.DataModel.Entities
     {
         public virtual int Index { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Name { get; set; }
 

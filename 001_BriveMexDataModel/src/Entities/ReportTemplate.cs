@@ -8,16 +8,16 @@ namespace BriveMex.DataModel.Entities
     /// </summary>
     public class ReportTemplate : ExtendedEntityBase<ReportTemplate>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Name { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string RibbonGroup { get; set; }
 
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string RequiredSelectionType { get; set; }
 

@@ -9,7 +9,7 @@ namespace BriveMex.DataModel.Entities
     {
         public virtual string Code { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string HashCode { get; set; }
 

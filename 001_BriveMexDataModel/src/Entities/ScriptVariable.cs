@@ -8,19 +8,19 @@ namespace BriveMex.DataModel.Entities
 {
     public class ScriptVariable : ExtendedEntityBase<ScriptVariable>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Name { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string VariableName { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string TypeFullName { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
 
         public virtual string Value { get; set; }
 

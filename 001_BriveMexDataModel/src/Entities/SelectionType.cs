@@ -17,7 +17,7 @@ namespace BriveMex.DataModel.Entities
 	/// </summary>
 	public class SelectionType : ExtendedEntityBase<SelectionType>
 	{
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Name { get; set; }
 		public virtual double SortSequence { get; set; }
 		public virtual int DltTypeId { get; set; }

@@ -13,10 +13,10 @@ namespace BriveMex.DataModel.Entities
 	/// </summary>
 	public class SelectionValue : ExtendedEntityBase<SelectionValue>
 	{
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public string Value { get; set; }
 		public double? FixedPrice { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public string PriceGroupName { get; set; }
 		public int DltEntryId { get; set; }
 

@@ -22,9 +22,9 @@ namespace BriveMex.DataModel.Entities
 		/// Keys are unique, so a lookup matches at most one row.
 		/// </summary>
 		[IndexColumn(IsUnique = true)]
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Key { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Value { get; set; }
 
 		public virtual Models.SettingType SettingType { get; set; }

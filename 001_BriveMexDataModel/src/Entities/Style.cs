@@ -56,7 +56,7 @@ namespace BriveMex.DataModel.Entities
 
 	public class StyleCollection : ExtendedEntityBase<StyleCollection>
 	{
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public string Name { get; set; }
 
 		public virtual int ProjectId { get; set; }

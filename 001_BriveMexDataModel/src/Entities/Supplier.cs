@@ -6,18 +6,18 @@ namespace BriveMex.DataModel.Entities
 {
 	public class Supplier : ExtendedEntityBase<Supplier>
 	{
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Name { get; set; }
 		/// <summary>
 		/// IsDefault is a plain flag. Nothing here limits it to one supplier.
 		/// </summary>
 		public virtual bool IsDefault { get; set; }
 		public virtual SupplierType SupplierType { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string Username { get; set; }
-		[StringLength(255)]
+		[StringLength(SmallFieldMaxLength)]
 		public virtual string PasswordHash { get; set; }
-		[StringLength(4000)]
+		[StringLength(LargeFieldMaxLength)]
 		public virtual string Url { get; set; }
 	}
 }

@@ -33,7 +33,7 @@ namespace BriveMex.DataModel.Entities
 		}
 
 		[IndexColumn(IsUnique = true)]
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Text { get; set; }
 
         public virtual ICollection<TagDesign> TagDesigns { get; set; }

@@ -22,16 +22,16 @@ namespace BriveMex.DataModel.Entities
 	    [IgnoreDataMember]
 	    public static IndexComparerClass IndexComparer { get; set; } = new IndexComparerClass();
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public string Name { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Index { get; set; }
 
-	    [StringLength(255)]
+	    [StringLength(SmallFieldMaxLength)]
 	    public virtual string OrderCode { get; set; }
 
-		[StringLength(4000)]
+		[StringLength(LargeFieldMaxLength)]
         public virtual string Description { get; set; }
 
         public virtual double Coordinates_X { get; set; }
@@ -52,7 +52,7 @@ namespace BriveMex.DataModel.Entities
 
         public virtual decimal UnitPrice { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Handedness { get; set; }
 
         public virtual ReportCategory ReportCategory { get; set; }

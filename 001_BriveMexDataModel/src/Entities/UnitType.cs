@@ -9,10 +9,10 @@ namespace BriveMex.DataModel.Entities
 	    /// </summary>
 	    public const string EmptyUnitTypeName = "-";
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Name { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Code { get; set; }
 
         public virtual double InstallUnits { get; set; }

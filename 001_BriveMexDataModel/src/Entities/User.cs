@@ -15,22 +15,22 @@ namespace BriveMex.DataModel.Entities
         /// </summary>
         public const int Timeout = 60000;
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Username { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public string FirstName { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public string LastName { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string PasswordHash { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Email { get; set; }
 
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Phone { get; set; }
 
         public virtual DateTime LastActivity { get; set; }

@@ -7,7 +7,7 @@ namespace BriveMex.DataModel.Entities
     /// </summary>
     public class VariableValue : ExtendedEntityBase<VariableValue>
     {
-        [StringLength(255)]
+        [StringLength(SmallFieldMaxLength)]
         public virtual string Value { get; set; }
 
         public virtual int ProjectId { get; set; }
