@@ -626,8 +626,8 @@ namespace BriveMex.CommonLib.Pricing
         {
             // A null discount gives a null cost through lifted arithmetic. Example: 100 at 20%
             // gives 80.
-            var x = initialPrice.GetActualNumberOrZero();
-            var cost = x * (1 - (discountPercent / 100));
+            var price = initialPrice.GetActualNumberOrZero();
+            var cost = price * (1 - (discountPercent / 100));
             return cost;
         }
 
@@ -715,8 +715,8 @@ namespace BriveMex.CommonLib.Pricing
         public static double? CalculateGrossProfitPercentFromMultiplier(double? multiplier)
         {
             // Example: multiplier 1.25 gives 100 * (1 - 0.8) = 20. A null multiplier gives null.
-            const double c = 100;//const - это константа, static readonly - бизнесовые константы
-            return c * (1 - (1 / multiplier));
+            const double hundredPercent = 100;//const - это константа, static readonly - бизнесовые константы
+            return hundredPercent * (1 - (1 / multiplier));
         }
 
         /// <summary>

@@ -501,7 +501,7 @@ namespace BriveMex.CommonLib.Pricing
                 {
                     // The displayed row uses the cost prices of all orders together with the
                     // discount and profit settings of the first PricingRow.
-                    var pg = new PriceRow(this, pricingGroup, costPrices.SelectMany(x => x.Value).ToList(),
+                    var groupRow = new PriceRow(this, pricingGroup, costPrices.SelectMany(x => x.Value).ToList(),
                         pricingRows[0], parentGroup);
                     // With several orders, the total is replaced by the sum of per-order rows,
                     // each priced with its own order's percentages. Orders without cost prices add
@@ -518,10 +518,10 @@ namespace BriveMex.CommonLib.Pricing
                                 total += pr.Total.Value.Value;
                             }
                         }
-                        pg.Total.Value = total;
+                        groupRow.Total.Value = total;
                     }
 
-                    _priceRows.Add(pg);
+                    _priceRows.Add(groupRow);
                 }
             }
 
