@@ -18,7 +18,7 @@ namespace Common.UI
         public FilteringDataGrid OwnerGrid { get; set; }
         public object Content
         {
-            get { return (object)GetValue(ContentProperty); }
+            get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
         private string _propertyName;

@@ -30,13 +30,13 @@ namespace Common.UI.Controls
 
         public object ViewControl
         {
-            get { return (object)GetValue(ViewControlProperty); }
+            get { return GetValue(ViewControlProperty); }
             set { SetValue(ViewControlProperty, value); }
         }
 
         public object EditControl
         {
-            get { return (object)GetValue(EditControlProperty); }
+            get { return GetValue(EditControlProperty); }
             set { SetValue(EditControlProperty, value); }
         }
 

@@ -406,7 +406,7 @@ namespace Common.UI.Windows
                 // 0x1000 is FORMAT_MESSAGE_FROM_SYSTEM. The message text is limited to the
                 // builder's 255-character capacity.
                 FormatMessage(
-                    (int)0x00001000,
+                    0x00001000,
                     null,
                     dw,
                     0,
