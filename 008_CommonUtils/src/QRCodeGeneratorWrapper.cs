@@ -11,8 +11,7 @@ namespace Common.Utils
 			QRCodeData qrCodeData = qrGenerator.CreateQrCode(text, eccLevel, false, false);
 			QRCode qrCode = new QRCode(qrCodeData);
 			// Twenty pixels per module, so longer texts give bigger pictures.
-			Bitmap qrCodeImage = qrCode.GetGraphic(20);
-			return qrCodeImage;
+			return qrCode.GetGraphic(20);
 		}
 	}
 }

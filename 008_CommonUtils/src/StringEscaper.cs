@@ -441,8 +441,7 @@ namespace Common.Utils
             if (dotIndex < 0 && bracketIndex < 0)
                 index = expression.Length;
             if (index < 1) return null;
-            var variableName = expression.Substring(0, index);
-            return variableName;
+            return expression.Substring(0, index);
         }
 
         public object GetExpressionValue(string expression)

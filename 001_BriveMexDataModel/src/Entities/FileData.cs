@@ -229,8 +229,7 @@ namespace BriveMex.DataModel.Entities
             // Only the generated name is kept, with its extension replaced, e.g. "tmp1A2B.tmp"
             // becomes "tmp1A2B.pdf".
             var file = Path.GetFileName(Path.ChangeExtension(Path.GetTempFileName(), extension));
-            var filePath = SaveAsTemporaryFile(file);
-            return filePath;
+            return SaveAsTemporaryFile(file);
         }
 
     }

@@ -273,8 +273,7 @@ namespace BriveMex.DataModel.Helpers
             var enumValues = _enumDictionary[key];
             if (enumValues.ContainsKey(enumIndex))
             {
-                var enumValue = enumValues[enumIndex];
-                return enumValue;
+                return enumValues[enumIndex];
             }
             return null;
         }
@@ -350,8 +349,7 @@ namespace BriveMex.DataModel.Helpers
                 var enumValues = _enumDictionary[CustomField.Key];
                 if (enumValues.ContainsKey(enumIndex))
                 {
-                    var enumValue = enumValues[enumIndex];
-                    return enumValue;
+                    return enumValues[enumIndex];
                 }
             }
 

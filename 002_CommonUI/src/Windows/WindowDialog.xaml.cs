@@ -181,8 +181,7 @@ namespace Common.UI.Windows
             if (layoutData == null) return null;
             // Saving replaces any entry with the same key, so each key appears at most once in a
             // file written here.
-            var placement = layoutData.WindowPlacements.SingleOrDefault(o => o.Key == key);
-            return placement;
+            return layoutData.WindowPlacements.SingleOrDefault(o => o.Key == key);
         }
 
         private static void SaveWindowPlacementPrivate(string key, Assembly asm, WinApiStuff.WINDOWPLACEMENT placement)

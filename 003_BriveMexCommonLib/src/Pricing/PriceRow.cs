@@ -627,8 +627,7 @@ namespace BriveMex.CommonLib.Pricing
             // A null discount gives a null cost through lifted arithmetic. Example: 100 at 20%
             // gives 80.
             var price = initialPrice.GetActualNumberOrZero();
-            var cost = price * (1 - (discountPercent / 100));
-            return cost;
+            return price * (1 - (discountPercent / 100));
         }
 
         /// <summary>

@@ -533,8 +533,7 @@ namespace BriveMex.CommonLib.Pricing
 
         private List<ItemContainer<PricingGroup>> GetGroupsForParent(List<PricingGroup> allPricingGroups, int? parentId)
         {
-            List<ItemContainer<PricingGroup>> ret = allPricingGroups.Where(x => x.ParentId == parentId).Select(x => new ItemContainer<PricingGroup>(x, GetGroupsForParent(allPricingGroups, x.Id))).ToList();
-            return ret;
+            return allPricingGroups.Where(x => x.ParentId == parentId).Select(x => new ItemContainer<PricingGroup>(x, GetGroupsForParent(allPricingGroups, x.Id))).ToList();
         }
 
         private PricingRow CreateNewPricingRow(PricingGroup pricingGroup, int orderId)

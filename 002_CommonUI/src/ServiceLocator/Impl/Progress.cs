@@ -51,11 +51,10 @@ namespace Common.UI.ServiceLocator.Impl
                         {
                             var currentWindow = Application.Current.Windows.Cast<Window>().SingleOrDefault(x => x.IsActive);
 
-                            var wp = new WindowProgress(null, title, isCancelButtonVisible)
+                            return new WindowProgress(null, title, isCancelButtonVisible)
                             {
                                 Owner = currentWindow
                             };
-                            return wp;
                         } ) );
         }
 
