@@ -396,21 +396,21 @@ public class FileSystem {
     return result;
   }
   public System.Collections.Generic.IEnumerable<string> GetFileList(string directory) {
-    int ifilevar = default(int);
-    string[] strarr;
-    var @out = new System.Collections.Generic.List<string>();
+    int index = default(int);
+    string[] files;
+    var paths = new System.Collections.Generic.List<string>();
     // Only the directory part of the argument is used. "C:\a\b" lists the files of "C:\a", and
     // "C:\a\" lists "C:\a" itself. The same rule applies to every folder helper below.
-    strarr = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(directory));
-    ifilevar = 0;
-    if ((0 < strarr.Length)) {
+    files = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(directory));
+    index = 0;
+    if ((0 < files.Length)) {
       do {
-        @out.Add(strarr[ifilevar]);
-        ifilevar = (ifilevar + 1);
+        paths.Add(files[index]);
+        index = (index + 1);
       }
-      while (ifilevar < strarr.Length);
+      while (index < files.Length);
     }
-    return @out;
+    return paths;
   }
   [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
   public bool CreateDirectory(string directory) {
@@ -430,19 +430,19 @@ public class FileSystem {
     return true;
   }
   public System.Collections.Generic.IEnumerable<string> GetDirectoryList(string directory) {
-    int ifilevar = default(int);
-    string[] strarr;
-    var @out = new System.Collections.Generic.List<string>();
-    strarr = System.IO.Directory.GetDirectories(System.IO.Path.GetDirectoryName(directory));
-    ifilevar = 0;
-    if ((0 < strarr.Length)) {
+    int index = default(int);
+    string[] directories;
+    var paths = new System.Collections.Generic.List<string>();
+    directories = System.IO.Directory.GetDirectories(System.IO.Path.GetDirectoryName(directory));
+    index = 0;
+    if ((0 < directories.Length)) {
       do {
-        @out.Add(strarr[ifilevar]);
-        ifilevar = (ifilevar + 1);
+        paths.Add(directories[index]);
+        index = (index + 1);
       }
-      while (ifilevar < strarr.Length);
+      while (index < directories.Length);
     }
-    return @out;
+    return paths;
   }
 }
 }
@@ -466,7 +466,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// the base is disposed so a half-built manager does not keep its resources.
   /// </summary>
   public ScriptManager(System.IntPtr memInfo) : base(memInfo, Fusion.Scripting.UserFoldersMode.LegacyFolders) {
-    var b = false;
+    var constructed = false;
     try {
       fErrorMessage = string.Empty;
       var reflectionDomain = System.AppDomain.CurrentDomain;
@@ -477,9 +477,9 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
       resolveHandler = new System.ResolveEventHandler(OnAssemblyResolve);
       currentDomain.AssemblyResolve += resolveHandler;
       System.GC.KeepAlive(this);
-      b = true;
+      constructed = true;
     }
-    finally {if (!b) {
+    finally {if (!constructed) {
       base.Dispose(true);
     }}
   }
@@ -521,42 +521,42 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// every loader exception.
   /// </summary>
   public ulong CountMethods(string scriptFile, Fusion.Scripting.essEntryPoint scriptType) {
-    int filevar = default(int);
-    System.Exception[] @catch = default(System.Exception[]);
+    int loaderIndex = default(int);
+    System.Exception[] loaderExceptions = default(System.Exception[]);
     ulong count = 0uL;
     System.Reflection.Assembly assembly = LoadAssembly(scriptFile);
     if (((System.Reflection.Assembly)(null) != assembly)) {
-      System.Type factory = AttributeFromScriptType(scriptType);
+      System.Type attributeType = AttributeFromScriptType(scriptType);
       try {
         foreach (var t in GetLoadableTypes(assembly)) {
           var methods = t.GetMethods();
-          int filevar0 = default(int);
-          filevar0 = 0;
-          if ((filevar0 < methods.Length)) {
+          int methodIndex = default(int);
+          methodIndex = 0;
+          if ((methodIndex < methods.Length)) {
             do {
-              if (methods[filevar0].IsDefined(factory, false)) {
+              if (methods[methodIndex].IsDefined(attributeType, false)) {
                 count = (count + 1uL);
                 break;
               }
-              filevar0 = (filevar0 + 1);
+              methodIndex = (methodIndex + 1);
             }
-            while (filevar0 < methods.Length);
+            while (methodIndex < methods.Length);
           }
         }
       }
       catch (System.Reflection.ReflectionTypeLoadException e) {
         count = 0uL;
         fErrorMessage = e.ToString();
-        @catch = ((System.Reflection.ReflectionTypeLoadException)(e)).LoaderExceptions;
-        filevar = 0;
-        if ((0 < @catch.Length)) {
+        loaderExceptions = ((System.Reflection.ReflectionTypeLoadException)(e)).LoaderExceptions;
+        loaderIndex = 0;
+        if ((0 < loaderExceptions.Length)) {
           do {
-            var temp = @catch[filevar].ToString();
+            var loaderMessage = loaderExceptions[loaderIndex].ToString();
             string errBuffer = fErrorMessage;
-            fErrorMessage = errBuffer + temp;
-            filevar = (filevar + 1);
+            fErrorMessage = errBuffer + loaderMessage;
+            loaderIndex = (loaderIndex + 1);
           }
-          while (filevar < @catch.Length);
+          while (loaderIndex < loaderExceptions.Length);
         }
       }
     }
@@ -569,35 +569,35 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// when the assembly does not load or a type load fails.
   /// </summary>
   public System.Collections.Generic.List<string>[] GetMethods(string scriptFile, Fusion.Scripting.essEntryPoint scriptType, string culture) {
-    System.Exception[] @catch = default(System.Exception[]);
+    System.Exception[] loaderExceptions = default(System.Exception[]);
     Fusion.Scripting.EntryNameAttribute attr = default(Fusion.Scripting.EntryNameAttribute);
-    string filevar = default(string);
+    string firstParameterType = default(string);
     System.Reflection.ParameterInfo[] param = default(System.Reflection.ParameterInfo[]);
     System.Collections.Generic.List<string>[] retVal = default(System.Collections.Generic.List<string>[]);
-    System.Reflection.ReflectionTypeLoadException @finally = default(System.Reflection.ReflectionTypeLoadException);
+    System.Reflection.ReflectionTypeLoadException loadException = default(System.Reflection.ReflectionTypeLoadException);
     var assembly = LoadAssembly(scriptFile);
-    var oneArgDelegate = new System.Collections.Generic.List<string>();
-    var zeroArgDelegate = new System.Collections.Generic.List<string>();
+    var entryNames = new System.Collections.Generic.List<string>();
+    var typeNames = new System.Collections.Generic.List<string>();
     var parameterType = new System.Collections.Generic.List<string>();
     if (((System.Reflection.Assembly)(null) != assembly)) {
-      System.Type factory = AttributeFromScriptType(scriptType);
+      System.Type attributeType = AttributeFromScriptType(scriptType);
       try {
         foreach (var t in GetLoadableTypes(assembly)) {
           System.Reflection.MethodInfo[] methods = t.GetMethods();
-          int filevar0 = default(int);
-          filevar0 = 0;
-          if ((filevar0 < methods.Length)) {
+          int methodIndex = default(int);
+          methodIndex = 0;
+          if ((methodIndex < methods.Length)) {
             do {
-              var mme = methods[filevar0];
-              if (mme.IsDefined(factory, false)) {
+              var method = methods[methodIndex];
+              if (method.IsDefined(attributeType, false)) {
                 var entryName = t.Name;
                 var haveCultureAttr = false;
-                var attrArr = mme.GetCustomAttributes(typeof(Fusion.Scripting.EntryNameAttribute), false);
-                int filevar1 = default(int);
-                filevar1 = 0;
-                if ((filevar1 < attrArr.Length)) {
+                var nameAttributes = method.GetCustomAttributes(typeof(Fusion.Scripting.EntryNameAttribute), false);
+                int attributeIndex = default(int);
+                attributeIndex = 0;
+                if ((attributeIndex < nameAttributes.Length)) {
                   do {
-                    attr = ((Fusion.Scripting.EntryNameAttribute)(attrArr[filevar1]));
+                    attr = ((Fusion.Scripting.EntryNameAttribute)(nameAttributes[attributeIndex]));
                     // A culture-neutral attribute sets the name only until a culture match is
                     // found, and a culture match always wins. With (null, "Export") and ("fr",
                     // "Exporter"), culture "fr" gives "Exporter" and "de" gives "Export".
@@ -608,44 +608,44 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
                       entryName = attr.Name;
                       haveCultureAttr = true;
                     }
-                    filevar1 = (filevar1 + 1);
+                    attributeIndex = (attributeIndex + 1);
                   }
-                  while (filevar1 < attrArr.Length);
+                  while (attributeIndex < nameAttributes.Length);
                 }
-                filevar = string.Empty;
-                param = mme.GetParameters();
+                firstParameterType = string.Empty;
+                param = method.GetParameters();
                 if ((param.Length > 0)) {
-                  filevar = param[0].ParameterType.Name;
+                  firstParameterType = param[0].ParameterType.Name;
                 }
-                zeroArgDelegate.Add(t.Name);
-                oneArgDelegate.Add(entryName);
-                parameterType.Add(filevar);
+                typeNames.Add(t.Name);
+                entryNames.Add(entryName);
+                parameterType.Add(firstParameterType);
                 break;
               }
-              filevar0 = (filevar0 + 1);
+              methodIndex = (methodIndex + 1);
             }
-            while (filevar0 < methods.Length);
+            while (methodIndex < methods.Length);
           }
         }
         retVal = new System.Collections.Generic.List<string>[3];
-        retVal[0] = zeroArgDelegate;
-        retVal[1] = oneArgDelegate;
+        retVal[0] = typeNames;
+        retVal[1] = entryNames;
         retVal[2] = parameterType;
       }
       catch (System.Reflection.ReflectionTypeLoadException e) {
-        @finally = e;
-        fErrorMessage = ((System.Exception)(@finally)).ToString();
-        @catch = ((System.Reflection.ReflectionTypeLoadException)(@finally)).LoaderExceptions;
-        int filevar0 = default(int);
-        filevar0 = 0;
-        if ((filevar0 < @catch.Length)) {
+        loadException = e;
+        fErrorMessage = ((System.Exception)(loadException)).ToString();
+        loaderExceptions = ((System.Reflection.ReflectionTypeLoadException)(loadException)).LoaderExceptions;
+        int loaderIndex = default(int);
+        loaderIndex = 0;
+        if ((loaderIndex < loaderExceptions.Length)) {
           do {
-            var temp = @catch[filevar0].ToString();
+            var loaderMessage = loaderExceptions[loaderIndex].ToString();
             var errBuffer = fErrorMessage;
-            fErrorMessage = errBuffer + temp;
-            filevar0 = (filevar0 + 1);
+            fErrorMessage = errBuffer + loaderMessage;
+            loaderIndex = (loaderIndex + 1);
           }
-          while (filevar0 < @catch.Length);
+          while (loaderIndex < loaderExceptions.Length);
         }
       }
     }
@@ -662,18 +662,18 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// anything else or for no parameters. These codes must match the cases in GetDotNetType.
   /// </summary>
   private short GetMethodType(System.Reflection.MethodInfo method) {
-    short temp = default(short);
+    short methodType = default(short);
     System.Reflection.ParameterInfo[] param = default(System.Reflection.ParameterInfo[]);
     System.Type parameterType = default(System.Type);
-    temp = 0;
+    methodType = 0;
     param = method.GetParameters();
     if ((param.Length > 0)) {
       parameterType = param[0].ParameterType;
       if ((typeof(Fusion.Scripting.PPSystem) == parameterType)) {
-        temp = 1801;
+        methodType = 1801;
       }
       else if ((typeof(Fusion.Scripting.Room) == parameterType)) {
-        temp = 1001;
+        methodType = 1001;
       }
       else {
         var isCatalogue = (typeof(Fusion.Scripting.Catalogue) == parameterType);
@@ -682,13 +682,13 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
           catalogueType = 5000;
         }
         else {
-          catalogueType = temp;
+          catalogueType = methodType;
         }
-        temp = catalogueType;
+        methodType = catalogueType;
       }
     }
     System.GC.KeepAlive(this);
-    return temp;
+    return methodType;
   }
   /// <summary>
   /// Unlisted codes map to object. Codes 4 and 302 both map to string.
@@ -744,30 +744,30 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// count but wrong types sets 62. Methods with a different count leave err alone.
   /// </summary>
   unsafe private System.Reflection.MethodInfo GetMainMethod(System.Type objectType, System.Type attributeType, int* err, params System.Type[] methodTypes) {
-    int filevar = default(int);
+    int parameterIndex = default(int);
     System.Reflection.ParameterInfo[] paramList = default(System.Reflection.ParameterInfo[]);
-    int filevar0 = default(int);
+    int methodIndex = default(int);
     System.Reflection.MethodInfo method = default(System.Reflection.MethodInfo);
     System.Reflection.MethodInfo[] methodArr = default(System.Reflection.MethodInfo[]);
     System.Reflection.MethodInfo retVal = null;
     methodArr = objectType.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public);
-    filevar0 = 0;
-    if ((filevar0 < methodArr.Length)) {
+    methodIndex = 0;
+    if ((methodIndex < methodArr.Length)) {
       do {
-        method = methodArr[filevar0];
+        method = methodArr[methodIndex];
         if (method.IsDefined(attributeType, false)) {
           paramList = method.GetParameters();
           int paramCount = paramList.Length;
           if ((paramCount == methodTypes.Length)) {
             bool matches = true;
-            filevar = 0;
-            while (filevar < paramCount) {
-              var intEnum = (paramList[filevar].ParameterType.IsEnum && (typeof(int) == methodTypes[filevar]));
-              if (((paramList[filevar].ParameterType != methodTypes[filevar]) && !intEnum)) {
+            parameterIndex = 0;
+            while (parameterIndex < paramCount) {
+              var intEnum = (paramList[parameterIndex].ParameterType.IsEnum && (typeof(int) == methodTypes[parameterIndex]));
+              if (((paramList[parameterIndex].ParameterType != methodTypes[parameterIndex]) && !intEnum)) {
                 matches = false;
                 break;
               }
-              filevar = (filevar + 1);
+              parameterIndex = (parameterIndex + 1);
             }
             if (matches) {
               retVal = method;
@@ -776,9 +776,9 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
             *(err) = 62;
           }
         }
-        filevar0 = (filevar0 + 1);
+        methodIndex = (methodIndex + 1);
       }
-      while (filevar0 < methodArr.Length);
+      while (methodIndex < methodArr.Length);
     }
     // Code 63 is written only while *err is still 0, so callers must clear it first.
     if (((((System.Reflection.MethodInfo)(default(object)) == retVal) && (0 == *(err))))) {
@@ -792,30 +792,30 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// the non-null entries are returned, so callers still see the types that did load.
   /// </summary>
   private System.Collections.Generic.IEnumerable<System.Type> GetLoadableTypes(System.Reflection.Assembly assembly) {
-    int filevar = default(int);
+    int typeIndex = default(int);
     System.Type[] types = default(System.Type[]);
     System.Collections.Generic.IEnumerable<System.Type> retVal = default(System.Collections.Generic.IEnumerable<System.Type>);
     System.Type type = default(System.Type);
-    System.Collections.Generic.List<System.Type> temp = default(System.Collections.Generic.List<System.Type>);
+    System.Collections.Generic.List<System.Type> loadedTypes = default(System.Collections.Generic.List<System.Type>);
     retVal = default(System.Collections.Generic.IEnumerable<System.Type>);
     try {
       retVal = assembly.GetTypes();
     }
     catch (System.Reflection.ReflectionTypeLoadException e) {
-      temp = new System.Collections.Generic.List<System.Type>(((System.Reflection.ReflectionTypeLoadException)(e)).Types.Length);
+      loadedTypes = new System.Collections.Generic.List<System.Type>(((System.Reflection.ReflectionTypeLoadException)(e)).Types.Length);
       types = ((System.Reflection.ReflectionTypeLoadException)(e)).Types;
-      filevar = 0;
+      typeIndex = 0;
       if ((0 < types.Length)) {
         do {
-          type = types[filevar];
+          type = types[typeIndex];
           if ((type != default(System.Type))) {
-            temp.Add(type);
+            loadedTypes.Add(type);
           }
-          filevar = (filevar + 1);
+          typeIndex = (typeIndex + 1);
         }
-        while (filevar < types.Length);
+        while (typeIndex < types.Length);
       }
-      retVal = temp;
+      retVal = loadedTypes;
     }
     System.GC.KeepAlive(this);
     return retVal;
@@ -866,7 +866,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
     return scriptAttribute;
   }
   private System.Reflection.Assembly OnAssemblyResolve(object sender, System.ResolveEventArgs args) {
-    int filevar = default(int);
+    int fileIndex = default(int);
     string[] arrayFileList = default(string[]);
     string fileName = default(string);
     System.Reflection.Assembly assemblyLoaded = default(System.Reflection.Assembly);
@@ -888,10 +888,10 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
       // name exactly, version included. Returns null when nothing matches or there is no
       // requesting assembly.
       arrayFileList = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(args.RequestingAssembly.Location));
-      filevar = 0;
-      if ((filevar < arrayFileList.Length)) {
+      fileIndex = 0;
+      if ((fileIndex < arrayFileList.Length)) {
         do {
-          fileName = arrayFileList[filevar];
+          fileName = arrayFileList[fileIndex];
           try {
             // Used only to test whether the file is an assembly. Non-assembly files throw
             // BadImageFormatException and are skipped, while other errors propagate.
@@ -905,16 +905,16 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
             // Each candidate is loaded before its name is compared, so every assembly scanned
             // before the match stays loaded.
             assemblyLoaded = System.Reflection.Assembly.LoadFile(fileName);
-            var nameArr = assemblyLoaded.GetName();
+            var candidateName = assemblyLoaded.GetName();
             requestedName = args.Name;
-            if ((nameArr.FullName == requestedName)) {
+            if ((candidateName.FullName == requestedName)) {
               retAssembly = assemblyLoaded;
               break;
             }
           }
-          filevar = (filevar + 1);
+          fileIndex = (fileIndex + 1);
         }
-        while (filevar < arrayFileList.Length);
+        while (fileIndex < arrayFileList.Length);
       }
     }
     System.GC.KeepAlive(this);
