@@ -525,7 +525,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
     System.Exception[] loaderExceptions = default(System.Exception[]);
     ulong count = 0uL;
     System.Reflection.Assembly assembly = LoadAssembly(scriptFile);
-    if (((System.Reflection.Assembly)(null) != assembly)) {
+    if ((null != assembly)) {
       System.Type attributeType = AttributeFromScriptType(scriptType);
       try {
         foreach (var t in GetLoadableTypes(assembly)) {
@@ -547,7 +547,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
       catch (System.Reflection.ReflectionTypeLoadException e) {
         count = 0uL;
         fErrorMessage = e.ToString();
-        loaderExceptions = ((System.Reflection.ReflectionTypeLoadException)(e)).LoaderExceptions;
+        loaderExceptions = e.LoaderExceptions;
         loaderIndex = 0;
         if ((0 < loaderExceptions.Length)) {
           do {
@@ -579,7 +579,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
     var entryNames = new System.Collections.Generic.List<string>();
     var typeNames = new System.Collections.Generic.List<string>();
     var parameterType = new System.Collections.Generic.List<string>();
-    if (((System.Reflection.Assembly)(null) != assembly)) {
+    if ((null != assembly)) {
       System.Type attributeType = AttributeFromScriptType(scriptType);
       try {
         foreach (var t in GetLoadableTypes(assembly)) {
@@ -604,7 +604,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
                     if (((!haveCultureAttr && (default(string) == attr.Culture)))) {
                       entryName = attr.Name;
                     }
-                    if (((default(string) != attr.Culture) && (culture == (attr.Culture).ToString()))) {
+                    if (((default(string) != attr.Culture) && (culture == attr.Culture))) {
                       entryName = attr.Name;
                       haveCultureAttr = true;
                     }
@@ -634,8 +634,8 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
       }
       catch (System.Reflection.ReflectionTypeLoadException e) {
         loadException = e;
-        fErrorMessage = ((System.Exception)(loadException)).ToString();
-        loaderExceptions = ((System.Reflection.ReflectionTypeLoadException)(loadException)).LoaderExceptions;
+        fErrorMessage = loadException.ToString();
+        loaderExceptions = loadException.LoaderExceptions;
         int loaderIndex = default(int);
         loaderIndex = 0;
         if ((loaderIndex < loaderExceptions.Length)) {
@@ -781,7 +781,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
       while (methodIndex < methodArr.Length);
     }
     // Code 63 is written only while *err is still 0, so callers must clear it first.
-    if (((((System.Reflection.MethodInfo)(default(object)) == retVal) && (0 == *(err))))) {
+    if ((((null == retVal) && (0 == *(err))))) {
       *(err) = 63;
     }
     System.GC.KeepAlive(this);
@@ -802,8 +802,8 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
       retVal = assembly.GetTypes();
     }
     catch (System.Reflection.ReflectionTypeLoadException e) {
-      loadedTypes = new System.Collections.Generic.List<System.Type>(((System.Reflection.ReflectionTypeLoadException)(e)).Types.Length);
-      types = ((System.Reflection.ReflectionTypeLoadException)(e)).Types;
+      loadedTypes = new System.Collections.Generic.List<System.Type>(e.Types.Length);
+      types = e.Types;
       typeIndex = 0;
       if ((0 < types.Length)) {
         do {
@@ -883,7 +883,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
     if ((currAssemblyFullName == argAssemblyFullName)) {
       retAssembly = assembly;
     }
-    else if (((System.Reflection.Assembly)(null) != args.RequestingAssembly)) {
+    else if ((null != args.RequestingAssembly)) {
       // Falls back to the requesting assembly's folder. Candidates must match the requested full
       // name exactly, version included. Returns null when nothing matches or there is no
       // requesting assembly.
