@@ -111,12 +111,11 @@ public class XYZ<_T> {
   public static bool operator ==(Fusion.Scripting.XYZ<_T> first, Fusion.Scripting.XYZ<_T> second) {
     // Each component is compared with its own Equals, so two instances with equal values compare
     // equal even when they are different objects.
-    var e = (((first.X.Equals(second.X) && first.Y.Equals(second.Y)) && first.Z.Equals(second.Z)) ? 1 : 0);
-    return (e != 0);
+    return ((first.X.Equals(second.X) && first.Y.Equals(second.Y)) && first.Z.Equals(second.Z));
   }
   [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
   public static bool operator !=(Fusion.Scripting.XYZ<_T> first, Fusion.Scripting.XYZ<_T> second) {
-    return (!(first == second) ? 1 : 0) != 0;
+    return !(first == second);
   }
 }
 public partial class RoomObj : Fusion.Scripting.RoomObjBase {
@@ -241,8 +240,7 @@ public class Panel {
   /// Returns a new collection on every read.
   /// </summary>
   public unsafe Fusion.Scripting.CustomButtonCollection Buttons { get {
-    var buttons = (new Fusion.Scripting.CustomButtonCollection(fSystem, this));
-    return buttons;
+    return new Fusion.Scripting.CustomButtonCollection(fSystem, this);
   } }
 }
 public partial class PanelCollection : System.Collections.Generic.IEnumerable<Fusion.Scripting.Panel> {
@@ -552,8 +550,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
         if ((0 < loaderExceptions.Length)) {
           do {
             var loaderMessage = loaderExceptions[loaderIndex].ToString();
-            string errBuffer = fErrorMessage;
-            fErrorMessage = errBuffer + loaderMessage;
+            fErrorMessage += loaderMessage;
             loaderIndex = (loaderIndex + 1);
           }
           while (loaderIndex < loaderExceptions.Length);
@@ -641,8 +638,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
         if ((loaderIndex < loaderExceptions.Length)) {
           do {
             var loaderMessage = loaderExceptions[loaderIndex].ToString();
-            var errBuffer = fErrorMessage;
-            fErrorMessage = errBuffer + loaderMessage;
+            fErrorMessage += loaderMessage;
             loaderIndex = (loaderIndex + 1);
           }
           while (loaderIndex < loaderExceptions.Length);
@@ -694,11 +690,9 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
   /// Unlisted codes map to object. Codes 4 and 302 both map to string.
   /// </summary>
   private System.Type GetDotNetType(short objectType) {
-    int filevar = default(int);
     System.Type resultType = default(System.Type);
     resultType = typeof(object);
-    filevar = objectType;
-    switch (filevar) {
+    switch (objectType) {
       case 1001:
       resultType = typeof(Fusion.Scripting.Room);
       break;
