@@ -18,9 +18,9 @@ namespace Fusion.Scripting {
         public unsafe int Count {
             get {
                 // The native count is narrowed to int. A value above int.MaxValue would wrap.
-                int num = (int)Module1.dti(this.fLibrary);
+                int count = (int)Module1.dti(this.fLibrary);
                 GC.KeepAlive(this);
-                return num;
+                return count;
             }
         }
 
@@ -28,9 +28,9 @@ namespace Fusion.Scripting {
             get {
                 // The index is widened to ulong, so a negative index reaches native code as a huge
                 // value. For example, -1 becomes 18446744073709551615.
-                int index2 = Module1.dth(this.fLibrary, (ulong)index);
+                int id = Module1.dth(this.fLibrary, (ulong)index);
                 GC.KeepAlive(this);
-                return index2;
+                return id;
             }
         }
 

@@ -380,10 +380,10 @@ namespace Fusion.Scripting
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool SetFileExtension(string fileExtension)
 		{
-			string arg = Path.GetFileNameWithoutExtension(this.fFullFileName);
+			string nameWithoutExtension = Path.GetFileNameWithoutExtension(this.fFullFileName);
 			string directoryName = Path.GetDirectoryName(this.fFullFileName);
 			string format = "{0}\\{1}.{2}";
-			this.fFullFileName = string.Format(format, directoryName, arg, fileExtension);
+			this.fFullFileName = string.Format(format, directoryName, nameWithoutExtension, fileExtension);
 			return true;
 		}
 
@@ -593,10 +593,10 @@ namespace Fusion.Scripting
 		public void SetToApplicationDirectory()
 		{
 			FusionSystem fusionSystem = new FusionSystem();
-			string arg = Path.GetFileName(this.fFullFileName);
+			string fileName = Path.GetFileName(this.fFullFileName);
 			string applicationFolder = fusionSystem.ApplicationFolder;
 			string format = "{0}\\{1}";
-			this.fFullFileName = string.Format(format, applicationFolder, arg);
+			this.fFullFileName = string.Format(format, applicationFolder, fileName);
 			GC.KeepAlive(this);
 		}
 
@@ -640,14 +640,14 @@ namespace Fusion.Scripting
 			bool flag = 0 < theItemCount;
 			if (flag)
 			{
-				int num = theItemCount;
+				int remaining = theItemCount;
 				do
 				{
 					_type item = default(_type);
 					this.fList.Add(item);
-					num--;
+					remaining--;
 				}
-				while (num > 0);
+				while (remaining > 0);
 			}
 			GC.KeepAlive(this);
 		}
@@ -699,25 +699,25 @@ namespace Fusion.Scripting
 		/// </summary>
 		public int FindItemMatch(_type item, int nth)
 		{
-			int num = 0;
-			int num2 = 0;
+			int position = 0;
+			int index = 0;
 			int matches = 0;
 			bool flag = 0 < this.fList.Count;
 			if (flag)
 			{
 				do
 				{
-					if (this.fList[num2].Equals(item) && ++matches == nth)
+					if (this.fList[index].Equals(item) && ++matches == nth)
 					{
-						num = num2 + 1;
+						position = index + 1;
 						break;
 					}
-					num2++;
+					index++;
 				}
-				while (num2 < this.fList.Count);
+				while (index < this.fList.Count);
 			}
 			GC.KeepAlive(this);
-			return num;
+			return position;
 		}
 
 		/// <summary>
@@ -726,7 +726,7 @@ namespace Fusion.Scripting
 		/// </summary>
 		public int CountMatchingItems(_type item)
 		{
-			int num = 0;
+			int count = 0;
 			IEnumerator<_type> enumerator = this.fList.GetEnumerator();
 			bool flag = enumerator.MoveNext();
 			if (flag)
@@ -737,13 +737,13 @@ namespace Fusion.Scripting
 					bool matches = current.Equals(item);
 					if (matches)
 					{
-						num++;
+						count++;
 					}
 				}
 				while (enumerator.MoveNext());
 			}
 			GC.KeepAlive(this);
-			return num;
+			return count;
 		}
 
 		public void EmptyArray()
@@ -764,11 +764,11 @@ namespace Fusion.Scripting
 		public void Swap(int firstIndex, int secondIndex)
 		{
 			int index = firstIndex - 1;
-			_type value = this.fList[index];
+			_type firstItem = this.fList[index];
 			int index2 = secondIndex - 1;
-			_type value2 = this.fList[index2];
-			this.fList[index] = value2;
-			this.fList[index2] = value;
+			_type secondItem = this.fList[index2];
+			this.fList[index] = secondItem;
+			this.fList[index2] = firstItem;
 			GC.KeepAlive(this);
 		}
 

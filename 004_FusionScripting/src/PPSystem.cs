@@ -29,9 +29,9 @@ namespace Fusion.Scripting {
         public PPSystemEvent<ReportPrintEventHandler> ReportPrinted;
 
         internal unsafe PPSystem(ISubscribable subscriber, CffPPSystem* scriptObj) : base(subscriber, scriptObj) {
-            // flag becomes true only after all nineteen wrappers exist. The finally uses it to
-            // tell a failed construction from a successful one.
-            bool flag = false;
+            // constructed becomes true only after all nineteen wrappers exist. The finally uses
+            // it to tell a failed construction from a successful one.
+            bool constructed = false;
             try {
                 OpenCreate = new PPSystemEvent<OpenCreateEventHandler>(this, essSystemEventType.OpenCreate);
                 Save = new PPSystemEvent<RoomEventHandler>(this, essSystemEventType.Save);
@@ -52,13 +52,13 @@ namespace Fusion.Scripting {
                 ShowWindow = new PPSystemEvent<ShowWindowEventHandler>(this, essSystemEventType.ShowWindow);
                 ReportPrinting = new PPSystemEvent<ReportPrintEventHandler>(this, essSystemEventType.ReportPrinting);
                 ReportPrinted = new PPSystemEvent<ReportPrintEventHandler>(this, essSystemEventType.ReportPrinted);
-                flag = true;
+                constructed = true;
             }
             finally {
                 // If any wrapper constructor throws, the base is disposed before the exception
                 // leaves the constructor. The partly built object therefore does not keep its base
                 // resources.
-                if (!flag) {
+                if (!constructed) {
                     base.Dispose(true);
                 }
             }
