@@ -167,8 +167,7 @@ namespace Fusion.Scripting
 		{
 			Distance result = default(Distance);
 			Distance.EUnit eUnit = first.fUnits;
-			bool flag = eUnit == second.fUnits;
-			if (flag)
+			if (eUnit == second.fUnits)
 			{
 				result.fValue = first.fValue + second.fValue;
 				result.fUnits = eUnit;
@@ -198,8 +197,7 @@ namespace Fusion.Scripting
 		{
 			Distance result = default(Distance);
 			Distance.EUnit eUnit = first.fUnits;
-			bool flag = eUnit == second.fUnits;
-			if (flag)
+			if (eUnit == second.fUnits)
 			{
 				result.fValue = first.fValue - second.fValue;
 				result.fUnits = eUnit;
@@ -292,8 +290,7 @@ namespace Fusion.Scripting
 		{
 			string result = string.Empty;
 			string directoryName = Path.GetDirectoryName(this.fFullFileName);
-			bool flag = directoryName != null;
-			if (flag)
+			if (directoryName != null)
 			{
 				result = directoryName;
 			}
@@ -344,8 +341,7 @@ namespace Fusion.Scripting
 		/// </summary>
 		public void SetFileName(string theFileName, string theFileType)
 		{
-			bool flag = !string.IsNullOrEmpty(this.fFullFileName);
-			if (flag)
+			if (!string.IsNullOrEmpty(this.fFullFileName))
 			{
 				string directoryName = Path.GetDirectoryName(this.fFullFileName);
 				this.fFullFileName = string.Format("{0}\\{1}", directoryName, theFileName);
@@ -382,8 +378,7 @@ namespace Fusion.Scripting
 		{
 			string nameWithoutExtension = Path.GetFileNameWithoutExtension(this.fFullFileName);
 			string directoryName = Path.GetDirectoryName(this.fFullFileName);
-			string format = "{0}\\{1}.{2}";
-			this.fFullFileName = string.Format(format, directoryName, nameWithoutExtension, fileExtension);
+			this.fFullFileName = string.Format("{0}\\{1}.{2}", directoryName, nameWithoutExtension, fileExtension);
 			return true;
 		}
 
@@ -517,8 +512,7 @@ namespace Fusion.Scripting
 			openFileDialog.Title = thePrompt;
 			openFileDialog.FileName = Path.GetFileName(this.fFullFileName);
 			openFileDialog.InitialDirectory = Path.GetDirectoryName(this.fFullFileName);
-			bool flag = DialogResult.OK == openFileDialog.ShowDialog();
-			if (flag)
+			if (DialogResult.OK == openFileDialog.ShowDialog())
 			{
 				this.fFullFileName = openFileDialog.FileName;
 				result = 2;
@@ -538,8 +532,7 @@ namespace Fusion.Scripting
 			saveFileDialog.Title = thePrompt;
 			saveFileDialog.FileName = Path.GetFileName(this.fFullFileName);
 			saveFileDialog.InitialDirectory = Path.GetDirectoryName(this.fFullFileName);
-			bool flag = DialogResult.OK == saveFileDialog.ShowDialog();
-			if (flag)
+			if (DialogResult.OK == saveFileDialog.ShowDialog())
 			{
 				this.fFullFileName = saveFileDialog.FileName;
 				result = 2;
@@ -595,8 +588,7 @@ namespace Fusion.Scripting
 			FusionSystem fusionSystem = new FusionSystem();
 			string fileName = Path.GetFileName(this.fFullFileName);
 			string applicationFolder = fusionSystem.ApplicationFolder;
-			string format = "{0}\\{1}";
-			this.fFullFileName = string.Format(format, applicationFolder, fileName);
+			this.fFullFileName = string.Format("{0}\\{1}", applicationFolder, fileName);
 			GC.KeepAlive(this);
 		}
 
@@ -637,8 +629,7 @@ namespace Fusion.Scripting
 		public LegacyArray(int theItemCount)
 		{
 			this.fList = new List<_type>(theItemCount);
-			bool flag = 0 < theItemCount;
-			if (flag)
+			if (0 < theItemCount)
 			{
 				int remaining = theItemCount;
 				do
@@ -702,8 +693,7 @@ namespace Fusion.Scripting
 			int position = 0;
 			int index = 0;
 			int matches = 0;
-			bool flag = 0 < this.fList.Count;
-			if (flag)
+			if (0 < this.fList.Count)
 			{
 				do
 				{
@@ -728,8 +718,7 @@ namespace Fusion.Scripting
 		{
 			int count = 0;
 			IEnumerator<_type> enumerator = this.fList.GetEnumerator();
-			bool flag = enumerator.MoveNext();
-			if (flag)
+			if (enumerator.MoveNext())
 			{
 				do
 				{
@@ -1000,12 +989,10 @@ namespace Fusion.Scripting
 		/// </summary>
 		public virtual unsafe void Subscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = !this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (!this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Add(key, dependency);
 				}
@@ -1015,12 +1002,10 @@ namespace Fusion.Scripting
 
 		public virtual unsafe void Unsubscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Remove(key);
 				}
@@ -1037,8 +1022,7 @@ namespace Fusion.Scripting
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				this.OnDispose();
 			}
@@ -1087,12 +1071,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Subscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = !this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (!this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Add(key, dependency);
 				}
@@ -1102,12 +1084,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Unsubscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Remove(key);
 				}
@@ -1123,8 +1103,7 @@ namespace Fusion.Scripting
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				try
 				{
@@ -1174,12 +1153,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Subscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = !this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (!this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Add(key, dependency);
 				}
@@ -1189,12 +1166,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Unsubscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Remove(key);
 				}
@@ -1205,8 +1180,7 @@ namespace Fusion.Scripting
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				try
 				{
@@ -1256,12 +1230,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Subscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = !this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (!this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Add(key, dependency);
 				}
@@ -1271,12 +1243,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Unsubscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Remove(key);
 				}
@@ -1287,8 +1257,7 @@ namespace Fusion.Scripting
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				try
 				{
@@ -1338,12 +1307,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Subscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = !this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (!this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Add(key, dependency);
 				}
@@ -1353,12 +1320,10 @@ namespace Fusion.Scripting
 
 		public new virtual unsafe void Unsubscribe(IDisposable dependency, CssObject *scriptObj)
 		{
-			bool flag = this.fDependencies != null;
-			if (flag)
+			if (this.fDependencies != null)
 			{
 				IntPtr key = new IntPtr(scriptObj);
-				bool flag2 = this.fDependencies.ContainsKey(key);
-				if (flag2)
+				if (this.fDependencies.ContainsKey(key))
 				{
 					this.fDependencies.Remove(key);
 				}
@@ -1369,8 +1334,7 @@ namespace Fusion.Scripting
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				try
 				{
