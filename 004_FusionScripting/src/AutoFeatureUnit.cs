@@ -33,7 +33,7 @@ namespace Fusion.Scripting
 			{
 				// Two wrappers over the same native object produce equal keys, so only the first
 				// one subscribed is recorded.
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key) == false)
 				{
 					fDependencies.Add(key, dependency);
@@ -46,7 +46,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key))
 				{
 					fDependencies.Remove(key);

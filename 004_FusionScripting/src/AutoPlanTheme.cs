@@ -33,7 +33,7 @@ namespace Fusion.Scripting
 			{
 				// The key is the native object's address, not the managed dependency, so a
 				// duplicate address keeps its first entry.
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key) == false)
 				{
 					fDependencies.Add(key, dependency);
@@ -48,7 +48,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key))
 				{
 					fDependencies.Remove(key);

@@ -35,7 +35,7 @@ namespace Fusion.Scripting
 			// With no dependency table the call only keeps this wrapper alive.
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key) == false)
 				{
 					fDependencies.Add(key, dependency);
@@ -48,7 +48,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				// Unsubscribing an address that was never recorded is a no-op; the dependency
 				// argument is ignored.
 				if (fDependencies.ContainsKey(key))

@@ -38,7 +38,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				// A repeat subscription for the same native address keeps the first dependency.
 				if (fDependencies.ContainsKey(key) == false)
 				{
@@ -52,7 +52,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key))
 				{
 					fDependencies.Remove(key);

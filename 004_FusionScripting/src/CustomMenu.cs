@@ -18,8 +18,7 @@ namespace Fusion.Scripting {
             fId = 0xffffffff;
 
             fSystem = system;
-            // The action is cast to its own type before being handed to Init.
-            Init(system, (CffCustomMenuAction*)action);
+            Init(system, action);
         }
 
         /// <summary>

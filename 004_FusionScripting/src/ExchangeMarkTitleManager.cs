@@ -35,7 +35,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key) == false)
 				{
 					fDependencies.Add(key, dependency);
@@ -50,7 +50,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				// Removal matches the native address only; the dependency argument is not
 				// compared.
 				if (fDependencies.ContainsKey(key))

@@ -33,7 +33,7 @@ namespace Fusion.Scripting
 			{
 				// Keyed by native address: two wrappers over one native object share an entry, and
 				// only the first is kept.
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key) == false)
 				{
 					fDependencies.Add(key, dependency);
@@ -48,7 +48,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				// Removal ignores the dependency argument; an unknown address is skipped without
 				// error.
 				if (fDependencies.ContainsKey(key))

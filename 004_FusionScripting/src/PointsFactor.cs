@@ -37,7 +37,7 @@ namespace Fusion.Scripting
 			{
 				// Keyed by native address, so a repeat subscription for the same native object
 				// keeps the first dependency.
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key) == false)
 				{
 					fDependencies.Add(key, dependency);
@@ -50,7 +50,7 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				System.IntPtr key = new System.IntPtr((void*) scriptObj);
+				System.IntPtr key = new System.IntPtr(scriptObj);
 				if (fDependencies.ContainsKey(key))
 				{
 					fDependencies.Remove(key);
