@@ -29,8 +29,7 @@ namespace Fusion.Scripting {
             /// </summary>
             public virtual unsafe CustomButton Current {
                 get {
-                    int num = this.fPos;
-                    CustomButton button = CustomButton.FromBackstage(this.fSystem, num);
+                    CustomButton button = CustomButton.FromBackstage(this.fSystem, this.fPos);
                     GC.KeepAlive(this);
                     return button;
                 }
@@ -45,8 +44,7 @@ namespace Fusion.Scripting {
             /// </summary>
             unsafe object IEnumerator.Current {
                 get {
-                    int num = this.fPos;
-                    CustomButton button = CustomButton.FromBackstage(this.fSystem, num);
+                    CustomButton button = CustomButton.FromBackstage(this.fSystem, this.fPos);
                     System.GC.KeepAlive(this);
                     return button;
                 }

@@ -32,8 +32,7 @@ namespace Fusion.Scripting {
                 get {
                     int category = fPanel.Category.Index;
                     int panel = fPanel.Index;
-                    int num = fPos;
-                    CustomButton button = CustomButton.FromPanel(fSystem, category, panel, num);
+                    CustomButton button = CustomButton.FromPanel(fSystem, category, panel, fPos);
                     GC.KeepAlive(this);
                     return button;
                 }
@@ -50,8 +49,7 @@ namespace Fusion.Scripting {
                 get {
                     int category = this.fPanel.Category.Index;
                     int panel = this.fPanel.Index;
-                    int num = this.fPos;
-                    CustomButton button = CustomButton.FromPanel(this.fSystem, category, panel, num);
+                    CustomButton button = CustomButton.FromPanel(this.fSystem, category, panel, this.fPos);
                     System.GC.KeepAlive(this);
                     return button;
                 }
