@@ -1,4 +1,4 @@
-// A stand-in for the Fusion program running one of 012's plug-ins on a room:
+// A stand-in for the Fusion program running one of FusionExtensions.FusionWebIntegration's plug-ins on a room:
 //   xvfb-run -a mono FusionHostExample.exe <plug-in name> [--cancel]
 // It loads the example catalogues and room, runs the plug-in's entry point, plays the designer
 // page's callback (or the user cancelling it with --cancel) and prints the room's objects after.

@@ -11,7 +11,7 @@ namespace BriveMex.Tests.UITelerik
     public class ViewModelBaseExtensionTests
     {
         /// <summary>
-        /// A view model whose Total depends on Price, and Label on Total, the way 011's view models
+        /// A view model whose Total depends on Price, and Label on Total, the way BriveMex.MainUI's view models
         /// chain their computed properties.
         /// </summary>
         private class PricedViewModel : ViewModelBaseExtension
