@@ -43,7 +43,7 @@ namespace Common.DataModel
             _createNewContext = createNewContext ?? throw new ArgumentNullException(nameof(createNewContext));
             if (ProviderName == MySqlProviderName)
             {
-                var msb = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
+                var msb = NewConnectionStringBuilder();
                 DataSource = GetConnectionValue(msb, "Server", "Host", "Data Source");
                 InitialCatalog = GetConnectionValue(msb, "Database", "Initial Catalog");
             }
