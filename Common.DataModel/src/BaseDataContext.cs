@@ -196,6 +196,7 @@ namespace Common.DataModel
             catch (Microsoft.Data.SqlClient.SqlException ex)
             {
                 _log?.Invoke(LogLevel.Information, ex.ToString());
+                throw;
             }
 
             return insertedRecords;

@@ -159,6 +159,18 @@ namespace BriveMex.Tests.DataModel
         }
 
         [TestMethod]
+        public void SaveThatCannotReachSqlServerThrows()
+        {
+            // Nothing listens on port 1, so opening the connection raises a SqlException itself.
+            var options = new DbContextOptionsBuilder<DataContext>().UseSqlServer("Data Source=127.0.0.1,1;Initial Catalog=BriveMex;Connect Timeout=1;Encrypt=False").Options;
+            using (var context = new DataContext(options, null, null))
+            {
+                context.Add(new ProjectState { Name = TestData.Name("State") });
+                Assert.ThrowsExactly<Microsoft.Data.SqlClient.SqlException>(() => context.SaveChanges());
+            }
+        }
+
+        [TestMethod]
         public void DisposedParameterlessContextLeavesTheActiveContexts()
         {
             // The design-time constructor; disposing it must take it out of the active contexts,
