@@ -26,8 +26,8 @@ namespace BriveMex.MainUI.ViewModels
 {
     /// <summary>
     /// Holds the item list and selection state for a grid view model and reports every change back
-    /// to the owning view model. In single-selection mode, SelectedItems is a new one-element
-    /// collection built on each read.
+    /// to the owning view model. In single-selection mode, SelectedItems is a new collection built on
+    /// each read, holding the selected item or, with none, nothing.
     /// </summary>
     public class ObjectManagerLogic<TRowViewModel> where TRowViewModel: class
     {
@@ -99,7 +99,7 @@ namespace BriveMex.MainUI.ViewModels
         {
             // The single-selection collection is rebuilt on every read and has no change handler.
             // Edits made to it are not seen here.
-            get => _multipleSelections ? _selectedItems : new ObservableCollectionEx<TRowViewModel> { _selectedItem };
+            get => _multipleSelections ? _selectedItems : _selectedItem == null ? new ObservableCollectionEx<TRowViewModel>() : new ObservableCollectionEx<TRowViewModel> { _selectedItem };
             // In single-selection mode only zero or one items are accepted. More throws
             // ArgumentException.
             set
