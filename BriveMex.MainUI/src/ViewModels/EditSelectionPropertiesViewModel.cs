@@ -233,7 +233,7 @@ namespace BriveMex.MainUI.ViewModels
             // collection in order to have Telerik event fire and the grid update
             var oldStyleCollection = Entity.Styles;
             var newCollectionItem = new Style[] { newStyleClone };
-            Entity.Styles = oldStyleCollection.Concat(newCollectionItem).ToArray();
+            Entity.Styles = oldStyleCollection.Concat(newCollectionItem).ToList();
 
             // Uses the source view model's parent.
             var newViewModel = new StyleViewModel(viewModel.ParentViewModel, CommonServices, _context, newStyleClone, false, null);
