@@ -2,6 +2,8 @@ using Common.DataModel.Interfaces;
 using Common.UI.Collections;
 using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;
+using ZALRIRO.Common.Utils;
+using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
@@ -129,12 +131,17 @@ namespace BriveMex.MainUI.ViewModels
             IsBusy = true;
 
             // SelectedItem is read on the worker thread when the task runs. The continuation
-            // clears IsBusy whether the clone succeeds or throws.
+            // clears IsBusy whether the clone succeeds or throws, and shows the error if it throws.
             Task.Run(() =>
                 {
                     CloneStyleViewModel(SelectedItem);
                 })
-                .ContinueWith(x => IsBusy = false);
+                .ContinueWith(x =>
+                {
+                    IsBusy = false;
+                    if (x.IsFaulted)
+                        _dialogService.ShowErrorDialog(x.Exception.GetBaseException());
+                });
         }
 
         /// <summary>
@@ -165,6 +172,12 @@ namespace BriveMex.MainUI.ViewModels
 
             foreach (SelectedSelectionValue selectedValue in newStyle.SelectedSelectionValues)
             {
+                if (selectedValue.Value == null)
+                {
+                    // As in EditSelectionsViewModel's accept: the tracked context fills the value and its colours.
+                    _context.GetQuery<SelectionValue>().Include(x => x.ColorLinks).ThenInclude(y => y.ColorSelectionValueColorLinks).ThenInclude(x => x.Color).Include(x => x.ColorLinks).ThenInclude(x => x.ColorLink).Include(x => x.Links).Where(x => x.Id == selectedValue.ValueId).Execute();
+                }
+
                 // Create a list of that won't be cloned (because we want to reference existing entities here)
                 if (!oldIdToNewSelectionValue.ContainsKey(selectedValue.Value.Id)) oldIdToNewSelectionValue.Add(selectedValue.Value.Id, selectedValue.Value);
                 // The Id is kept so the value can be looked up again after cloning.

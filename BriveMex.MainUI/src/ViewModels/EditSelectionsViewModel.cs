@@ -263,6 +263,11 @@ namespace BriveMex.MainUI.ViewModels
             }).ContinueWith(x =>
             {
                 IsBusy = false;
+                if (x.IsFaulted)
+                {
+                    var error = x.Exception.GetBaseException();
+                    Application.Current.Dispatcher.Invoke(() => { MessageBox.Show(error.Message); });
+                }
             });
         }
 
@@ -296,6 +301,12 @@ namespace BriveMex.MainUI.ViewModels
 
                 foreach (var selectedValue in style.SelectedSelectionValues)
                 {
+                    if (selectedValue.Value == null)
+                    {
+                        // As in AcceptCommand_Execute: the tracked context fills the value and its colours.
+                        Context.GetQuery<SelectionValue>().Include(x => x.ColorLinks).ThenInclude(y => y.ColorSelectionValueColorLinks).ThenInclude(x => x.Color).Include(x => x.ColorLinks).ThenInclude(x => x.ColorLink).Include(x => x.Links).Where(x => x.Id == selectedValue.ValueId).Execute();
+                    }
+
                     if (!selectionValuesDict.ContainsKey(selectedValue.Value.Id))
                     {
                         selectionValuesDict.Add(selectedValue.Value.Id, selectedValue.Value);
