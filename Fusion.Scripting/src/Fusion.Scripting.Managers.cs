@@ -866,7 +866,7 @@ internal partial class ScriptManager : Fusion.Scripting.Manager {
     System.Reflection.Assembly assemblyLoaded = default(System.Reflection.Assembly);
     System.Reflection.Assembly assembly = default(System.Reflection.Assembly);
     System.Reflection.Assembly retAssembly = null;
-    string regexPattern = "Version=\\d\\.\\d\\.\\d\\.\\d\\,";
+    string regexPattern = "Version=\\d+\\.\\d+\\.\\d+\\.\\d+\\,";
     assembly = this.GetType().Assembly;
     string currAssemblyFullName;
     bool isAssembly;

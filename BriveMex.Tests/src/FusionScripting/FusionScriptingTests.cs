@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Fusion.Scripting;
 using FusionHost;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -193,6 +194,16 @@ namespace BriveMex.Tests.FusionScripting
             int result = _scripts.RunMethod(assembly, nameof(DemoRoomScript), essEntryPoint.esrMain, NativeHeap.AddressOf(HostSystem.Current.PP.EditedRoom));
             Assert.AreEqual(0, result);
             Assert.AreEqual("Scripted", room.GetNthGeneralTextValue(1));
+        }
+
+        [TestMethod]
+        public void ScriptManager_ResolvesItsOwnAssemblyAskedForUnderAnotherVersion()
+        {
+            // As the host asks for it for a script built against another version, with two-digit parts.
+            var name = typeof(ScriptManager).Assembly.GetName();
+            name.Version = new Version(10, 2, 0, 15);
+            var resolve = typeof(ScriptManager).GetMethod("OnAssemblyResolve", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.AreSame(typeof(ScriptManager).Assembly, resolve.Invoke(_scripts, new object[] { null, new ResolveEventArgs(name.FullName) }));
         }
 
         [TestMethod]
