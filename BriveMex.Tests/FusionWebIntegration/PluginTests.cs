@@ -97,6 +97,21 @@ namespace BriveMex.Tests.FusionWebIntegration
         }
 
         [Test]
+        public void LedcutModulesWithoutAConductorPlaceAreImportedByTheirLength()
+        {
+            const string json = "{\"moduulit\":[" +
+                "{\"tuote\":\"12505\",\"ColorTemperature\":\"3000\",\"pituus\":\"Pituus: 1.5 m\",\"kpl\":\"1\",\"nimi1\":\"A\",\"nimi2\":\"B\"}," +
+                "{\"tuote\":\"12505\",\"ColorTemperature\":\"4000\",\"pituus\":\"Pituus: 0.8 m\",\"johdin\":\"V 0.1 m\",\"kpl\":\"1\",\"nimi1\":\"C\",\"nimi2\":\"D\"}" +
+                "],\"summa\":\"80\"}";
+
+            var player = Run("LedcutIntegration", new object[] { "LC-2026-0044", 80.0, json });
+
+            Assert.That(player.Errors, Is.Empty);
+            var order = Named("Ledcut tilauskoodi").Single();
+            Assert.That(order.SubItems.Select(x => x.UnitName), Is.EqualTo(new[] { "12505_3K_[2]10-20", "12505_4K_[1]1-10" }));
+        }
+
+        [Test]
         public void CancelledLedcutDesignerLeavesTheRoomAsItWas()
         {
             string before = session.DescribeRoom();

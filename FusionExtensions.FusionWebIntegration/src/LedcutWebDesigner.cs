@@ -306,8 +306,9 @@ namespace FusionExtensions.FusionWebIntegration
 
                     //conductor
 
+                    Conductor = Conductor ?? "";
                     pos = Conductor.IndexOf(searchStrings[2]);
-                    pos2 = Conductor.IndexOf(searchStrings[3], pos + searchStrings[2].Length + 1);
+                    pos2 = Conductor.IndexOf(searchStrings[3], Math.Min(pos + searchStrings[2].Length + 1, Conductor.Length));
 
                     if (pos >= 0 && pos2 >= 0 && pos2 - (pos + searchStrings[2].Length) >= 0)
                     {
