@@ -23,13 +23,13 @@ public class RoomClosedScript : FusionScriptBase
         // No point in running if the file doesn't exist.
         if (File.Exists(GetRoomClosedScriptFile()))
         {
-            // Read the xml file generated from BriveMex
-            RoomUpdateInfoXml roomUpdateInfo = FusionHelper.ReadRoomUpdateXML(GetRoomClosedScriptFile());
-            // The file is read outside the try, so a read failure is not shown in a message box
-            // and passes to the host.
+            // The file is read inside the try, so a read failure is shown in a message box and
+            // the room still closes.
             try
             {
                 FusionScriptBase.Initialize();
+                // Read the xml file generated from BriveMex
+                RoomUpdateInfoXml roomUpdateInfo = FusionHelper.ReadRoomUpdateXML(GetRoomClosedScriptFile());
 
                 // Actions run only for a saved room, and only the first room entry is used
                 // whatever its file name. No PPSystem is passed to the actions.
