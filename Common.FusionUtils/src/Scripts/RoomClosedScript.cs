@@ -31,11 +31,13 @@ public class RoomClosedScript : FusionScriptBase
                 // Read the xml file generated from BriveMex
                 RoomUpdateInfoXml roomUpdateInfo = FusionHelper.ReadRoomUpdateXML(GetRoomClosedScriptFile());
 
-                // Actions run only for a saved room, and only the first room entry is used
-                // whatever its file name. No PPSystem is passed to the actions.
+                // Actions run only for a saved room. As in the save script, a single room entry is
+                // used whatever its file name; with several, the entry whose RomFileName equals
+                // RoomFileSpec, and none matching throws, which is shown. No PPSystem is passed to
+                // the actions.
                 if (roomUpdateInfo.Rooms.Any() && room.IsRoomSaved())
                 {
-                    var roomActions = roomUpdateInfo.Rooms.First();
+                    var roomActions = roomUpdateInfo.Rooms.Count == 1 ? roomUpdateInfo.Rooms.First() : roomUpdateInfo.Rooms.First(x => x.RomFileName == room.RoomFileSpec);
                     foreach (var action in roomActions.Actions)
                     {
                         // Now run actions. 
