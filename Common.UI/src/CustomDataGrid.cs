@@ -274,6 +274,9 @@ namespace Common.UI
             if (AllSelectedItems is IRangeCollection)
             {
                 IRangeCollection rangeCollection = AllSelectedItems as IRangeCollection;
+                // Items already in the list are skipped, so selection changes raised by
+                // UpdateSelectedItems while it walks the list do not add them again.
+                items.RemoveAll((x) => { return AllSelectedItems.Contains(x); });
                 // When items are both added and removed, a range collection receives them in a
                 // single call.
                 if (deletedItems.Count > 0 && items.Count > 0)
