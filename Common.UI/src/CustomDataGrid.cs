@@ -388,7 +388,7 @@ namespace Common.UI
 
                     // Columns whose header text already exists are skipped. idx advances only for
                     // added columns, so a path index is the column's position among added columns.
-                    if (!Columns.Any(x => x.Header.ToString() == newColumn.Header.ToString())) // Prevent dubling columns 
+                    if (!Columns.Any(x => x.Header?.ToString() == newColumn.Header?.ToString())) // Prevent dubling columns 
                     {
                         Columns.Add(newColumn);
                         idx++;
