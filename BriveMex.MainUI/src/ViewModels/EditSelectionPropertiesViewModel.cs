@@ -2,8 +2,6 @@ using Common.DataModel.Interfaces;
 using Common.UI.Collections;
 using Common.UITelerik.Interfaces;
 using Common.Utils.Misc;
-using ZALRIRO.Common.Utils;
-using Microsoft.EntityFrameworkCore;
 using BriveMex.CommonLib;
 using BriveMex.CommonLib.Helpers;
 using BriveMex.DataModel.Entities;
@@ -172,11 +170,7 @@ namespace BriveMex.MainUI.ViewModels
 
             foreach (SelectedSelectionValue selectedValue in newStyle.SelectedSelectionValues)
             {
-                if (selectedValue.Value == null)
-                {
-                    // As in EditSelectionsViewModel's accept: the tracked context fills the value and its colours.
-                    _context.GetQuery<SelectionValue>().Include(x => x.ColorLinks).ThenInclude(y => y.ColorSelectionValueColorLinks).ThenInclude(x => x.Color).Include(x => x.ColorLinks).ThenInclude(x => x.ColorLink).Include(x => x.Links).Where(x => x.Id == selectedValue.ValueId).Execute();
-                }
+                _parent.LoadSelectedValue(selectedValue);
 
                 // Create a list of that won't be cloned (because we want to reference existing entities here)
                 if (!oldIdToNewSelectionValue.ContainsKey(selectedValue.Value.Id)) oldIdToNewSelectionValue.Add(selectedValue.Value.Id, selectedValue.Value);

@@ -143,13 +143,7 @@ namespace BriveMex.MainUI.ViewModels
                     {
                         foreach (var selectedValue in style.SelectedSelectionValues)
                         {
-                            if (selectedValue.Value == null)
-                            {
-                                // The query result is not kept; the next line reads
-                                // selectedValue.Value, so this load relies on the tracked context
-                                // filling that navigation for the value with this ValueId.
-                                Context.GetQuery<SelectionValue>().Include(x => x.ColorLinks).ThenInclude(y => y.ColorSelectionValueColorLinks).ThenInclude(x => x.Color).Include(x => x.ColorLinks).ThenInclude(x => x.ColorLink).Include(x => x.Links).Where(x => x.Id == selectedValue.ValueId).Execute();
-                            }
+                            LoadSelectedValue(selectedValue);
 
                             // This is a deferred query, so it is evaluated again on every Contains
                             // call below.
@@ -195,6 +189,19 @@ namespace BriveMex.MainUI.ViewModels
                     DialogClosed?.Invoke(true);
                 });
             });
+        }
+
+        /// <summary>
+        /// Loads the value of a selected value whose Value is not loaded. The query result is not
+        /// kept; callers then read selectedValue.Value, so this load relies on the tracked context
+        /// filling that navigation, and the value's colours, for the value with this ValueId.
+        /// </summary>
+        internal void LoadSelectedValue(SelectedSelectionValue selectedValue)
+        {
+            if (selectedValue.Value == null)
+            {
+                Context.GetQuery<SelectionValue>().Include(x => x.ColorLinks).ThenInclude(y => y.ColorSelectionValueColorLinks).ThenInclude(x => x.Color).Include(x => x.ColorLinks).ThenInclude(x => x.ColorLink).Include(x => x.Links).Where(x => x.Id == selectedValue.ValueId).Execute();
+            }
         }
 
         private void CancelCommand_Execute(object obj)
@@ -301,11 +308,7 @@ namespace BriveMex.MainUI.ViewModels
 
                 foreach (var selectedValue in style.SelectedSelectionValues)
                 {
-                    if (selectedValue.Value == null)
-                    {
-                        // As in AcceptCommand_Execute: the tracked context fills the value and its colours.
-                        Context.GetQuery<SelectionValue>().Include(x => x.ColorLinks).ThenInclude(y => y.ColorSelectionValueColorLinks).ThenInclude(x => x.Color).Include(x => x.ColorLinks).ThenInclude(x => x.ColorLink).Include(x => x.Links).Where(x => x.Id == selectedValue.ValueId).Execute();
-                    }
+                    LoadSelectedValue(selectedValue);
 
                     if (!selectionValuesDict.ContainsKey(selectedValue.Value.Id))
                     {
