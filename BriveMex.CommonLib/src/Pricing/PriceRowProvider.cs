@@ -246,7 +246,7 @@ namespace BriveMex.CommonLib.Pricing
                                 if (condition.SecondaryTypeFusionId != null)
                                 {
                                     //if secondary type is set, only accept that exact type
-                                    var selectedValue = this._context.GetQuery<SecondaryType>().FirstOrDefault(x => x.FusionId == unit.UnitType.TypeId);
+                                    var selectedValue = this._context.GetQuery<SecondaryType>().FirstOrDefault(x => x.Id == unit.UnitType.TypeId);
                                     if (selectedValue == null || selectedValue.FusionId != condition.SecondaryTypeFusionId.Value)
                                     {
                                         match = false;
@@ -372,7 +372,8 @@ namespace BriveMex.CommonLib.Pricing
                 {
                     AddParentGroup(addedParents, pricingGroup);
                 }
-                relevantPricingGroups.AddRange(addedParents);
+                // A parent that has priced units of its own is already listed.
+                relevantPricingGroups.AddRange(addedParents.Except(relevantPricingGroups));
 
 
                 var groups = GetGroupsForParent(relevantPricingGroups, null);
