@@ -386,13 +386,13 @@ namespace Common.UI
                     }
 
 
-                    // Columns whose header text already exists are skipped. idx advances only for
-                    // added columns, so a path index is the column's position among added columns.
+                    // Columns whose header text already exists are skipped. idx advances for every
+                    // custom column, so a path index is the column's position in CustomColumns.
                     if (!Columns.Any(x => x.Header?.ToString() == newColumn.Header?.ToString())) // Prevent dubling columns 
                     {
                         Columns.Add(newColumn);
-                        idx++;
                     }
+                    idx++;
                 }
             }
             DataGridEx.ColumnsChangedExternally(this);
