@@ -160,16 +160,17 @@ namespace Common.Utils
         }
 
 		/// <summary>
-		/// Null gives default(T), e.g. 0 for int. An exact type match returns unchanged; otherwise
-		/// the value's own TypeConverter converts, so int 3 asked as string gives "3".
+		/// Null gives default(T), e.g. 0 for int. A value that already is a T (object, a base type,
+		/// an interface or the nullable form of its type) returns unchanged; otherwise the value's
+		/// own TypeConverter converts, so int 3 asked as string gives "3".
 		/// </summary>
 		private T CastDynamicTo<T>(dynamic value)
 		{
 			if (value == null)
 				return default(T);
 
-			if (value.GetType().Equals(typeof(T)))
-				return (T)value;
+			if (value is T typedValue)
+				return typedValue;
 
 			System.ComponentModel.TypeConverter converter = System.ComponentModel.TypeDescriptor.GetConverter(value.GetType());
 

@@ -23,6 +23,17 @@ namespace BriveMex.Tests.CommonUtils
             Assert.AreEqual(24.5, area);
         }
 
+        // A result that already is of the asked type (object, an interface, the nullable form)
+        // comes back as it is; the type converter is only for other types.
+        [TestMethod]
+        public void TypedRunReturnsAResultThatAlreadyIsOfTheAskedType()
+        {
+            Assert.AreEqual(7, PythonRunner.RunScript<object>("3 + 4", null));
+            Assert.AreEqual(7, PythonRunner.RunScript<int?>("3 + 4", null));
+            Assert.AreEqual(7, PythonRunner.RunScript<IComparable>("3 + 4", null));
+            Assert.AreEqual("7", PythonRunner.RunScript<string>("3 + 4", null));
+        }
+
         [TestMethod]
         public void PrintedOutputGoesToTheLogBetweenMarkers()
         {
