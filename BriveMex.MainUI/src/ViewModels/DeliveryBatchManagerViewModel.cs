@@ -105,6 +105,9 @@ public class DeliveryBatchManagerViewModel : ObjectManagerViewModel<DeliveryBatc
                 // Each batch loads its own contents before the list replaces Items as a whole.
                 app.Refresh(true, true);
             }
+            // The replaced batches stop polling their state, so their timers no longer keep them alive.
+            foreach (var oldItem in Items ?? [])
+                oldItem.SetRefreshTimer(TimeSpan.MaxValue);
             Items = new ObservableCollectionEx<DeliveryBatchViewModel>(managerViewModels);
             OnPropertyChanged(nameof(CustomColumns));
         }
@@ -318,6 +321,7 @@ public class DeliveryBatchManagerViewModel : ObjectManagerViewModel<DeliveryBatc
             foreach (var i in SelectedItems.ToList())
             {
                 Items.Remove(i);
+                i.SetRefreshTimer(TimeSpan.MaxValue);
                 foreach (var apartmentDesign in i.Apartments)
                 {
                     ApartmentDesign a = new();
