@@ -157,57 +157,65 @@ namespace BriveMex.MainUI.ViewModels
             var oldIdToNewColorLink = new Dictionary<int, ColorLink>();
 
             StyleCollection styleCollCloneSource = newStyle.StyleCollection;
-            newStyle.StyleCollection = null;
             FusionCatalogueVersion catalogueCloneSource = newStyle.FusionCatalogue;
 
-            // If catalogue data is not loaded, do it now
+            // If catalogue data is not loaded, do it now, before any reference is cut, so a failed
+            // load leaves the source style whole
             if (newStyle.FusionCatalogue.FusionSelectionTypes == null)
             {
                 newStyle.FusionCatalogue.LoadCatalogueData(_context, null, null);
             }
 
-            newStyle.FusionCatalogue = null;
-
-            foreach (SelectedSelectionValue selectedValue in newStyle.SelectedSelectionValues)
+            Style newStyleClone;
+            try
             {
-                _parent.LoadSelectedValue(selectedValue);
+                newStyle.StyleCollection = null;
+                newStyle.FusionCatalogue = null;
 
-                // Create a list of that won't be cloned (because we want to reference existing entities here)
-                if (!oldIdToNewSelectionValue.ContainsKey(selectedValue.Value.Id)) oldIdToNewSelectionValue.Add(selectedValue.Value.Id, selectedValue.Value);
-                // The Id is kept so the value can be looked up again after cloning.
-                selectedValue.ValueId = selectedValue.Value.Id;
-                selectedValue.Value = null;
-
-                foreach (SelectedSelectionValueColor selectedColor in selectedValue.SelectedColors)
+                foreach (SelectedSelectionValue selectedValue in newStyle.SelectedSelectionValues)
                 {
-                    if (!oldIdToNewColor.ContainsKey(selectedColor.Color.Id)) oldIdToNewColor.Add(selectedColor.Color.Id, selectedColor.Color);
-                    selectedColor.ColorId = selectedColor.Color.Id;
-                    selectedColor.Color = null;
+                    _parent.LoadSelectedValue(selectedValue);
 
-                    if (!oldIdToNewColorLink.ContainsKey(selectedColor.ColorLink.Id)) oldIdToNewColorLink.Add(selectedColor.ColorLink.Id, selectedColor.ColorLink);
-                    selectedColor.ColorLinkId = selectedColor.ColorLink.Id;
-                    selectedColor.ColorLink = null;
+                    // Create a list of that won't be cloned (because we want to reference existing entities here)
+                    if (!oldIdToNewSelectionValue.ContainsKey(selectedValue.Value.Id)) oldIdToNewSelectionValue.Add(selectedValue.Value.Id, selectedValue.Value);
+                    // The Id is kept so the value can be looked up again after cloning.
+                    selectedValue.ValueId = selectedValue.Value.Id;
+                    selectedValue.Value = null;
+
+                    foreach (SelectedSelectionValueColor selectedColor in selectedValue.SelectedColors)
+                    {
+                        if (!oldIdToNewColor.ContainsKey(selectedColor.Color.Id)) oldIdToNewColor.Add(selectedColor.Color.Id, selectedColor.Color);
+                        selectedColor.ColorId = selectedColor.Color.Id;
+                        selectedColor.Color = null;
+
+                        if (!oldIdToNewColorLink.ContainsKey(selectedColor.ColorLink.Id)) oldIdToNewColorLink.Add(selectedColor.ColorLink.Id, selectedColor.ColorLink);
+                        selectedColor.ColorLinkId = selectedColor.ColorLink.Id;
+                        selectedColor.ColorLink = null;
+                    }
                 }
+
+                // Clone the style now (deep)
+                newStyleClone = newStyle.DeepCloneObject<Style>(true);
             }
-
-            // Clone the style now (deep)
-            var newStyleClone = newStyle.DeepCloneObject<Style>(true);
-
-            // Restore existing data
-            newStyle.FusionCatalogue = catalogueCloneSource;
-            newStyle.StyleCollection = styleCollCloneSource;
-
-            // the foreach statement below will reattach these when this is updated to reference the existing data again
-            foreach (SelectedSelectionValue selectedValue in newStyle.SelectedSelectionValues)
+            finally
             {
-                // Every Id was added to the dictionaries above, so these lookups find a match.
-                selectedValue.Value = oldIdToNewSelectionValue[selectedValue.ValueId];
-                selectedValue.Style = newStyle;
+                // Restore existing data, also when cutting or cloning failed part way: only what was
+                // cut is put back
+                newStyle.FusionCatalogue = catalogueCloneSource;
+                newStyle.StyleCollection = styleCollCloneSource;
 
-                foreach (SelectedSelectionValueColor selectedColor in selectedValue.SelectedColors)
+                // the foreach statement below will reattach these when this is updated to reference the existing data again
+                foreach (SelectedSelectionValue selectedValue in newStyle.SelectedSelectionValues)
                 {
-                    selectedColor.Color = oldIdToNewColor[selectedColor.ColorId];
-                    selectedColor.ColorLink = oldIdToNewColorLink[selectedColor.ColorLinkId];
+                    // Every cut Id was added to the dictionaries above, so a cut reference finds its match.
+                    selectedValue.Value ??= oldIdToNewSelectionValue.GetValueOrDefault(selectedValue.ValueId);
+                    selectedValue.Style = newStyle;
+
+                    foreach (SelectedSelectionValueColor selectedColor in selectedValue.SelectedColors)
+                    {
+                        selectedColor.Color ??= oldIdToNewColor.GetValueOrDefault(selectedColor.ColorId);
+                        selectedColor.ColorLink ??= oldIdToNewColorLink.GetValueOrDefault(selectedColor.ColorLinkId);
+                    }
                 }
             }
 
